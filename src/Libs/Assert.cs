@@ -1,0 +1,6 @@
+namespace Libs
+{
+	public class Assert : SolvoTix.CAssert
+	{
+	}
+}

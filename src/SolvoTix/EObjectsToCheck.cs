@@ -1,0 +1,7 @@
+namespace SolvoTix
+{
+	public enum EObjectsToCheck
+	{
+		All
+	}
+}

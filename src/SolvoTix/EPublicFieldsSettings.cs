@@ -1,0 +1,7 @@
+namespace SolvoTix
+{
+	public enum EPublicFieldsSettings
+	{
+		All
+	}
+}
