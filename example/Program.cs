@@ -68,8 +68,17 @@ namespace Example
 			{
 				if (PathOf(item.transform).EndsWith("/" + path) || PathOf(item.transform) == path)
 				{
-					if (item.SimulateClick())
+					try
 					{
+						if (item.SimulateClick())
+						{
+							return true;
+						}
+					}
+					catch (Exception e)
+					{
+						// As the engine does, a handler's exception is logged and the game goes on.
+						Debug.LogException(e);
 						return true;
 					}
 				}

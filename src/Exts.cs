@@ -305,6 +305,11 @@ namespace TELRELOR
 			textMesh.text = Utils.GetNumberWithSign(value);
 		}
 
+		public static void SetTextWithSign(this tk2dTextMesh textMesh, float value)
+		{
+			textMesh.SetTextWithSign((long)Mathf.RoundToInt(value));
+		}
+
 		/// <summary>
 		/// Counts the text from from to to over time; suffix follows the number.
 		/// </summary>

@@ -111,7 +111,7 @@ namespace TELRELOR
             }
 
             var boostType = gm.boosts.GetUnlockedBoost(lvl);
-            if (boostType != BoostType.None)
+            if (boostType != BoostType.none)
             {
                 count += 1;
             }

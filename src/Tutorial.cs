@@ -86,9 +86,9 @@ namespace TELRELOR
                 go = null;
             }
             Libs.Assert.IsAssigned(this.windows);
-            // levelSelectController is required only in Base mode, the only mode in which
+            // levelSelectController is required only in levelSelect mode, the only mode in which
             // LayerDisableExterier reads it.
-            if (GameManagerStatics.sceneMode == SceneMode.Base)
+            if (GameManagerStatics.sceneMode == SceneMode.levelSelect)
             {
                 GameObject go2 = GameObject.FindGameObjectWithTag("sceneController");
                 if (go2)
@@ -631,7 +631,7 @@ namespace TELRELOR
         /// </summary>
         private void LayerDisableExterier(bool value)
         {
-            if ((GameManagerStatics.sceneMode == SceneMode.Base) && this.levelSelectController.exterier.gameObject.activeSelf)
+            if ((GameManagerStatics.sceneMode == SceneMode.levelSelect) && this.levelSelectController.exterier.gameObject.activeSelf)
             {
                 this.windows.EnableDisabledCameras(value);
             }

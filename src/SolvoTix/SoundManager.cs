@@ -14,11 +14,8 @@ namespace SolvoTix
 			game
 		}
 
-		public LoadMode Mode { get; private set; }
-
 		public void InitSoundManager(LoadMode mode)
 		{
-			Mode = mode;
 			AudioListener.volume = TELRELOR.Utils.GetBoolPref("settings_sounds", true) ? 1 : 0;
 		}
 	}

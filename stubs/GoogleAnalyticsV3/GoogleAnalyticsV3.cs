@@ -24,6 +24,11 @@ public class GoogleAnalyticsV3
 		Record("user " + userId);
 	}
 
+	public void LogScreen(string title)
+	{
+		Record("screen " + title);
+	}
+
 	public void LogEvent(EventHitBuilder builder)
 	{
 		Record("event " + builder);

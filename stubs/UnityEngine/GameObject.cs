@@ -89,6 +89,13 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				if (GetComponent(r.requiredType) == null)
+				{
+					AddComponent(r.requiredType);
+				}
+			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(this);
 			components.Add(c);

@@ -139,6 +139,10 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest)
 		{
 		}
+
+		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
+		{
+		}
 	}
 
 	public static class RenderSettings
@@ -446,7 +450,12 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public class RequireComponent : Attribute
 	{
-		public RequireComponent(Type type) { }
+		public RequireComponent(Type type)
+		{
+			requiredType = type;
+		}
+
+		public Type requiredType;
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -1,0 +1,144 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Example
+{
+	/// <summary>
+	/// Builds objects as a Unity scene or prefab would hold them: the real components, and each serialized reference
+	/// (a public or [SerializeField] field of a component or GameObject type) filled with a blank child object named
+	/// after the field; a reference to one of the scene's own single objects points at that object.
+	/// </summary>
+	public class Builder
+	{
+		const int MaxDepth = 4;
+		readonly List<Component> sceneObjects = new List<Component>();
+		readonly Dictionary<string, int> listCounts = new Dictionary<string, int>();
+
+		/// <summary>The scene's own single objects: references of their types point at them.</summary>
+		public Builder Share(params Component[] components)
+		{
+			sceneObjects.AddRange(components);
+			return this;
+		}
+
+		/// <summary>A list or array field (Type.field) gets this many items.</summary>
+		public Builder ListCount(string typeAndField, int count)
+		{
+			listCounts[typeAndField] = count;
+			return this;
+		}
+
+		/// <summary>An inactive object with the component; Fill it, then activate it.</summary>
+		public static T Create<T>(string name, Transform parent = null, string tag = null) where T : Component
+		{
+			var go = new GameObject(name);
+			go.SetActive(false);
+			if (tag != null)
+			{
+				go.tag = tag;
+			}
+			go.transform.SetParent(parent, false);
+			return go.AddComponent<T>();
+		}
+
+		public void Fill(GameObject go)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				Fill(c, 0);
+			}
+		}
+
+		public void Fill(Component c, int depth)
+		{
+			if (depth > MaxDepth || c is Transform)
+			{
+				return;
+			}
+			foreach (FieldInfo f in SerializedFields(c.GetType()))
+			{
+				Type t = f.FieldType;
+				object value = f.GetValue(c);
+				if (IsReference(t))
+				{
+					if (value == null || value.Equals(null))
+					{
+						f.SetValue(c, Make(t, f.Name, c.transform, depth));
+					}
+				}
+				else if ((t.IsArray && IsReference(t.GetElementType())) ||
+					(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && IsReference(t.GetGenericArguments()[0])))
+				{
+					int count;
+					if (!listCounts.TryGetValue(c.GetType().Name + "." + f.Name, out count))
+					{
+						continue;
+					}
+					Type item = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+					var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+					for (int i = 0; i < count; i++)
+					{
+						list.Add(Make(item, f.Name + i, c.transform, depth));
+					}
+					if (t.IsArray)
+					{
+						Array array = Array.CreateInstance(item, count);
+						list.CopyTo(array, 0);
+						f.SetValue(c, array);
+					}
+					else
+					{
+						f.SetValue(c, list);
+					}
+				}
+			}
+		}
+
+		object Make(Type t, string name, Transform parent, int depth)
+		{
+			if (t == typeof(GameObject) || t == typeof(Transform))
+			{
+				var child = new GameObject(name);
+				child.transform.SetParent(parent, false);
+				return t == typeof(Transform) ? (object)child.transform : child;
+			}
+			Component shared = sceneObjects.FirstOrDefault(s => t.IsInstanceOfType(s));
+			if (shared != null)
+			{
+				return shared;
+			}
+			if (t.IsAbstract || depth >= MaxDepth)
+			{
+				return null;
+			}
+			var go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			Component c = go.AddComponent(t);
+			Fill(c, depth + 1);
+			return c;
+		}
+
+		static bool IsReference(Type t)
+		{
+			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && t != typeof(Component));
+		}
+
+		static IEnumerable<FieldInfo> SerializedFields(Type type)
+		{
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)))
+					{
+						yield return f;
+					}
+				}
+			}
+		}
+	}
+}

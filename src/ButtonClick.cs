@@ -1,0 +1,6 @@
+namespace TELRELOR
+{
+	public class ButtonClick : ButtonBasic
+	{
+	}
+}
