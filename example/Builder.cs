@@ -17,6 +17,7 @@ namespace Example
 		const int MaxDepth = 4;
 		readonly List<Component> sceneObjects = new List<Component>();
 		readonly Dictionary<string, int> listCounts = new Dictionary<string, int>();
+		readonly Dictionary<string, Type> fieldTypes = new Dictionary<string, Type>();
 
 		/// <summary>The scene's own single objects: references of their types point at them.</summary>
 		public Builder Share(params Component[] components)
@@ -29,6 +30,16 @@ namespace Example
 		public Builder ListCount(string typeAndField, int count)
 		{
 			listCounts[typeAndField] = count;
+			return this;
+		}
+
+		/// <summary>A field (Type.field) holds a component of this subclass of its type, as the prefab it names does.</summary>
+		public Builder Use(string typeAndField, Type type)
+		{
+			if (type != null)
+			{
+				fieldTypes[typeAndField] = type;
+			}
 			return this;
 		}
 
@@ -61,7 +72,11 @@ namespace Example
 			}
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
-				Type t = f.FieldType;
+				Type t;
+				if (!fieldTypes.TryGetValue(c.GetType().Name + "." + f.Name, out t))
+				{
+					t = f.FieldType;
+				}
 				object value = f.GetValue(c);
 				if (IsReference(t))
 				{
@@ -106,6 +121,7 @@ namespace Example
 				child.transform.SetParent(parent, false);
 				return t == typeof(Transform) ? (object)child.transform : child;
 			}
+			// The scene's own single objects (controller, windows, machine ...) are shared by type.
 			Component shared = sceneObjects.FirstOrDefault(s => t.IsInstanceOfType(s));
 			if (shared != null)
 			{

@@ -173,7 +173,6 @@ namespace TELRELOR
 				OnWindowWactionEnd.Invoke ();
 				OnWindowWactionEnd = null;
 			}
-            OnWindowHidden();
 			Destroy (gameObject);
 		}
 
@@ -208,8 +207,8 @@ namespace TELRELOR
 		{
 			// Отключаем клик по предметам коллекционера.
 			EnableChooseItems (false);
-			// Скрываем окно.
-			base.HideWindow ();
+			// Скрываем окно и получаем выигрыш после его закрытия.
+			ShowWindow (false, OnHideWindowDone);
 		}
     }
 }

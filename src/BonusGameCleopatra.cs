@@ -334,7 +334,7 @@ namespace TELRELOR
                 // gives 10800.
                 totalValue = (int)totalValue > 0 ? Mathf.RoundToInt(totalValue * gm.GetBonusGameWinCoefficient()) : Mathf.RoundToInt(min * gm.GetBonusGameWinCoefficient());
                 totalValue *= bet;
-                HideWindow(0, 0.25f);
+                OnHidden();
             }
             else
             {
@@ -624,6 +624,31 @@ namespace TELRELOR
         }
 
         /// <summary>
+        /// Once the slots are away, Cleopatra, the tray, the cups and the info box come up by the
+        /// 810 they were lowered in Awake and the displays fade in. One cup is set to lose and the
+        /// cups spread, reveal and shuffle.
+        /// </summary>
+        void ShowStuff()
+        {
+            min = 1;
+            background.SetActive(true);
+            LeanTween.moveLocalY(cleopatra.gameObject, cleopatra.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad);
+            LeanTween.moveLocalY(tray.gameObject, tray.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad);
+            LeanTween.moveLocalY(cupsParent, cupsParent.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad);
+            LeanTween.moveLocalY(infoBox.gameObject, infoBox.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(Highlight);
+            lightLeft.AnimateAlpha(0, 1, animationTime, null);
+            lightRight.AnimateAlpha(0, 1, animationTime, null);
+            display.AnimateAlpha(0, 1, animationTime, null);
+            coverBonusGame.AnimateAlpha(0, 1, animationTime, null);
+            LeanTween.value(totalValueText.gameObject, totalValueText.SetAlpha, 0, 1, animationTime);
+            kleopLoopSound.loop = true;
+            kleopLoopSound.Play();
+            SetItems();
+            OnStuffShown();
+            LeanTween.delayedCall(animationTime, AnimatePositions);
+        }
+
+        /// <summary>
         /// Randomizes which cup should be a lose.
         /// </summary>
         void SetItems()
@@ -645,7 +670,11 @@ namespace TELRELOR
 
         public override void ShowWindow(bool show, System.Action OnActionEnd)
         {
-            base.ShowWindow(show);
+            // The window itself is hidden by OnHidden once HideAll has settled the prize.
+            if (show)
+            {
+                base.ShowWindow(show, null);
+            }
             // Replaced on every call, so only the latest callback fires.
             OnWindowActionEnd = OnActionEnd;
 

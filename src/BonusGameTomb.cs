@@ -240,6 +240,20 @@ namespace TELRELOR
       );
     }
     //============================================================================
+    /// <summary>
+    /// Puts the chosen button and its texts back in place and opens the next pick.
+    /// </summary>
+    void PlayAgain()
+    {
+      playerController.anim.SetBool( "win", false );
+      chosenButton.transform.localScale = Vector3.one;
+      chosenButton.SetLocalPosition( selectedDir == ChooseMode.left ? leftInfoPos : rightInfoPos, buttonsStartY );
+      chosenButton.Activate();
+      actualText.transform.localScale = Vector3.one;
+      actualTextShade.transform.localScale = Vector3.one;
+      EnableButtons();
+    }
+    //============================================================================
     void EnableButtons( bool en )
     {
       rightButton.enabled = en;

@@ -43,6 +43,8 @@ namespace TELRELOR
     public override void Start()
     {
       base.Start();
+      InitWinValues();
+      RefreshTries();
 
       Assert.IsAssigned( audioAction );
       Assert.IsAssigned( table );
@@ -191,6 +193,10 @@ namespace TELRELOR
       {
         winBonusEffect.ShowYouWin( WinBonusTime, Utils.GetNumberWithSign( (int)gameWin ), HideGame );
       }
+      else
+      {
+        HideGame();
+      }
     }
     //============================================================================
     void HideGame()
@@ -203,7 +209,7 @@ namespace TELRELOR
       {
         return;
       }
-      ShowWindow( false, null );
+      ShowWindow( false, () => { CheckAddCredits( (int)val ); } );
     }
     //============================================================================
     public override void OnShowDone()

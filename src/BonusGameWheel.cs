@@ -67,6 +67,7 @@ namespace TELRELOR
 		public override void Awake()
 		{
 			base.Awake();
+			startButton.OnClick += StartRotate;
 			spinsLeft = 3;
 			actualWin = 0;
 			actualWinText.text = Utils.GetNumber(actualWin).ToString();

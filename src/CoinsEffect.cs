@@ -86,6 +86,47 @@ namespace TELRELOR {
             this.wannaDestroyOnEnd = destroyOnEnd;
             Show(howMany, OnEnd, time);
         }
+        /// <summary>
+        /// The coins fly from the start to the end over time by a point raised above the middle,
+        /// the text shows the amount, and OnEnd gets it when they land.
+        /// </summary>
+        public void Show(int howMany, System.Action<int> OnEnd, float time) {
+            Vector3 st = effectMode == EffectMode.objects ? startObject.transform.position : startPosition;
+            Vector3 end = effectMode == EffectMode.objects ? endObject.transform.position : endPosition;
+            st.z = wantedZ;
+            end.z = wantedZ;
+            Vector3 middle = GetMiddlePoint(st, end, 0f, 100f);
+            int count = numCoins < 0 ? coins.Count : Mathf.Min(numCoins, coins.Count);
+
+            for (int i = 0; i < coins.Count; i++) {
+                GameObject coin = coins[i].gameObject;
+                LeanTween.cancel(coin);
+                coin.SetActive(i < count);
+                if (i >= count) {
+                    continue;
+                }
+                coin.transform.position = st;
+                LeanTween.move(coin, middle, time * 0.5f).setEase(LeanTweenType.easeOutQuad).setOnComplete(() => {
+                    LeanTween.move(coin, end, time * 0.5f).setEase(LeanTweenType.easeInQuad).setOnComplete(() => coin.SetActive(false));
+                });
+            }
+
+            if (coinsText) {
+                coinsText.text = Utils.GetNumberWithSign(howMany);
+            }
+            if (!string.IsNullOrEmpty(soundName)) {
+                GetComponent<AudioSource>().PlayWithVolumeCheck(soundName);
+            }
+
+            LeanTween.delayedCall(time, () => {
+                if (OnEnd != null) {
+                    OnEnd(howMany);
+                }
+                if (wannaDestroyOnEnd) {
+                    Destroy(gameObject);
+                }
+            });
+        }
         #endregion
 
 

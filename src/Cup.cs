@@ -131,5 +131,74 @@ namespace TELRELOR
                 }
             }
         }
+
+        /// <summary>
+        /// Lifts the cup off its item. A pick while choosing uses a try and settles the win;
+        /// any other reveal only shows the item for a moment.
+        /// </summary>
+        public void Reveal()
+        {
+            revealed = true;
+            item.SetAlpha(1);
+            item.gameObject.transform.localScale = Vector3.one;
+            cup.AnimateAlpha(1, 0, 0.3f, null);
+            ShowCoinEffect();
+            if (bgc.GameState == gameState.choosing)
+            {
+                bgc.PlayTapSound();
+                bgc.tryController.UseTry();
+                StartCoroutine(Pick());
+            }
+            else
+            {
+                LeanTween.delayedCall(0.6f, Hide);
+            }
+        }
+
+        /// <summary>
+        /// After the win is settled the cups shuffle again, or the game ends when no tries are
+        /// left.
+        /// </summary>
+        System.Collections.IEnumerator Pick()
+        {
+            yield return StartCoroutine(bgc.GetWin(this));
+            Hide();
+            if (bgc.GameState == gameState.ending || !bgc.tryController.HasTries)
+            {
+                bgc.End();
+            }
+            else
+            {
+                bgc.StartCoroutine(bgc.Shake(0.2f));
+            }
+        }
+
+        public void Hide()
+        {
+            if (!revealed)
+            {
+                return;
+            }
+            revealed = false;
+            cup.AnimateAlpha(0, 1, 0.3f, null);
+        }
+
+        public void SetType(itemType t)
+        {
+            type = t;
+            item.SetSprite(type == itemType.win ? winSprite : loseSprite);
+        }
+
+        public void SetSprite(string spriteName)
+        {
+            item.SetSprite(spriteName);
+        }
+
+        public void SetAlpha(float a)
+        {
+            cup.SetAlpha(a);
+            item.SetAlpha(a);
+            reflection.SetAlpha(a);
+        }
     }
 }

@@ -82,6 +82,12 @@ namespace TELRELOR {
             }
 		}
 
+        private void OnEnable()
+		{
+			tcp.OnUserInfo += OnGetUserInfo;
+			tcp.OnCasinosList += OnGetCasinosList;
+		}
+
         private void OnDisable()
 		{
 			tcp.OnUserInfo -= OnGetUserInfo;

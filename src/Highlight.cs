@@ -273,5 +273,138 @@ namespace TELRELOR {
 			OnEffectStop = null;
 			OnSpriteSetColor = null;
 		}
+
+		public void StartEffect(HighlightMode newMode) {
+			if (curLean != null) {
+				LeanTween.cancel(gameObject, curLean.id);
+				curLean = null;
+			}
+			if (effectActive) {
+				StopEffect();
+			}
+
+			mode = newMode;
+			effectActive = true;
+			startPos = transform.localPosition;
+			if (trueSizeBeforeHighlights == Vector3.zero) {
+				trueSizeBeforeHighlights = transform.localScale;
+			}
+			// repeatValue -1 loops until StopEffect.
+			int loops = repeatValue > 0 ? repeatValue : -1;
+
+			switch (mode) {
+				case HighlightMode.upDown:
+					curLean = LeanTween.moveLocalY(gameObject, startPos.y + value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.leftRight:
+					curLean = LeanTween.moveLocalX(gameObject, startPos.x + value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.shakeRotate:
+					StartCoroutine(ShakeRotate());
+					break;
+
+				case HighlightMode.pulse:
+					transform.localScale = trueSizeBeforeHighlights;
+					LeanTween.scale(gameObject, trueSizeBeforeHighlights * value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.pulseOnce:
+				case HighlightMode.highlight:
+					// One swell and back, then the effect is over.
+					transform.localScale = trueSizeBeforeHighlights;
+					curLean = LeanTween.scale(gameObject, trueSizeBeforeHighlights * value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(2).setOnComplete(() => {
+						transform.localScale = trueSizeBeforeHighlights;
+						effectActive = false;
+					});
+					break;
+
+				case HighlightMode.lightUp:
+				case HighlightMode.lightUpFast:
+					sprite = GetComponent<tk2d.tk2dBaseSprite>();
+					LeanTween.value(gameObject, SetColor, value, 1f, mode == HighlightMode.lightUpFast ? timeValue * 0.5f : timeValue).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.lightUpOriginColor:
+					sprite = GetComponent<tk2d.tk2dBaseSprite>();
+					if (sprite) {
+						originalColor = sprite.color;
+					}
+					LeanTween.value(gameObject, SetOriginColor, value, 1f, timeValue).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.lightUpOriginColorText:
+					textMesh = GetComponent<tk2d.tk2dTextMesh>();
+					if (textMesh) {
+						originalColor = textMesh.color;
+					}
+					LeanTween.value(gameObject, SetOriginColorText, value, 1f, timeValue).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.shake:
+					LeanTween.moveLocalX(gameObject, startPos.x + value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.shakeOnce:
+					curLean = LeanTween.moveLocalX(gameObject, startPos.x + value, timeValue).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(repeatValue > 0 ? repeatValue : 4).setOnComplete(() => {
+						transform.localPosition = startPos;
+						effectActive = false;
+					});
+					break;
+
+				case HighlightMode.fly:
+					// Update moves it around startPos.
+					break;
+
+				case HighlightMode.rotate:
+					rotTween = LeanTween.rotateAroundLocal(gameObject, Vector3.forward, value, timeValue).setRepeat(loops);
+					break;
+
+				case HighlightMode.rotation:
+					vector = transform.eulerAngles;
+					break;
+
+				case HighlightMode.onOff:
+					onOffEnumerator = OnOffEffect(timeValue);
+					StartCoroutine(onOffEnumerator);
+					break;
+
+				case HighlightMode.blendAway:
+					transform.localScale = trueSizeBeforeHighlights;
+					LeanTween.scale(gameObject, trueSizeBeforeHighlights * value, timeValue).setEase(LeanTweenType.easeOutCubic);
+					curLean = LeanTween.alpha(gameObject, 0f, timeValue).setOnComplete(() => {
+						effectActive = false;
+					});
+					break;
+
+				case HighlightMode.alpha:
+					sprite = GetComponent<tk2d.tk2dBaseSprite>();
+					LeanTween.value(gameObject, (float a) => { if (sprite) sprite.SetAlpha(a); }, 1f, setAlpha, timeValue).setLoopPingPong().setRepeat(loops);
+					break;
+
+				case HighlightMode.alphaOnce:
+					sprite = GetComponent<tk2d.tk2dBaseSprite>();
+					LeanTween.value(gameObject, (float a) => { if (sprite) sprite.SetAlpha(a); }, 1f, 0f, timeValue);
+					break;
+
+				case HighlightMode.alphaChoose:
+					// Fades once to setAlpha and stays there.
+					tk2d.tk2dBaseSprite chosen = GetComponent<tk2d.tk2dBaseSprite>();
+					if (chosen) {
+						curLean = LeanTween.value(gameObject, (float a) => chosen.SetAlpha(a), chosen.color.a, setAlpha, timeValue);
+					}
+					break;
+
+				case HighlightMode.scaleY:
+					sprite = GetComponent<tk2d.tk2dBaseSprite>();
+					LeanTween.value(gameObject, SetScaleY, 1f, value, timeValue).setLoopPingPong().setRepeat(loops);
+					break;
+			}
+
+			if (OnEffectStart != null) {
+				OnEffectStart(mode);
+			}
+		}
 	}
 }

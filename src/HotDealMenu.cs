@@ -139,5 +139,14 @@ namespace TELRELOR
 
             store = null;
         }
+
+        public void Hide()
+        {
+            EnableButtons(false);
+            StopAllCoroutines();
+
+            // Shrinks away, then MenuHidden brings back the normal menu.
+            LeanTween.scale(gameObject, Vector3.zero, 0.3f).setEase(LeanTweenType.easeInQuad).setOnComplete(MenuHidden);
+        }
     }
 }

@@ -1633,3 +1633,70 @@ namespace TELRELOR
 		}
     }
 }
+
+namespace TELRELOR
+{
+	public partial class LevelSelectController
+	{
+		/// <summary>
+		/// New installation: the casinos slide from the last one to the first while the vignette
+		/// clears, then the toolbars come in. Input and the tutorial wait until it ends.
+		/// </summary>
+		IEnumerator AnimateFirstCasinos()
+		{
+			GameManagerStatics.beforeTutorialSlideActive = true;
+			DisableCameraAndLayers();
+
+			while (LoadingController.LoadingVisible)
+			{
+				yield return new WaitForSeconds(0.2f);
+			}
+
+			LeanTween.moveLocalX(exterier.casinosGroup, firstCasinoPositionX, 3.0f).setEase(LeanTweenType.easeInOutQuad);
+			LeanTween.value(vignette.gameObject, SetVignetteDarkness, 50.0f, 0.0f, 3.0f).setEase(LeanTweenType.easeInOutQuad);
+			yield return new WaitForSeconds(3.0f);
+
+			exterierShade.SetActive(false);
+			vignette.enabled = false;
+			LeanTween.value(toolbarUp.gameObject, toolbarUp.SetOffsetY, 200.0f, 0.0f, 0.5f).setEase(LeanTweenType.easeInOutQuad);
+			LeanTween.value(toolbarDown.gameObject, toolbarDown.SetOffsetY, -200.0f, 0.0f, 0.5f).setEase(LeanTweenType.easeInOutQuad);
+			yield return new WaitForSeconds(0.5f);
+
+			windows.EnableDisabledCameras(true);
+			windows.uiCamera.AssignRaycastLayerMask(-1);
+			gm.FirstCasinosAnimationShown = true;
+			GameManagerStatics.beforeTutorialSlideActive = false;
+		}
+
+		/// <summary>
+		/// After the first casino houses are back, the casinos slide to the second one, its tutorial
+		/// lock fades away with stars and the bubble shows; the tutorial then points at it.
+		/// </summary>
+		IEnumerator ShowSecondCasinoTween()
+		{
+			GameManagerStatics.beforeTutorialSlideActive = true;
+			DisableCameraAndLayers();
+
+			while (LoadingController.LoadingVisible)
+			{
+				yield return new WaitForSeconds(0.2f);
+			}
+
+			// The switch from the casino inside to the houses takes 1.2 s.
+			yield return new WaitForSeconds(1.2f);
+
+			LeanTween.moveLocalX(exterier.casinosGroup, secondCasinoPositionX, 1.5f).setEase(LeanTweenType.easeInOutQuad);
+			yield return new WaitForSeconds(1.5f);
+
+			tutorialAudio.Play();
+			starsParticleSystem.Play();
+			tutorialLockGroupAlpha.Hide(tutorialLockGroup.Deactivate, 1.0f, 0.0f, 0.5f);
+			tutorialCasino2Bubble.Activate();
+			yield return new WaitForSeconds(0.5f);
+
+			windows.EnableDisabledCameras(true);
+			windows.uiCamera.AssignRaycastLayerMask(-1);
+			GameManagerStatics.beforeTutorialSlideActive = false;
+		}
+	}
+}

@@ -487,5 +487,16 @@ namespace TELRELOR {
 			gameObject.Deactivate();
 		}
 
+		public void Show () {
+			if (shown) {return;}
+			shown = true;
+			LeanTween.value(gameObject, (float y) => anchor.SetOffsetY(y), downMachineY, 0f, 0.5f).setEase(LeanTweenType.easeOutBack);
+		}
+
+		public void HideAndDeactivate () {
+			shown = false;
+			LeanTween.value(gameObject, (float y) => anchor.SetOffsetY(y), anchor.AnchorOffsetPixels.y, downMachineY, 0.3f).setEase(LeanTweenType.easeInQuad).setOnComplete(Hide);
+		}
+
 	}
 }

@@ -160,3 +160,37 @@ namespace TELRELOR
         }
     }
 }
+
+namespace TELRELOR
+{
+    public partial class LoadingController
+    {
+        /// <summary>
+        /// Showing closes the curtain (onHalf runs once it is closed), then fades the table in and
+        /// calls onEnd; when already shown both run at once. Hiding fades the table out, opens the
+        /// curtain and calls onEnd.
+        /// </summary>
+        public void Show(bool show, Action onHalf, Action onEnd)
+        {
+            if (show && shown)
+            {
+                Utils.CallAction(onHalf);
+                Utils.CallAction(onEnd);
+            }
+            else if (show)
+            {
+                LoadingVisible = true;
+                ActionOnHalf = onHalf;
+                curtain.gameObject.SetActive(true);
+                Camera.main.GetComponent<tk2dUICamera>().AssignRaycastLayerMask(1 << gameObject.layer);
+
+                LeanTween.value(curtain.gameObject, curtain.SetOffsetY, curtainOpened, curtainClosed, animationTime).setEase(LeanTweenType.easeInOutQuad).setOnCompleteParam(onEnd).setOnComplete(OnCurtainsClosed);
+            }
+            else
+            {
+                LeanTween.value(table.gameObject, table.SetAlpha, 1, 0, animationTime).setEase(LeanTweenType.easeInOutQuad);
+                LeanTween.value(curtain.gameObject, curtain.SetOffsetY, curtainClosed, curtainOpened, animationTime).setEase(LeanTweenType.easeInOutQuad).setDelay(animationTime).setOnCompleteParam(onEnd).setOnComplete(OnLoadingHidden);
+            }
+        }
+    }
+}

@@ -371,5 +371,26 @@ namespace TELRELOR
             window = null;
             alphaHelper = null;
         }
+
+        /// <summary>
+        /// Red doubles the win and spins again; black loses it and closes the window.
+        /// </summary>
+        private void EvaluateWin()
+        {
+            if (wantedResult == WantedResult.red)
+            {
+                currentWin *= 2;
+                numWinsInSession++;
+                SetWinTexts(currentWin);
+                StartAnimate();
+            }
+            else
+            {
+                currentWin = 0;
+                SetWinTexts(0);
+                PlayLost();
+                HideWindow();
+            }
+        }
     }
 }

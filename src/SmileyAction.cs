@@ -43,6 +43,11 @@ namespace TELRELOR
             uiItem.OnClick -= SmileyClick;
         }
 
+        /// <summary>
+        /// The event of a smiley sent from the menu, the one SmileyClick dispatches; InfoPanel counts it.
+        /// </summary>
+        public const int End = (int)Events.SMILE_SELECTED_IN_MENU;
+
         private void SmileyClick()
         {
             // In the tutorial the smile is shown locally and is still sent.

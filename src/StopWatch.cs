@@ -118,6 +118,24 @@ namespace TELRELOR
             RefreshTime();
             timeIsRunning = true;
         }
+        /// <summary>
+        /// Slides the watch down into view, and the countdown starts once it is there; hiding
+        /// slides it back up and deactivates it.
+        /// </summary>
+        public void Show(bool show)
+        {
+            LeanTween.cancel(gameObject);
+            if (show)
+            {
+                gameObject.SetActive(true);
+                gameObject.AnimateLocalPositionY(hideY, showY, 0.5f, DoStart);
+            }
+            else
+            {
+                gameObject.AnimateLocalPositionY(gameObject.transform.localPosition.y, hideY, 0.5f, () => gameObject.SetActive(false));
+            }
+        }
+
         public override void OnDestroy()
         {
             base.OnDestroy();

@@ -378,5 +378,26 @@ namespace TELRELOR
 		{
 			shine.gameObject.SetActive(false);
 		}
+
+		void HopShineStars()
+		{
+			// The stars jump out of the suitcase and fade while the shine flashes behind the item.
+			shine.gameObject.SetActive(true);
+			shine.SetAlpha(1f);
+			LeanTween.cancel(shine.gameObject);
+			LeanTween.value(shine.gameObject, shine.SetAlpha, 1f, 0f, 0.6f).setOnComplete(HideShine);
+
+			foreach (tk2dSprite star in openStars)
+			{
+				LeanTween.cancel(star.gameObject);
+				star.gameObject.SetActive(true);
+				star.SetAlpha(1f);
+				star.transform.position = new Vector3(suitcase.transform.position.x, suitcase.transform.position.y, star.transform.position.z);
+				float angle = UnityEngine.Random.Range(0f, 180f);
+				float distance = UnityEngine.Random.Range(120f, 200f);
+				LeanTween.move(star.gameObject, star.transform.position + new Vector3(Utils.Cos(angle) * distance, Utils.Sin(angle) * distance, 0f), 0.5f).setEase(LeanTweenType.easeOutCubic);
+				LeanTween.value(star.gameObject, star.SetAlpha, 1f, 0f, 0.5f).setOnComplete(new Action<object>((x) => ((tk2dSprite)x).gameObject.SetActive(false)), star);
+			}
+		}
 	}
 }

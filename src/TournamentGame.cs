@@ -798,5 +798,133 @@ namespace TELRELOR {
             OnEndBoostEvent = null;
             tutorialTournament = null;
         }
+
+        Window bonusGameClocksWindow;
+
+        /// <summary>
+        /// Counts the time left down a second at a time, from the first standing on (the tutorial's
+        /// time is set already), and ends the game when none is left or the server says so.
+        /// </summary>
+        IEnumerator RefreshTime() {
+            while (firstTime && !doneOnServer && !GameManagerStatics.tutorialGame)
+                yield return null;
+
+            gameStarted = true;
+            timerText.Activate();
+            timerText.SetAlpha(1f);
+
+            while (remainingSeconds > 0 && !doneOnServer) {
+                ShowTime();
+                yield return new WaitForSeconds(1f);
+                remainingSeconds--;
+            }
+
+            remainingSeconds = 0;
+            ShowTime();
+            TournamentEnd();
+        }
+
+        void ShowTime() {
+            string time = string.Format("{0:00}:{1:00}", remainingSeconds / 60, remainingSeconds % 60);
+            timerText.text = time;
+            bonusGameClocksText.text = time;
+
+            // The last minute lights the time up and shows it as an alert once.
+            if (remainingSeconds > 0 && remainingSeconds <= 60 && !highlightStarted) {
+                highlightStarted = true;
+                timeLeftHighlight.StartEffect(HighlightMode.lightUpOriginColorText);
+                BonusGameClocksHighlightStart();
+
+                timeAlert.text = time;
+                timeAlert.Activate();
+                LeanTween.value(timeAlert.gameObject, a => timeAlert.SetAlpha(a), 0f, 1f, 0.5f);
+                LeanTween.value(timeAlert.gameObject, a => timeAlert.SetAlpha(a), 1f, 0f, 0.5f).setDelay(2.5f).setOnComplete(() => timeAlert.Deactivate());
+            }
+
+            // A bonus game window covers the timer, so the clock shows over it until it starts to hide.
+            if (wannaShowBonusGameClocks && windows.WindowType == WindowType.bonusGame && windows.WindowObject && windows.WindowObject != bonusGameClocksWindow) {
+                bonusGameClocksWindow = windows.WindowObject;
+                bonusGameClocksWindow.OnStartWindowHideEvent += BonusGameWindowStartsToHide;
+                bonusGameClocks.Show(null, 0.3f);
+                BonusGameClocksHighlightStart();
+            }
+        }
+
+        /// <summary>
+        /// The game's end: spins and boosts stop, the last points go to the server, and the
+        /// tournamentDone window shows until the result comes; then the player goes home with it.
+        /// </summary>
+        void TournamentEnd() {
+            gameDone = true;
+            wannaDisableSpinButton = true;
+            machine.SetAutoSpin(false, false);
+            timeLeftHighlight.StopEffect();
+            CheckBoosts();
+            windows.ShowWindow(WindowType.tournamentDone, null);
+
+            if (GameManagerStatics.tutorialGame) {
+                TutorialTournamentResult();
+                return;
+            }
+
+            UpdatePointsInTournament(false, true);
+            tcp.OnGetHistory += OnTournamentHistory;
+            InvokeRepeating("HitForResults", secondsBetweenHits, secondsBetweenHits);
+        }
+
+        /// <summary>
+        /// The server has the result once the standing says no time is left or no longer knows the
+        /// tournament; it comes in the history that the user info brings.
+        /// </summary>
+        void HitForResults() {
+            if (doneOnServer || CanHitForResults)
+                tcp.UserInfoHit();
+        }
+
+        void OnTournamentHistory(XMLResultTournamentHistory th) {
+            // Left subscribed when the player went home before the result.
+            if (!this) {
+                CSingleton<TCPConnection>.Instance.OnGetHistory -= OnTournamentHistory;
+                return;
+            }
+            if (th == null) return;
+
+            foreach (var t in th.tournaments) {
+                if (t.Id != GameManagerStatics.tournamentId)
+                    continue;
+
+                tcp.OnGetHistory -= OnTournamentHistory;
+                CancelInvoke("HitForResults");
+                // The lobby shows the prize from tournamentFinished, so the values that it compares
+                // with the server's already hold it.
+                gm.ActualDollars = (long)gm.ActualDollars + t.Dollars;
+                gm.ActualWinnings = (long)gm.ActualWinnings + t.Wins;
+                GameManagerStatics.tournamentFinished = new GameManagerStatics.TournamentFinished(true, t.Dollars, t.Wins);
+                TournamentGoHome();
+                return;
+            }
+        }
+
+        /// <summary>
+        /// The tutorial's prize is what its tile shows, the chips as dollars and a tenth of them as
+        /// winnings, for the winner only.
+        /// </summary>
+        void TutorialTournamentResult() {
+            int dollars = 0;
+            int wins = 0;
+            if (AmIWinningBotTournament()) {
+                dollars = ConfigGame.tutorialMyChips;
+                wins = dollars / 10;
+                gm.tutorialGameValues.DollarsWon += dollars;
+                gm.tutorialGameValues.WinsWon += wins;
+                gm.tutorialGameValues.Save();
+            }
+            GameManagerStatics.tournamentFinished = new GameManagerStatics.TournamentFinished(true, dollars, wins);
+            Invoke("TournamentGoHome", 3f);
+        }
+
+        void TournamentGoHome() {
+            gameController.GoHome();
+        }
     }
 }

@@ -47,6 +47,15 @@ public class TryController : MonoBehaviour{
 		bgDisplay.SetAlpha(a);
 	}
 
+	/// <summary>
+	/// Called each time the cups are ready to pick; the tries fade in the first time only.
+	/// </summary>
+	public void Enable(){
+		if(bgDisplay.color.a < 1f){
+			AnimateAlpha(0, 1, 0.6f, null);
+		}
+	}
+
 	public void UseTry(){
 		// The game ends on the call after the third try, not on the third try itself.
 		if(nextTry>2){

@@ -693,6 +693,61 @@ namespace TELRELOR
             }
         }
 
+        /// <summary>
+        /// Ends the shown step and stores it as done; the target gets its layer back. The next due
+        /// step of the same group follows straight on, otherwise the tutorial hides.
+        /// </summary>
+        public void HideTutorial()
+        {
+            if (this.tutorialState != Tutorial.State.shown)
+            {
+                return;
+            }
+            TutInfo ti = this.activeTutInfo;
+            Storage.SetBool("tut_" + ti.Id, true);
+            Storage.Save();
+            this.GoogleAnalyticsFirstPassEvent();
+            if (ti.SetLayer && this.tutObject)
+            {
+                this.tutObject.layer = this.objLayer;
+            }
+            if (this.waitForEvent > 0)
+            {
+                LeanTween.removeListener(base.gameObject, this.waitForEvent, new Action<LTEvent>(this.WaitForEvent));
+                this.waitForEvent = 0;
+            }
+            this.clickZone.OnDown -= new Action(this.HideFinger);
+            this.clickZone.gameObject.Deactivate();
+            this.clickEnd = false;
+            this.tutObject = null;
+            this.previousActiveID = this.activeID;
+            this.tutorialActive = false;
+            this.tutorialState = Tutorial.State.none;
+            TutInfo next = this.WannaShowTutorial(this.Mode, false);
+            if ((next != null) && (next.Group == ti.Group))
+            {
+                if (this.OnTutorialHiddenEvent != null)
+                {
+                    this.OnTutorialHiddenEvent(this.activeID, true);
+                }
+                if (this.ShowTutorial(next, true))
+                {
+                    return;
+                }
+            }
+            if (this.arrowHighlight)
+            {
+                UnityEngine.Object.Destroy(this.arrowHighlight);
+                this.arrowHighlight = null;
+            }
+            this.arrow.Hide(0.3f);
+            this.queen.Hide(0.3f);
+            this.shade.Hide(0.3f);
+            this.spotlight.Deactivate();
+            this.HideFinger();
+            this.OnTutorialHidden();
+        }
+
         private enum State
         {
             none,

@@ -231,7 +231,7 @@ namespace TELRELOR
 		public static void LoadTELRELORLevel(string level)
 		{
 			GameManagerStatics.sceneToLoad = level;
-			CSingleton<LoadingController>.Instance.Show(true, () => SceneManager.LoadScene(LoaderSceneName), null);
+			CSingleton<LoadingController>.Instance.Show(true, null, () => SceneManager.LoadScene(LoaderSceneName));
 		}
 
 		/// <summary>

@@ -579,3 +579,103 @@ namespace TELRELOR
     }
 
 }
+
+namespace TELRELOR
+{
+    public partial class Window
+    {
+        private float animationTime = 0.3f;
+
+        public virtual void ShowWindow(bool show, System.Action OnActionEnd)
+        {
+            AnimateWindow(show, OnActionEnd);
+        }
+
+        /// <summary>
+        /// Not virtual: overrides of the two-argument form call it as their base.
+        /// </summary>
+        public void ShowWindow(bool show)
+        {
+            AnimateWindow(show, null);
+        }
+
+        /// <summary>
+        /// Hides after delay seconds, the animation taking time seconds.
+        /// </summary>
+        public void HideWindow(float delay, float time)
+        {
+            animationTime = time;
+            LeanTween.delayedCall(delay, HideWindow);
+        }
+
+        public virtual void OnStartWindowShow()
+        {
+            if (_OnStartWindowShowEvent != null)
+            {
+                _OnStartWindowShowEvent();
+            }
+        }
+
+        /// <summary>
+        /// Showing: OnShowWindowStart and the start-show event, then the window moves in from offset
+        /// (useBaseMovement), fades in (an AlphaHelper on it) or just appears, and the shade fades in;
+        /// OnShowWindowEnd and the callback follow. Hiding puts the window on the disabled layer and
+        /// runs the same backwards, ending in OnWindowHideEnd.
+        /// </summary>
+        private void AnimateWindow(bool show, System.Action OnActionEnd)
+        {
+            Init();
+
+            System.Action OnEnd;
+            if (show)
+            {
+                gameObject.SetActive(true);
+                OnShowWindowStart();
+                OnStartWindowShow();
+                OnEnd = () =>
+                {
+                    OnShowWindowEnd();
+                    Utils.CallAction(OnActionEnd);
+                };
+            }
+            else
+            {
+                SetLayerToDisabled(gameObject);
+                OnStartWindowHide();
+                if (_OnStartWindowHideEvent != null)
+                {
+                    _OnStartWindowHideEvent();
+                }
+                OnEnd = () => OnWindowHideEnd(OnActionEnd);
+            }
+
+            if (showShade)
+            {
+                windows.ShowShade(show, animationTime);
+            }
+
+            AlphaHelper ah = GetComponent<AlphaHelper>();
+            if (useBaseMovement)
+            {
+                float hiddenY = moveBaseFromUp ? offset : -offset;
+                if (show)
+                {
+                    gameObject.SetLocalPositionY(hiddenY);
+                }
+                LeanTween.moveLocalY(gameObject, show ? 0f : hiddenY, animationTime).setEase(LeanTweenType.easeInOutQuad).setOnComplete(OnEnd);
+            }
+            else if (ah && show)
+            {
+                ah.Show(OnEnd, animationTime);
+            }
+            else if (ah)
+            {
+                ah.Hide(OnEnd, 1f, 0f, animationTime);
+            }
+            else
+            {
+                OnEnd();
+            }
+        }
+    }
+}

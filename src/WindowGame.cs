@@ -324,7 +324,7 @@ public class WindowGame : Window
 	private TournamentGame tntGame;
 	public override void ShowWindow(bool show, Action OnActionEnd)
 	{
-		base.ShowWindow(show, null);
+		base.ShowWindow(show, OnActionEnd);
 		if (show)
 		{
 			tk2d.tk2dCameraAnchor ca = this.gameObject.SetAnchorCamera(Camera.main);
@@ -463,7 +463,7 @@ public class WindowGame : Window
 		}
 	}
 
-	protected void ShowCloseButton(bool show, System.Action OnEnd)
+	protected void ShowCloseButton(bool show, System.Action OnEnd = null)
 	{
 		this.InitMachineObject();
 		if(!clsButton)
@@ -479,6 +479,53 @@ public class WindowGame : Window
 		else
 		{
 			this.clsButton.gameObject.AnimateLocalPositionY(355f, 405f + this.clsButtonSizeY, this.animationTime, OnEnd);
+		}
+	}
+
+	protected void ShowMachine(bool show)
+	{
+		ShowMachine(show, true, true, null);
+	}
+
+	/// <summary>
+	/// Moves the machine's top and bottom (and the special game items with the bottom) off the
+	/// screen or back to their places. full takes the bottom all the way out; withBoostItems moves
+	/// the boost items aside too. OnEnd runs when the move ends.
+	/// </summary>
+	protected void ShowMachine(bool show, bool full, bool withBoostItems, System.Action OnEnd)
+	{
+		this.InitMachineObject();
+		if(this.machineUp)
+		{
+			this.machineUp.AnimateLocalPositionY(this.machineUp.transform.localPosition.y, show ? machineUpPos : machineUpWantedPosFull, this.animationTime, null);
+		}
+		if(this.machineDown)
+		{
+			this.machineDown.AnimateLocalPositionY(this.machineDown.transform.localPosition.y, show ? machineDownPos : (full ? machineDownWantedPosFull : machineDownWantedPos), this.animationTime, null);
+			if(machine.specialGame)
+			{
+				GameObject sg = machine.specialGame.transform.gameObject;
+				sg.AnimateLocalPositionY(sg.transform.localPosition.y, show ? specialGameItemsY : specialGameItemsWantedPosY, this.animationTime, null);
+			}
+		}
+		if(withBoostItems && !GameManagerStatics.dailyBonusLoadBonusGame)
+		{
+			LeanTween.value(boostItems.gameObject, boostItems.SetOffsetX, boostItems.AnchorOffsetPixels.x, show ? boostItemsAnchorX : -boostItemsAnchorX, this.animationTime);
+		}
+		LeanTween.delayedCall(this.animationTime, () => { Utils.CallAction(OnEnd); });
+	}
+
+	/// <summary>
+	/// Takes the window's input away and fades it out while the machine comes back; the game's
+	/// own end removes it.
+	/// </summary>
+	protected void DoHideWindow()
+	{
+		SetLayerToDisabled(gameObject);
+		AlphaHelper ah = GetComponent<AlphaHelper>();
+		if(ah)
+		{
+			LeanTween.value(gameObject, ah.SetAlpha, 1f, 0f, this.animationTime);
 		}
 	}
 

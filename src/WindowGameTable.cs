@@ -6,8 +6,15 @@ namespace TELRELOR
 	
 	public class WindowGameTable : WindowGame
 	{
+		public PlayerController playerController;
+
 		protected List<int> winValues = new List<int>();
 		protected int actFocusPos = 0;
+		
+		protected void Activate(tk2dSprite sprite)
+		{
+			sprite.gameObject.Activate();
+		}
 		
 		/// <summary>
 		/// Focus positions are 1-based; position 0 yields a win of 0.

@@ -327,8 +327,8 @@ namespace TELRELOR
         /// InitDialog runs at once even when ShowWindow queues the request, so the shared dialog
         /// object takes the new content immediately.
         /// </summary>
-        public void ShowDialog(string title, string message, DialogVindow.DialogVindowMode showMode,
-            System.Action onOKAction, System.Action onCancelAction, bool hideOnOKButton = true)
+        public void ShowDialog(string title, string message, DialogVindow.DialogVindowMode showMode = DialogVindow.DialogVindowMode.ok,
+            System.Action onOKAction = null, System.Action onCancelAction = null, bool hideOnOKButton = true)
         {
             Window window = GetWindowReferenceObject(WindowType.dialog);
             DialogVindow vindow = window.GetComponent<DialogVindow>();
@@ -377,7 +377,7 @@ namespace TELRELOR
         /// Returns null when the request is queued. The first two checks are skipped while
         /// WaitForSomething runs, so at most one waiting coroutine is started through them.
         /// </summary>
-        public Window ShowWindow(WindowType winType, System.Action OnActionEnd, System.Action OnWindowEnd = null)
+        public Window ShowWindow(WindowType winType, System.Action OnActionEnd = null, System.Action OnWindowEnd = null)
         {
             if (CheckForWaitFunction != null && waitingForSomething == false)
             {
@@ -674,6 +674,17 @@ namespace TELRELOR
         public string GetSceneMode()
         {
             return GameManagerStatics.sceneMode.ToString();
+        }
+
+        /// <summary>
+        /// Fades the shade in to 0.8 alpha, or out and then deactivates it.
+        /// </summary>
+        public void ShowShade(bool show, float time)
+        {
+            float from = shade.gameObject.activeSelf ? shade.color.a : 0f;
+            LeanTween.cancel(shade.gameObject);
+            shade.gameObject.SetActive(true);
+            shade.AnimateAlpha(from, show ? 0.8f : 0f, time, () => shade.gameObject.SetActive(show));
         }
     }
 }

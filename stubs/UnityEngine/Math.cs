@@ -266,6 +266,14 @@ namespace UnityEngine
 		{
 			return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
 		}
+
+		public void Encapsulate(Bounds other)
+		{
+			Vector3 lo = new Vector3(Math.Min(min.x, other.min.x), Math.Min(min.y, other.min.y), Math.Min(min.z, other.min.z));
+			Vector3 hi = new Vector3(Math.Max(max.x, other.max.x), Math.Max(max.y, other.max.y), Math.Max(max.z, other.max.z));
+			center = (lo + hi) * 0.5f;
+			size = hi - lo;
+		}
 	}
 
 	public static class Mathf

@@ -74,6 +74,12 @@ namespace UnityEngine
 			return data != null && data.Length > 0;
 		}
 
+		/// <summary>A blank picture: the PNG signature alone.</summary>
+		public byte[] EncodeToPNG()
+		{
+			return new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 };
+		}
+
 		public void Apply()
 		{
 		}
@@ -232,6 +238,8 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public int timeSamples { get; set; }
 		public bool isPlaying { get; private set; }
 
 		public void Play() { isPlaying = clip != null; }
@@ -257,6 +265,7 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
+		public float startLifetime { get; set; } = 1f;
 
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using UnityEngine;
+
+namespace TELRELOR
+{
+    /// <summary>
+    /// The tutorial steps of one scene mode, in the order of the file.
+    /// </summary>
+    public class TutorialInfo : ObjectGM
+    {
+        private List<TutInfo> tutInfos = new List<TutInfo>();
+
+        public void Load(XElement xel, string sceneMode)
+        {
+            foreach (XElement xtut in xel.Elements("tut"))
+            {
+                this.tutInfos.Add(new TutInfo(xtut));
+            }
+        }
+
+        /// <summary>
+        /// Hands over every active scene object tagged with a step's id.
+        /// </summary>
+        public void FindGameObjects(SceneMode mode, Action<GameObject> OnGetGameObject)
+        {
+            foreach (TutInfo ti in this.tutInfos)
+            {
+                foreach (GameObject go in GameObject.FindGameObjectsWithTag(ti.Id))
+                {
+                    OnGetGameObject(go);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The first step, in file order, that the player's level allows and that wants to show.
+        /// </summary>
+        public TutInfo CheckShowTutorial(SceneMode mode, Windows windows)
+        {
+            foreach (TutInfo ti in this.tutInfos)
+            {
+                if (this.gm.ActualLevel >= ti.MinLevel && ti.WannaShow(windows))
+                {
+                    return ti;
+                }
+            }
+            return null;
+        }
+
+        public void SetAllToDone(bool value)
+        {
+            foreach (TutInfo ti in this.tutInfos)
+            {
+                Storage.SetBool("tut_" + ti.Id, value);
+            }
+            Storage.Save();
+        }
+    }
+}
