@@ -14,10 +14,13 @@ namespace Example
 	/// </summary>
 	public class Builder
 	{
-		const int MaxDepth = 4;
+		const int MaxDepth = 8;
 		readonly List<Component> sceneObjects = new List<Component>();
 		readonly Dictionary<string, int> listCounts = new Dictionary<string, int>();
 		readonly Dictionary<string, Type> fieldTypes = new Dictionary<string, Type>();
+		readonly Dictionary<Type, Component> created = new Dictionary<Type, Component>();
+		readonly Dictionary<string, Type[]> companions = new Dictionary<string, Type[]>();
+		readonly List<Component> filling = new List<Component>();
 
 		/// <summary>The scene's own single objects: references of their types point at them.</summary>
 		public Builder Share(params Component[] components)
@@ -43,6 +46,31 @@ namespace Example
 			return this;
 		}
 
+		/// <summary>An object with a component of the named class (or of a subclass) also holds these, as its prefab does.</summary>
+		public Builder Companions(string typeName, params Type[] types)
+		{
+			companions[typeName] = types.Where(t => t != null).ToArray();
+			return this;
+		}
+
+		void AddCompanions(Component c)
+		{
+			for (Type b = c.GetType(); b != null; b = b.BaseType)
+			{
+				Type[] types;
+				if (companions.TryGetValue(b.Name, out types))
+				{
+					foreach (Type t in types)
+					{
+						if (c.gameObject.GetComponent(t) == null)
+						{
+							AddCompanions(c.gameObject.AddComponent(t));
+						}
+					}
+				}
+			}
+		}
+
 		/// <summary>An inactive object with the component; Fill it, then activate it.</summary>
 		public static T Create<T>(string name, Transform parent = null, string tag = null) where T : Component
 		{
@@ -60,6 +88,10 @@ namespace Example
 		{
 			foreach (Component c in go.GetComponents<Component>())
 			{
+				AddCompanions(c);
+			}
+			foreach (Component c in go.GetComponents<Component>())
+			{
 				Fill(c, 0);
 			}
 		}
@@ -70,6 +102,7 @@ namespace Example
 			{
 				return;
 			}
+			filling.Add(c);
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
 				Type t;
@@ -78,11 +111,19 @@ namespace Example
 					t = f.FieldType;
 				}
 				object value = f.GetValue(c);
-				if (IsReference(t))
+				if (IsAsset(t))
 				{
 					if (value == null || value.Equals(null))
 					{
-						f.SetValue(c, Make(t, f.Name, c.transform, depth));
+						// Missing art and sound are blank placeholders.
+						f.SetValue(c, t == typeof(Material) ? new Material((Shader)null) { name = f.Name } : Resources.Load(f.Name, t));
+					}
+				}
+				else if (IsReference(t))
+				{
+					if (value == null || value.Equals(null))
+					{
+						f.SetValue(c, Make(t, f.Name, c.transform, depth, false));
 					}
 				}
 				else if ((t.IsArray && IsReference(t.GetElementType())) ||
@@ -97,7 +138,7 @@ namespace Example
 					var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
 					for (int i = 0; i < count; i++)
 					{
-						list.Add(Make(item, f.Name + i, c.transform, depth));
+						list.Add(Make(item, f.Name + i, c.transform, depth, true));
 					}
 					if (t.IsArray)
 					{
@@ -111,9 +152,10 @@ namespace Example
 					}
 				}
 			}
+			filling.Remove(c);
 		}
 
-		object Make(Type t, string name, Transform parent, int depth)
+		object Make(Type t, string name, Transform parent, int depth, bool listItem)
 		{
 			if (t == typeof(GameObject) || t == typeof(Transform))
 			{
@@ -127,6 +169,19 @@ namespace Example
 			{
 				return shared;
 			}
+			// A reference back to an object that holds this one points at that object.
+			Component holder = filling.Take(filling.Count - 1).LastOrDefault(h => h.GetType() == t);
+			if (holder != null)
+			{
+				return holder;
+			}
+			// A scene holds one of each of the game's own parts (a window, a menu, a page) wherever it is referenced.
+			bool single = !listItem && IsGamePart(t);
+			Component made;
+			if (single && created.TryGetValue(t, out made))
+			{
+				return made;
+			}
 			if (t.IsAbstract || depth >= MaxDepth)
 			{
 				return null;
@@ -134,8 +189,33 @@ namespace Example
 			var go = new GameObject(name);
 			go.transform.SetParent(parent, false);
 			Component c = go.AddComponent(t);
-			Fill(c, depth + 1);
+			if (single)
+			{
+				created[t] = c;
+			}
+			AddCompanions(c);
+			foreach (Component part in go.GetComponents<Component>())
+			{
+				Fill(part, depth + 1);
+			}
 			return c;
+		}
+
+		static bool IsGamePart(Type t)
+		{
+			for (Type b = t.BaseType; b != null; b = b.BaseType)
+			{
+				if (b.Name == "MonoBehaviourGM")
+				{
+					return t.Name != "Window";
+				}
+			}
+			return false;
+		}
+
+		static bool IsAsset(Type t)
+		{
+			return t == typeof(Material) || t == typeof(Texture2D) || t == typeof(Texture) || t == typeof(AudioClip);
 		}
 
 		static bool IsReference(Type t)

@@ -94,6 +94,51 @@ namespace Example
 			return go.AddComponent<Camera>();
 		}
 
+		/// <summary>The parts that the game's prefabs hold beside a component, which its code takes with GetComponent.</summary>
+		static Builder Prefabs(params Component[] shared)
+		{
+			var b = new Builder().Share(shared.Where(c => c != null).ToArray())
+				.Companions("tk2dUIItem", typeof(BoxCollider))
+				.Companions("Highlight", typeof(MeshRenderer))
+				.Companions("DragObject", typeof(BoxCollider), typeof(tk2dUIItem))
+				.Companions("DisabledButton", typeof(tk2dUIItem), typeof(tk2dUIUpDownButton))
+				.Companions("RiskGame", GameType("AlphaHelper"), typeof(AudioSource), typeof(tk2dSprite))
+				.Companions("ProfileMenu", GameType("AlphaHelper"), typeof(tk2dUIItem))
+				.Companions("Card", typeof(tk2dSprite))
+				.Companions("LevelSelectMachine", GameType("AlphaHelper"), typeof(tk2dCameraAnchor), GameType("BundleDownloader"));
+			foreach (string t in new[] { "TextMeshSized", "tk2dTextMeshTranslation", "FPSDisplay" })
+			{
+				b.Companions(t, typeof(tk2dTextMesh));
+			}
+			foreach (string t in new[] { "ButtonBasic", "BuyBricksItem" })
+			{
+				b.Companions(t, typeof(tk2dUIItem));
+			}
+			foreach (string t in new[] { "AutoSpinMenu", "BuyOfferMenu", "DragItem", "NeedChipsBubble", "SmileysMenu", "WindowGame" })
+			{
+				b.Companions(t, GameType("AlphaHelper"));
+			}
+			foreach (string t in new[] { "AudioAction", "BonusGameCleopatra", "CoinsEffect", "Cup", "Interier", "TournamentGame", "WindowGameSelect" })
+			{
+				b.Companions(t, typeof(AudioSource));
+			}
+			foreach (string t in new[] { "HighlightTimer", "SpinButton" })
+			{
+				b.Companions(t, GameType("Highlight"));
+			}
+			return b;
+		}
+
+		/// <summary>Windows wait hidden in the scene until they are shown.</summary>
+		static void HideWindows(List<GameObject> roots)
+		{
+			foreach (Component window in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => GameType("Window").IsInstanceOfType(c)).ToList())
+			{
+				Set(window, "wannaDeactivate", true);
+				window.gameObject.SetActive(false);
+			}
+		}
+
 		static object Get(Component c, string field)
 		{
 			return c.GetType().GetField(field).GetValue(c);
@@ -110,10 +155,7 @@ namespace Example
 			{
 				builder?.Fill(go);
 			}
-			foreach (GameObject go in roots)
-			{
-				go.SetActive(true);
-			}
+			EngineHost.ActivateScene(roots);
 		}
 
 		static void Shared(List<GameObject> roots)
@@ -139,8 +181,12 @@ namespace Example
 				Root(roots, "Tutorial", layer: "tutorial"),
 				Root(roots, "LevelSelectController", tag: "sceneController"),
 			};
-			var builder = new Builder().Share(shared.Where(c => c != null).ToArray())
-				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6);
+			var builder = Prefabs(shared.ToArray())
+				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6)
+				.ListCount("WinEffect.dollarsIcons", 3).ListCount("WinEffect.winsIcons", 3)
+				.Use("Windows.newLevel", GameType("NewLevelWindow")).Use("Windows.suitcaseOpening", GameType("SuitcaseOpening"))
+				.Use("Windows.dialog", GameType("DialogVindow")).Use("Windows.cardInfo", GameType("MyCardInfoWindow"))
+				.Use("Windows.shopInfo", GameType("ShopInfoWindow"));
 			foreach (GameObject go in roots)
 			{
 				builder.Fill(go);
@@ -154,10 +200,7 @@ namespace Example
 					Set((Component)casinos[i], "casinoId", i);
 				}
 			}
-			foreach (Component window in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => GameType("Window").IsInstanceOfType(c)))
-			{
-				Set(window, "wannaDeactivate", true);
-			}
+			HideWindows(roots);
 			Activate(null, roots);
 		}
 
@@ -180,14 +223,20 @@ namespace Example
 				Root(roots, "Tutorial", layer: "tutorial"),
 				Root(roots, "GameController", tag: "sceneController"),
 			};
-			Activate(new Builder().Share(shared.Where(c => c != null).ToArray()), roots);
+			var builder = Prefabs(shared.ToArray()).Use("Windows.donePlaying", GameType("DonePlaying"));
+			foreach (GameObject go in roots)
+			{
+				builder.Fill(go);
+			}
+			HideWindows(roots);
+			Activate(null, roots);
 		}
 
 		static void BuildLoader()
 		{
 			var roots = new List<GameObject>();
 			Root(roots, "LoaderScene");
-			Activate(new Builder(), roots);
+			Activate(Prefabs(), roots);
 		}
 	}
 }

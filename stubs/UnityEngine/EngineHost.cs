@@ -142,6 +142,26 @@ namespace UnityEngine
 
 		// ---- the player loop ----
 
+		/// <summary>
+		/// Activates a scene's root objects together, as a scene load does: all are active before the first Awake,
+		/// so each object's Awake can find the others.
+		/// </summary>
+		public static void ActivateScene(IEnumerable<GameObject> roots)
+		{
+			List<GameObject> list = roots.Where(r => !r.activeSelf).ToList();
+			foreach (GameObject go in list)
+			{
+				go.SetActiveQuiet(true);
+			}
+			foreach (GameObject go in list)
+			{
+				if (go.activeInHierarchy)
+				{
+					ActiveChanged(go, true);
+				}
+			}
+		}
+
 		public static void LoadFirstScene(string name)
 		{
 			LoadSceneNow(name, false);
@@ -431,12 +451,24 @@ namespace UnityEngine
 			}
 			if (go != null)
 			{
-				bool active = go.activeInHierarchy;
-				foreach (GameObject g in Subtree(go).Reverse().ToList())
+				// Every part is disabled before any is destroyed.
+				List<GameObject> tree = Subtree(go).ToList();
+				var wasActive = tree.ToDictionary(g => g, g => g.activeInHierarchy);
+				foreach (GameObject g in tree)
 				{
 					foreach (Component c in g.components.ToList())
 					{
-						DestroyComponent(c, active && g.activeInHierarchy);
+						if (wasActive[g] && c.awoken && c is Behaviour && ((Behaviour)c).enabled)
+						{
+							SendMessageTo(c, "OnDisable");
+						}
+					}
+				}
+				foreach (GameObject g in tree)
+				{
+					foreach (Component c in g.components.ToList())
+					{
+						DestroyComponent(c, false);
 					}
 				}
 				foreach (GameObject g in Subtree(go).ToList())
