@@ -29,6 +29,11 @@ namespace Example
 		public static IDisposable Start(bool anyPort = false)
 		{
 			EngineHost.Reset();
+			// A fresh start of the program: the game's static values are set anew.
+			foreach (Type t in GameType("GameManager").Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
+			{
+				t.TypeInitializer.Invoke(null, null);
+			}
 			XElement settings = XElement.Load(Path.Combine(EngineHost.ResourcesPath, "server.xml"));
 			int port = anyPort ? 0 : (int)settings.Element("port");
 			Server = new GameServer.Server();

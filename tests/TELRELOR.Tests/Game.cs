@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace TELRELOR.Tests
+{
+	/// <summary>Tests that run the engine share its one player loop, so they run one at a time.</summary>
+	[CollectionDefinition("engine")]
+	public class EngineCollection
+	{
+	}
+
+	/// <summary>The program as example/ starts it, on a fresh prefs folder and a free port.</summary>
+	public sealed class Game : IDisposable
+	{
+		readonly IDisposable session;
+
+		public Game(string dataFolder = null)
+		{
+			DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("TELRELOR_DATA", DataFolder);
+			session = Scenes.Start(true);
+		}
+
+		public string DataFolder { get; private set; }
+
+		public GameServer.Server Server
+		{
+			get { return Scenes.Server; }
+		}
+
+		public void Run(float seconds)
+		{
+			EngineHost.Run(seconds);
+		}
+
+		public bool RunUntil(Func<bool> condition, float seconds = 30f)
+		{
+			return EngineHost.RunUntil(condition, seconds);
+		}
+
+		public bool Click(string name)
+		{
+			bool clicked = Program.Click(name);
+			EngineHost.Frame();
+			return clicked;
+		}
+
+		/// <summary>The text of the active text mesh whose path ends with the given one, or null.</summary>
+		public string Text(string path)
+		{
+			return Program.Screen().Where(l => l.Contains(": ")).Select(l => l.Split(new[] { ": " }, 2, StringSplitOptions.None))
+				.Where(p => p[0] == path || p[0].EndsWith("/" + path)).Select(p => p[1]).FirstOrDefault();
+		}
+
+		public T Find<T>() where T : UnityEngine.Object
+		{
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		public void Dispose()
+		{
+			session.Dispose();
+		}
+	}
+}
