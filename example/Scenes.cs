@@ -19,6 +19,28 @@ namespace Example
 
 		static readonly string[] Layers = { "casino", "window", "disabled", "disabledBonusGame", "tutorial" };
 
+
+		static Dictionary<System.Reflection.FieldInfo, object> startStatics = new Dictionary<System.Reflection.FieldInfo, object>();
+
+		static void ResetStatics(System.Reflection.Assembly assembly)
+		{
+			var fields = assembly.GetTypes().Where(t => !t.ContainsGenericParameters && t != typeof(EngineHost) && t.Namespace != "GameServer")
+				.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+				.Where(f => !f.IsLiteral).ToList();
+			foreach (var f in fields.Where(f => !f.IsInitOnly))
+			{
+				if (!startStatics.ContainsKey(f))
+				{
+					startStatics[f] = f.GetValue(null);
+				}
+				f.SetValue(null, startStatics[f]);
+			}
+			foreach (var f in fields.Where(f => f.IsInitOnly && f.GetValue(null) is System.Collections.ICollection))
+			{
+				f.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(f.GetValue(null), null);
+			}
+		}
+
 		/// <summary>The server stand-in that the running game talks to.</summary>
 		public static GameServer.Server Server { get; private set; }
 
@@ -29,11 +51,10 @@ namespace Example
 		public static IDisposable Start(bool anyPort = false)
 		{
 			EngineHost.Reset();
-			// A fresh start of the program: the game's static values are set anew.
-			foreach (Type t in GameType("GameManager").Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
-			{
-				t.TypeInitializer.Invoke(null, null);
-			}
+			// A fresh start of the program: the static values of the game and of the stand-ins go back to those the
+			// program started with, and their static lists are emptied.
+			ResetStatics(GameType("GameManager").Assembly);
+			ResetStatics(typeof(EngineHost).Assembly);
 			XElement settings = XElement.Load(Path.Combine(EngineHost.ResourcesPath, "server.xml"));
 			int port = anyPort ? 0 : (int)settings.Element("port");
 			Server = new GameServer.Server();
@@ -47,6 +68,26 @@ namespace Example
 			EngineHost.RegisterScene(LevelSelect, BuildLevelSelect);
 			EngineHost.RegisterScene(Game, BuildGame);
 			EngineHost.RegisterScene(Loader, BuildLoader);
+			EngineHost.RegisterPrefab("newVersionWindow", () => Prefab("NewVersionWindow"));
+			EngineHost.RegisterPrefab("buyBricksWindow", BuyBricksWindow);
+			EngineHost.RegisterPrefab("crossSellPromo", () => Prefab("CrossSellPromo"));
+			// The cross-promotion's list comes from the server stand-in's HTTP port.
+			Component promo = (Component)Type.GetType("SolvoTix.CSingleton`1, TELRELOR").MakeGenericType(Type.GetType("SolvoTix.CPromoManager, TELRELOR")).GetProperty("Instance").GetValue(null);
+			Set(promo, "promoUrl", Server.BundleBaseUrl + "promo");
+			// The bonus games that machines.xml names, each a window of its class with its game's name.
+			foreach (string[] game in new[] { new[] { "wheel", "BonusGameWheel" }, new[] { "chest", "BonusGameChest" }, new[] { "cleopatra", "BonusGameCleopatra" },
+				new[] { "tomb", "BonusGameTomb" }, new[] { "vampire", "BonusGameVampireTip" }, new[] { "zombie", "BonusGameZombie" } })
+			{
+				EngineHost.RegisterPrefab("bonusGames/" + game[0], () =>
+				{
+					GameObject go = BonusGame(game[1]);
+					Set(go.GetComponent(GameType(game[1])), "gameName", game[0]);
+					return go;
+				});
+			}
+			// Machine bundles come from the server stand-in's HTTP port.
+			object urls = GameType("GameManager").GetField("urls").GetValue(Singleton("GameManager"));
+			urls.GetType().GetMethod("Load").Invoke(urls, new object[] { new XElement("urls", new XElement("url", new XAttribute("name", "bundles"), new XAttribute("value", Server.BundleBaseUrl + "bundles/"))) });
 			EngineHost.LoadFirstScene(LevelSelect);
 			return new Session();
 		}
@@ -96,7 +137,10 @@ namespace Example
 			go.SetActive(false);
 			roots.Add(go);
 			go.AddComponent<tk2dUICamera>();
-			return go.AddComponent<Camera>();
+			// As a tk2d camera: a world unit is a screen pixel.
+			Camera camera = go.AddComponent<Camera>();
+			camera.orthographicSize = Screen.height / 2f;
+			return camera;
 		}
 
 		/// <summary>The parts that the game's prefabs hold beside a component, which its code takes with GetComponent.</summary>
@@ -110,7 +154,8 @@ namespace Example
 				.Companions("RiskGame", GameType("AlphaHelper"), typeof(AudioSource), typeof(tk2dSprite))
 				.Companions("ProfileMenu", GameType("AlphaHelper"), typeof(tk2dUIItem))
 				.Companions("Card", typeof(tk2dSprite))
-				.Companions("LevelSelectMachine", GameType("AlphaHelper"), typeof(tk2dCameraAnchor), GameType("BundleDownloader"));
+				.Companions("LevelSelectMachine", GameType("AlphaHelper"), typeof(tk2dCameraAnchor), GameType("BundleDownloader"))
+				.Companions("LevelSelectMachineTutorial", GameType("AlphaHelper"));
 			foreach (string t in new[] { "TextMeshSized", "tk2dTextMeshTranslation", "FPSDisplay" })
 			{
 				b.Companions(t, typeof(tk2dTextMesh));
@@ -131,13 +176,94 @@ namespace Example
 			{
 				b.Companions(t, GameType("Highlight"));
 			}
+			b.Companions("SpinButton", GameType("Highlight"), typeof(tk2dUIItem), typeof(tk2dSprite)).Companions("LineWinHighlight", typeof(tk2dSlicedSprite))
+				.ListCount("Machine.slots", 15).ListCount("AutoSpinMenu.roundButtons", 4);
 			return b;
 		}
 
-		/// <summary>Windows wait hidden in the scene until they are shown.</summary>
+		/// <summary>A prefab that the code loads by name: its component, filled as in a scene.</summary>
+		static GameObject Prefab(string type)
+		{
+			var go = new GameObject(type);
+			go.SetActive(false);
+			go.AddComponent(GameType(type));
+			Prefabs().Fill(go);
+			return go;
+		}
+
+		/// <summary>A bonus game's window as its prefab holds it: hearts (the wheel has none), an OK button, and each game's parts.</summary>
+		static GameObject BonusGame(string type)
+		{
+			var go = new GameObject(type);
+			go.SetActive(false);
+			Component game = go.AddComponent(GameType(type));
+			Set(game, "wannaDestroy", true);
+			if (go.GetComponent<AudioSource>() == null)
+			{
+				go.AddComponent<AudioSource>();
+			}
+			var ok = new GameObject("okButton", typeof(BoxCollider), typeof(tk2dUIItem)) { tag = "okButton" };
+			ok.transform.SetParent(go.transform, false);
+			Prefabs().ListCount(type + ".hearts", type == "BonusGameWheel" ? 0 : 3).Use("Chest.gameSelectObject", GameType("BonusGameChest"))
+				.ListCount("BonusGameCleopatra.cups", 4).ListCount("BonusGameCleopatra.cupHighlights", 4)
+				.ListCount("TryController.separators", 2).ListCount("TryController.eyes", 3).Fill(go);
+			// A cup is clicked on its cup sprite.
+			foreach (Component cup in go.GetComponentsInChildren<Component>(true).Where(c => GameType("Cup").IsInstanceOfType(c)))
+			{
+				((Component)Get(cup, "cup")).gameObject.AddComponent<tk2dUIItem>();
+			}
+			// The tomb's rows show their prizes, and its win effect is a particle system.
+			Transform rows = go.transform.Find("rows");
+			for (int i = 1; rows != null && i <= 10; i++)
+			{
+				var row = new GameObject("row" + i);
+				row.transform.SetParent(rows, false);
+				new GameObject("rightText", typeof(tk2dTextMesh)).transform.SetParent(row.transform, false);
+			}
+			go.transform.Find("CFX_EffectPrefab")?.gameObject.AddComponent<ParticleSystem>();
+			// The vampire's risk button shows its state on its up sprite.
+			foreach (tk2dUIUpDownButton button in go.GetComponentsInChildren<tk2dUIUpDownButton>(true))
+			{
+				button.upStateGO.AddComponent<tk2dSprite>();
+			}
+			return go;
+		}
+
+		/// <summary>The window of brick packs, loaded by name; its hot deal menu points back at it.</summary>
+		static GameObject BuyBricksWindow()
+		{
+			var go = new GameObject("buyBricksWindow") { tag = "buyBricksWindow" };
+			go.SetActive(false);
+			Component window = go.AddComponent(GameType("BuyBricksWindow"));
+			Set(window, "wannaDestroy", true);
+			var menu = new GameObject("normalMenu");
+			menu.transform.SetParent(go.transform, false);
+			Set(window, "normalMenu", menu);
+			Builder builder = Prefabs();
+			BrickPacks(menu.transform, builder);
+			builder.Fill(go);
+			return go;
+		}
+
+		/// <summary>A BuyBricksItem tile for each brick pack of src/Resources/store.xml, named by its id.</summary>
+		static void BrickPacks(Transform parent, Builder builder)
+		{
+			var ids = XElement.Load(Path.Combine(EngineHost.ResourcesPath, "store.xml")).Elements("item").Select(x => (string)x.Attribute("id")).ToList();
+			for (int i = 0; i < ids.Count; i++)
+			{
+				var tile = new GameObject(ids[i]);
+				tile.transform.SetParent(parent, false);
+				Component item = tile.AddComponent(GameType("BuyBricksItem"));
+				Set(item, "itemID", ids[i]);
+				Set(item, "localIndex", i);
+				builder.Fill(tile);
+			}
+		}
+
+		/// <summary>Windows wait hidden in the scene until they are shown; SuitcaseOpening stays active (its Start inits it and hides its parts).</summary>
 		static void HideWindows(List<GameObject> roots)
 		{
-			foreach (Component window in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => GameType("Window").IsInstanceOfType(c)).ToList())
+			foreach (Component window in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => GameType("Window").IsInstanceOfType(c) && c.GetType().Name != "SuitcaseOpening").ToList())
 			{
 				Set(window, "wannaDeactivate", true);
 				window.gameObject.SetActive(false);
@@ -151,7 +277,7 @@ namespace Example
 
 		static void Set(Component c, string field, object value)
 		{
-			c.GetType().GetField(field).SetValue(c, value);
+			c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).SetValue(c, value);
 		}
 
 		static void Activate(Builder builder, List<GameObject> roots)
@@ -189,9 +315,14 @@ namespace Example
 			var builder = Prefabs(shared.ToArray())
 				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6)
 				.ListCount("WinEffect.dollarsIcons", 3).ListCount("WinEffect.winsIcons", 3)
+				.ListCount("MyCardsWindow.boostItems", 6).ListCount("MyCardsWindow.buttonsGroup", 6)
 				.Use("Windows.newLevel", GameType("NewLevelWindow")).Use("Windows.suitcaseOpening", GameType("SuitcaseOpening"))
 				.Use("Windows.dialog", GameType("DialogVindow")).Use("Windows.cardInfo", GameType("MyCardInfoWindow"))
-				.Use("Windows.shopInfo", GameType("ShopInfoWindow"));
+				.Use("Windows.shopInfo", GameType("ShopInfoWindow"))
+				.ListCount("WindowBookmarks.hideObjects", 0).ListCount("WindowBookmarks.buttonsToggle", 5).ListCount("WindowBookmarks.bookmarks", 5)
+				.ListCount("ProfileMenu.items", 2).ListCount("NewLevelWindow.items", 2).ListCount("NewLevelWindow.lights", 2)
+				.ListCount("LevelSelectMachineTutorial.backgroundHolders", 6).ListCount("ShopWindow.shopPages", 4).ListCount("ShopWindow.buttonsGroup", 0).ListCount("CardsPage.cards", 3)
+				.ListCount("SuitcaseOpening.blinkStars", 3).ListCount("SuitcaseOpening.openStars", 3);
 			foreach (GameObject go in roots)
 			{
 				builder.Fill(go);
@@ -203,9 +334,99 @@ namespace Example
 				for (int i = 0; i < casinos.Count; i++)
 				{
 					Set((Component)casinos[i], "casinoId", i);
+					// The houses stand along the street group, the first at its start and the last 4610 further.
+					((Component)casinos[i]).transform.SetParent(((GameObject)Get(exterier, "casinosGroup")).transform, false);
+					((Component)casinos[i]).transform.localPosition = new Vector3(44f + i * 4566f / (casinos.Count - 1), 0f, 0f);
+				}
+				((GameObject)Get(exterier, "casinosGroup")).transform.localPosition = new Vector3(-44f, 0f, 0f);
+			}
+			// The tabs: shop, my cards, casinos (the street, shown), messages and settings.
+			Component tabs = (Component)Get(shared[5], "windowBookmarks");
+			tabs.transform.SetParent(shared[5].transform, false);
+			((Component)Get(shared[5], "timeBonus")).transform.SetParent(shared[5].transform, false);
+			var pages = (Array)Get(tabs, "bookmarks");
+			pages.SetValue(Get(tabs, "shopWindow"), 0);
+			// The shop's rewarded video button.
+			var videoShop = new GameObject("rewardedVideoShop");
+			videoShop.transform.SetParent(((Component)Get(tabs, "shopWindow")).transform, false);
+			builder.Fill(videoShop.AddComponent(GameType("RewardedVideoShop")).gameObject);
+			pages.SetValue(Get(shared[5], "myCardsWindow"), 1);
+			var settingsObject = new GameObject("settings");
+			settingsObject.transform.SetParent(tabs.transform, false);
+			Component settings = settingsObject.AddComponent(GameType("SettingsWindow"));
+			builder.Fill(settings.gameObject);
+			pages.SetValue(settings, 4);
+			// The tabs stand in the lobby, the my cards page among them.
+			tabs.gameObject.SetActive(false);
+			tabs.transform.SetParent(null, false);
+			roots.Add(tabs.gameObject);
+			((Component)pages.GetValue(1)).transform.SetParent(tabs.transform, false);
+			((tk2dUIToggleButton)((Array)Get(tabs, "buttonsToggle")).GetValue(2)).IsOn = true;
+			((GameObject)Get(tabs, "toolbarDownCover")).SetActive(false);
+			// The shop's pages: the day's cards, the suitcases (the page's items show myCasino's suitcases 2, 1, 0), dollars,
+			// and the brick packs with the video for bricks.
+			var shopPages = (GameObject[])Get((Component)Get(tabs, "shopWindow"), "shopPages");
+			string[] pageParts = { "CardsPage", "SuitcasePage", null, "RewardedVideoShop" };
+			for (int i = 0; i < shopPages.Length; i++)
+			{
+				shopPages[i].AddComponent(GameType("AlphaHelper"));
+				Component page = pageParts[i] == null ? null : shopPages[i].AddComponent(GameType(pageParts[i]));
+				for (int k = 1; i == 1 && k <= 3; k++)
+				{
+					var itemObject = new GameObject("suitcaseItem" + k);
+					itemObject.transform.SetParent(shopPages[i].transform, false);
+					Component item = itemObject.AddComponent(GameType("SuitcaseShopItem"));
+					Set(item, "suitcaseType", Enum.Parse(GameType("Suitcase").GetNestedType("Type"), new[] { "large", "silver", "gold" }[k - 1]));
+					Set(item, "suitcaseShopPage", page);
+					builder.Fill(item, 1);
+					Set(page, "suitcaseItem" + k, item);
+				}
+				if (page != null)
+				{
+					builder.Fill(page, 1);
 				}
 			}
+			BrickPacks(shopPages[3].transform, builder);
+			// The shop takes no swipes while a suitcase opens.
+			Set((Component)Get(tabs, "shopWindow"), "suitcase", ((Component)Get((Component)Get(shared[0], "suitcaseOpening"), "suitcase")).gameObject);
+			((Component)Get(shared[0], "suitcaseOpening")).transform.SetParent(shared[0].transform, false);
+			Component profile = (Component)Get(shared[5], "profileMenu");
+			profile.gameObject.AddComponent(GameType("ProfileMenu"));
+			builder.Fill(profile.gameObject);
+			profile.gameObject.SetActive(false);
+			// The tutorial casino: its button on the street (the first step's target) takes the player inside, where
+			// its tournament tile stands, both on the tutorial layer. The win icon, the suitcase and the tabs are
+			// tutorial targets too.
+			int tutorialLayer = LayerMask.NameToLayer("tutorial");
+			Component controller = shared[5];
+			var tutorialButton = (GameObject)Get(controller, "tutorialCasinoButton");
+			tutorialButton.tag = "tut_casino01";
+			tutorialButton.layer = tutorialLayer;
+			tutorialButton.AddComponent<BoxCollider>();
+			tutorialButton.AddComponent<tk2dUIItem>().OnClick += () => controller.GetType().GetMethod("WannaShowTutorialCasino").Invoke(controller, null);
+			var tutorialCasino = (GameObject)Get(controller, "tutorialCasino");
+			var tileObject = new GameObject("machineTutorial");
+			tileObject.transform.SetParent(tutorialCasino.transform, false);
+			Component tile = tileObject.AddComponent(GameType("LevelSelectMachineTutorial"));
+			Set(tile, "tutorialCasino", tutorialCasino);
+			builder.Fill(tileObject);
+			((Component)Get(tile, "goButton")).gameObject.AddComponent<MeshRenderer>().gameObject.AddComponent(GameType("Highlight"));
+			foreach (Transform t in tutorialCasino.GetComponentsInChildren<Transform>(true))
+			{
+				t.gameObject.layer = tutorialLayer;
+			}
+			tutorialCasino.SetActive(false);
+			((Component)Get(controller, "levelProgress")).gameObject.tag = "winIcon";
+			((Component)Get((Component)Get(controller, "timeBonus"), "button")).gameObject.tag = "suitcaseBT";
+			var toggles = (Array)Get(tabs, "buttonsToggle");
+			((Component)Get((Component)toggles.GetValue(2), "uiItem")).gameObject.tag = "tut_GoCasinos";
+			((Component)Get((Component)toggles.GetValue(1), "uiItem")).gameObject.tag = "tut_MyBoosts";
+			// The login window signs in with Facebook.
+			Set((Component)Get(shared[0], "loginWindow"), "facebookIntegration", true);
 			HideWindows(roots);
+			((Component)pages.GetValue(2)).gameObject.SetActive(true);
+			// The casino inside waits hidden until a casino is opened.
+			roots.Remove(shared[1].gameObject);
 			Activate(null, roots);
 		}
 
@@ -213,26 +434,35 @@ namespace Example
 		{
 			var roots = new List<GameObject>();
 			MainCamera(roots);
-			new GameObject("machineCamera").AddComponent<Camera>();
-			foreach (string tag in new[] { "machineSlots", "clutches", "machineUp", "machineDown", "toolbar", "winBonusEffect" })
+			new GameObject("machineCamera").AddComponent<Camera>().gameObject.AddComponent<CC_FastVignette>();
+			foreach (string tag in new[] { "machineSlots", "clutches", "machineUp", "machineDown", "toolbar" })
 			{
 				roots.Add(new GameObject(tag) { tag = tag });
 			}
+			// What the bonus games take aside and hide while they run.
+			roots.Add(new GameObject("boostItems", typeof(tk2dCameraAnchor)) { tag = "boostItems" });
+			roots.Add(new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { tag = "closeButton" });
 			var shared = new List<Component>
 			{
 				Root(roots, "Windows", tag: "windows", layer: "window"),
-				Root(roots, "Machine", tag: "machine"),
+				// The spin button is the info panel's; the risk game's reference points at it.
 				Root(roots, "InfoPanel", tag: "infoPanel"),
+				Root(roots, "Machine", tag: "machine"),
 				Root(roots, "TournamentGame", tag: "tournamentGame"),
 				Root(roots, "FCB", tag: "FCB"),
+				Root(roots, "GameController", "gameController", tag: "sceneController"),
+				// After the controller, whose Awake loads the game's tutorial steps.
 				Root(roots, "Tutorial", layer: "tutorial"),
-				Root(roots, "GameController", tag: "sceneController"),
 			};
+			Root(roots, "WinBonusEffect", "winBonusEffect", tag: "winBonusEffect");
 			var builder = Prefabs(shared.ToArray()).Use("Windows.donePlaying", GameType("DonePlaying"));
 			foreach (GameObject go in roots)
 			{
 				builder.Fill(go);
 			}
+			// The tutorial's targets: the players' standings and the win.
+			((GameObject)Get(shared[3], "chipsValue")).tag = "tut_players";
+			((Component)Get(shared[2], "winText")).gameObject.tag = "tut_winIcon";
 			HideWindows(roots);
 			Activate(null, roots);
 		}

@@ -427,7 +427,7 @@ namespace TELRELOR
                         {
                             symbol = c;
                         }
-                        else if (!wild)
+                        else if (!wild && c != symbol)
                         {
                             break;
                         }

@@ -113,6 +113,7 @@ namespace TELRELOR
 
         public void EnableButton(bool enable, bool uiItemOnly = false)
         {
+            Enable(enable);
         }
 
         public void Enable(bool enable)

@@ -156,7 +156,7 @@ namespace TELRELOR
 					Vector2 position = UnityEngine.Random.insideUnitCircle * 90f;
 					position.y = Mathf.Abs(position.y);
 					blinkStars[(int)x].transform.localPosition = position;
-				})).setLoopCount(-1);
+				})).setOnCompleteParam(i).setLoopCount(-1);
 			}
 			yield return new WaitForSeconds(0.1f);
 			LeanTween.move(suitcase.gameObject, suitcasePosition, 0.5f).setEase(LeanTweenType.easeOutCubic);

@@ -815,6 +815,8 @@ namespace TELRELOR {
 
             while (remainingSeconds > 0 && !doneOnServer) {
                 ShowTime();
+                if (GameManagerStatics.tutorialGame)
+                    gameController.tutorial.CheckShowTutorial();
                 yield return new WaitForSeconds(1f);
                 remainingSeconds--;
             }
@@ -919,6 +921,11 @@ namespace TELRELOR {
                 gm.tutorialGameValues.WinsWon += wins;
                 gm.tutorialGameValues.Save();
             }
+            // The first tutorial tournament played passes the first tutorial casino, the next one the second.
+            if (gm.FirstTutorialCasinoPass)
+                gm.SecondTutorialCasinoPass = true;
+            gm.FirstTutorialCasinoPass = true;
+            Storage.Save();
             GameManagerStatics.tournamentFinished = new GameManagerStatics.TournamentFinished(true, dollars, wins);
             Invoke("TournamentGoHome", 3f);
         }

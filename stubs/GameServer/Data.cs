@@ -41,6 +41,8 @@ namespace GameServer
 	{
 		public string Uid, Boost = "", Bl = "";
 		public int Points;
+		// Attacks on this player not yet sent to it: "id,fromUid,value,guid".
+		public List<string> NotApplied = new List<string>();
 	}
 
 	public class Tournament

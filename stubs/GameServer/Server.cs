@@ -4,6 +4,7 @@
 // elements that the game's XMLResult classes read. A second listener serves machine bundles over HTTP.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -20,6 +21,10 @@ namespace GameServer
 		public const int ErrorUnknownCommand = 1;
 		public const int ErrorUnknownUser = 5;
 		public const int ErrorTournamentOver = 16;
+		// purInfo's status: 0 is a done purchase (StoreItemValues.DONE), anything else is not paid.
+		public const int StatusUnpaid = 1;
+		// Attack boosts by their server id (BoostType): a sucker takes value percent of the target's points.
+		public const int BoostSucker = 2;
 
 		public int Port { get; private set; }
 		public int HttpPort { get; private set; }
@@ -29,6 +34,9 @@ namespace GameServer
 		public readonly List<Casino> casinos = new List<Casino>();
 		public readonly List<Tournament> tournaments = new List<Tournament>();
 		public readonly List<Prize> prizes = new List<Prize>();
+		// The ad limits that userInfo hands the game, and the cross-promotion list served over HTTP at /promo.
+		public int AdsMinimalLevel, MinimalSecondsBetweenAds, CrossSellPromoN;
+		public XElement promo;
 
 		private readonly object gate = new object();
 		private readonly Dictionary<Connection, string> connections = new Dictionary<Connection, string>();
@@ -94,6 +102,11 @@ namespace GameServer
 			appliedReset = (int)seed.Element("appliedReset");
 			levelSize = (int)seed.Element("levelSize");
 			newPlayer = seed.Element("newPlayer");
+			var ads = seed.Element("ads");
+			AdsMinimalLevel = (int)ads.Attribute("adsMinimalLevel");
+			MinimalSecondsBetweenAds = (int)ads.Attribute("minimalSecondsBetweenAds");
+			CrossSellPromoN = (int)ads.Attribute("crossSellPromoN");
+			promo = seed.Element("promo");
 			foreach (var x in seed.Element("players").Elements("player"))
 			{
 				var p = NewPlayer((string)x.Attribute("uid"), (string)x.Attribute("name"));
@@ -257,7 +270,10 @@ namespace GameServer
 						new XElement("appliedReset", appliedReset),
 						new XElement("medalGold", p.Gold),
 						new XElement("medalSilver", p.Silver),
-						new XElement("medalBronze", p.Bronze));
+						new XElement("medalBronze", p.Bronze),
+						new XElement("adsMinimalLevel", AdsMinimalLevel),
+						new XElement("minimalSecondsBetweenAds", MinimalSecondsBetweenAds),
+						new XElement("crossSellPromoN", CrossSellPromoN));
 				case "getBonus":
 					p.Dollars += Int(args, "dollars");
 					p.Bricks += Int(args, "bricks");
@@ -292,7 +308,22 @@ namespace GameServer
 					e.Points = Int(args, "points");
 					e.Boost = args.GetValueOrDefault("boost", "");
 					e.Bl = args.GetValueOrDefault("bl", "");
-					return Reply(cmd, new XElement("tournamentId", t.Id));
+					var target = t.Entries.FirstOrDefault(k => k.Uid == args.GetValueOrDefault("target"));
+					if (!args.ContainsKey("attack") || target == null)
+						return Reply(cmd, new XElement("tournamentId", t.Id));
+					// An attack waits in the target's not-applied boosts until its next getPosition.
+					double value;
+					double.TryParse(args.GetValueOrDefault("value"), NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+					int attack = Int(args, "attack");
+					var sucked = new List<XElement>();
+					if (attack == BoostSucker)
+					{
+						value = (int)(target.Points * value / 100);
+						sucked.Add(new XElement("suckerFromUid", target.Uid));
+						sucked.Add(new XElement("suckerChips", (int)value));
+					}
+					target.NotApplied.Add(attack + "," + uid + "," + value.ToString(CultureInfo.InvariantCulture) + "," + Guid.NewGuid().ToString("N"));
+					return Reply(cmd, new XElement("tournamentId", t.Id), sucked);
 				}
 				case "getPosition":
 					return Position(cmd, uid, args.GetValueOrDefault("tournamentId"));
@@ -311,7 +342,7 @@ namespace GameServer
 				case "purInfo":
 				{
 					string token = args.GetValueOrDefault("token", "");
-					int[] pay = paid.ContainsKey(token) ? paid[token] : new[] { 0, 0 };
+					int[] pay = paid.ContainsKey(token) ? paid[token] : new[] { StatusUnpaid, 0 };
 					p.Bricks += pay[1];
 					if (paid.ContainsKey(token))
 						paid[token] = new[] { pay[0], 0 };
@@ -385,7 +416,11 @@ namespace GameServer
 				new XElement("active", 1));
 			var up = i < 0 ? new List<Entry>() : ranked.Take(i).Skip(Math.Max(0, i - 5));
 			var down = i < 0 ? ranked.Take(5) : ranked.Skip(i + 1).Take(5);
+			string notApplied = i < 0 ? "" : string.Join(";", ranked[i].NotApplied);
+			if (i >= 0)
+				ranked[i].NotApplied.Clear();
 			return Reply(cmd,
+				new XElement("notAppliedBoosts", notApplied),
 				new XElement("tournamentId", t.Id),
 				new XElement("tournamentStart", t.Start),
 				new XElement("tournamentFinish", t.Finish),
@@ -435,7 +470,7 @@ namespace GameServer
 				while (true)
 				{
 					var client = httpListener.AcceptTcpClient();
-					new Thread(() => ServeBundle(client)) { IsBackground = true }.Start();
+					new Thread(() => Serve(client)) { IsBackground = true }.Start();
 				}
 			}
 			catch (Exception)
@@ -443,8 +478,8 @@ namespace GameServer
 			}
 		}
 
-		// Any path answers with a small placeholder bundle made here.
-		private static void ServeBundle(TcpClient client)
+		// /promo answers the cross-promotion list, its paths made addresses on this port; any other path a small placeholder made here.
+		private void Serve(TcpClient client)
 		{
 			try
 			{
@@ -457,6 +492,13 @@ namespace GameServer
 					{
 					}
 					byte[] body = Encoding.UTF8.GetBytes("TELRELOR placeholder bundle " + path);
+					if (path == "/promo")
+					{
+						var list = new XElement(promo);
+						foreach (var x in list.Descendants().Where(x => x.Name == "url" || x.Name == "image"))
+							x.Value = BundleBaseUrl + x.Value.TrimStart('/');
+						body = Encoding.UTF8.GetBytes(new XElement("xml", new XElement("list", list.Elements()), new XElement("settings", "{}")).ToString());
+					}
 					byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
 					stream.Write(head, 0, head.Length);
 					stream.Write(body, 0, body.Length);

@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads plug-in: an ad loads at once, shows at once and raises its
-// events on the next frame; no network, no real ads.
+// events on the next frame; no network, no real ads. A rewarded video fails to load while the
+// setting TELRELOR_REWARDED_VIDEO is "fail".
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -103,6 +104,20 @@ namespace GoogleMobileAds.Api
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
 			this.adUnitId = adUnitId;
+			// With the setting TELRELOR_REWARDED_VIDEO=fail the load fails, on the next frame.
+			if (Environment.GetEnvironmentVariable("TELRELOR_REWARDED_VIDEO") == "fail")
+			{
+				loaded = false;
+				Debug.Log("[GoogleMobileAds] rewarded video failed to load: " + adUnitId);
+				AdEvents.NextFrame(() =>
+				{
+					if (OnAdFailedToLoad != null)
+					{
+						OnAdFailedToLoad(this, new AdFailedToLoadEventArgs());
+					}
+				});
+				return;
+			}
 			loaded = true;
 			Debug.Log("[GoogleMobileAds] rewarded video loaded: " + adUnitId);
 		}

@@ -98,6 +98,10 @@ namespace UnityEngine
 			}
 			ActiveScene = null;
 			Time.Reset();
+			// Nothing is pressed on a fresh start.
+			Input.touches = new Touch[0];
+			Input.mousePosition = Vector3.zero;
+			Input.SetMouseButton(0, false);
 			PlayerPrefs.Reload();
 		}
 
@@ -375,7 +379,11 @@ namespace UnityEngine
 
 		internal static void ActiveChanged(GameObject go, bool active)
 		{
-			foreach (GameObject g in Subtree(go).ToList())
+			// Only what this change turns on: an object that an OnEnable on the way activates itself got its own messages,
+			// and so did a component that an Awake on the way woke by activating its object.
+			List<GameObject> subtree = Subtree(go).Where(g => !active || g.activeInHierarchy).ToList();
+			var asleep = new HashSet<Component>(subtree.SelectMany(g => g.components).Where(c => !c.awoken));
+			foreach (GameObject g in subtree)
 			{
 				if (active && !g.activeInHierarchy)
 				{
@@ -393,7 +401,7 @@ namespace UnityEngine
 						{
 							Awaken(c);
 						}
-						else if (c is Behaviour && ((Behaviour)c).enabled)
+						else if (c is Behaviour && ((Behaviour)c).enabled && !asleep.Contains(c))
 						{
 							SendMessageTo(c, "OnEnable");
 						}
@@ -609,7 +617,12 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					if (map.TryGetValue(value, out mapped))
+					// Events and other delegates are not serialized: a copy starts without the original's handlers.
+					if (value is Delegate)
+					{
+						f.SetValue(target, null);
+					}
+					else if (map.TryGetValue(value, out mapped))
 					{
 						f.SetValue(target, mapped);
 					}

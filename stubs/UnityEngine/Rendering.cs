@@ -360,7 +360,7 @@ namespace UnityEngine
 				{
 					using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
 					{
-						foreach (var h in response.Headers)
+						foreach (var h in System.Linq.Enumerable.Concat(response.Headers, response.Content.Headers))
 						{
 							responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 						}

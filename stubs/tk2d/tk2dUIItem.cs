@@ -57,6 +57,17 @@ namespace tk2d
 		// A handler that disables the item or calls Exit during the press cancels the click.
 		public bool SimulateClick()
 		{
+			if (!SimulateDown())
+			{
+				return false;
+			}
+			SimulateUp();
+			return true;
+		}
+
+		// A touch that goes down and stays: OnDown now, the rest at SimulateUp.
+		public bool SimulateDown()
+		{
 			if (!CanBeHit())
 			{
 				return false;
@@ -66,6 +77,11 @@ namespace tk2d
 			{
 				OnDown();
 			}
+			return true;
+		}
+
+		public void SimulateUp()
+		{
 			bool click = isPressed && CanBeHit();
 			Exit();
 			if (click)
@@ -83,7 +99,6 @@ namespace tk2d
 			{
 				OnRelease();
 			}
-			return true;
 		}
 
 		// Ends the press without a click.

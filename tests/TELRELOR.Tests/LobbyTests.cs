@@ -1,0 +1,283 @@
+using System;
+using System.IO;
+using System.Linq;
+using TELRELOR;
+using UnityEngine;
+using Xunit;
+
+namespace TELRELOR.Tests
+{
+	[Collection("engine")]
+	public class LobbyTests
+	{
+		/// <summary>The seeded player Anna (level 3, 40,000 dollars, first in rank) past the tutorial, with these prefs too.</summary>
+		static Game LoggedIn(params string[] prefs)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			var all = new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1", "firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray();
+			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs>" + string.Concat(Enumerable.Range(0, all.Length / 2)
+				.Select(i => "<pref key=\"" + all[2 * i] + "\">" + all[2 * i + 1] + "</pref>")) + "</prefs>");
+			var game = new Game(folder);
+			game.RunUntil(() => game.Text("casinos0/playersText") == "3");
+			return game;
+		}
+
+		static void AddTournament(Game game, int automatId, int buyIn, int seconds)
+		{
+			var t = new GameServer.Tournament { CasinoId = 0, AutomatId = automatId, BuyIn = buyIn, MaxBet = 250, Seconds = seconds, Boosts = "" };
+			t.Open(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0);
+			game.Server.tournaments.Add(t);
+		}
+
+		static void Drag(Game game, float dx)
+		{
+			Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+			Input.SetMouseButton(0, true);
+			game.Run(0.1f);
+			for (int i = 0; i < 10; i++)
+			{
+				Input.mousePosition += new Vector3(dx / 10f, 0f, 0f);
+				EngineHost.Frame();
+			}
+			Input.SetMouseButton(0, false);
+			game.Run(2f);
+		}
+
+		[Fact]
+		public void TheStreetLocksCasinosByLevelShowsTheirPlayersAndDragsWithinItsEnds()
+		{
+			using (var game = LoggedIn())
+			{
+				var casinos = game.Find<Exterier>().casinos;
+				Assert.False(casinos[0].lockGroup.activeSelf);
+				Assert.True(casinos[1].lockGroup.activeSelf);
+				Assert.Equal("Unlocks at level 5.", game.Text("casinos1/lockText"));
+				Assert.Equal("1", game.Text("casinos1/playersText"));
+				game.Click("casinos1/uiItem");
+				game.Run(2f);
+				Assert.False(game.Find<Interier>());
+
+				Transform street = game.Find<Exterier>().casinosGroup.transform;
+				Drag(game, -300f);
+				float moved = street.localPosition.x;
+				Assert.True(moved < -100f, "the street moves left: " + moved);
+				Drag(game, 3000f);
+				Assert.InRange(street.localPosition.x, -200f, -44f);
+			}
+		}
+
+		[Fact]
+		public void ACasinoShowsATileForEachTournamentAndJoinsOnlyWithTheBuyInAndTimeLeft()
+		{
+			using (var game = LoggedIn())
+			{
+				AddTournament(game, 3, 50000, 900);
+				AddTournament(game, 1, 100, 30);
+				Assert.True(game.Click("casinos0/uiItem"));
+				Assert.True(game.RunUntil(() => game.Text("machine 3/titleText") != null));
+				game.Run(1f);
+
+				Assert.Equal("Wheel of Luck", game.Text("machine 0/titleText"));
+				Assert.Equal("BACK", game.Text("machine 0/goButtonText"));
+				Assert.Equal("0", game.Text("machine 0/buyInText"));
+				Assert.Equal("Pirate Chest", game.Text("machine 1/titleText"));
+				Assert.Equal("500", game.Text("machine 1/buyInText"));
+				Assert.Equal("1", game.Text("machine 1/playersText"));
+				Assert.Equal("9,000", game.Text("machine 1/prizePoolText"));
+				Assert.Matches("^14:5\\d$", game.Text("machine 1/timerText"));
+				Assert.Equal("50,000", game.Text("machine 2/buyInText"));
+				Assert.False(game.Click("machine 2/goButton"));
+				Assert.False(game.Click("machine 3/goButton"));
+
+				Assert.True(game.Click("machine 1/goButton"));
+				Assert.True(game.RunUntil(() => game.Find<Machine>() != null));
+				Assert.Equal(2, (int)GameManagerStatics.tournamentMachineId);
+				Assert.Equal(500, (int)GameManagerStatics.tournamentBuyIn);
+			}
+		}
+
+		[Fact]
+		public void AMachineNotOnThisDeviceIsDownloadedFromTheServerThenPlayed()
+		{
+			using (var game = LoggedIn())
+			{
+				AddTournament(game, 4, 0, 900);
+				game.Click("casinos0/uiItem");
+				Assert.True(game.RunUntil(() => game.Text("machine 2/titleText") == "Pharaoh's Tomb"));
+				Assert.False(game.Click("machine 2/goButton"));
+				var progress = game.Find<Interier>().machinesHolder.transform.Find("machine 2").GetComponentInChildren<ProgressBar>(true);
+
+				Assert.True(game.Click("machine 2/downloadInfo/downloadButton"));
+				Assert.True(game.RunUntil(() => progress.gameObject.activeInHierarchy, 1));
+				string file = Path.Combine(game.DataFolder, "machine4_1.unity3d");
+				// The download runs in real time, over HTTP.
+				DateTime end = DateTime.Now.AddSeconds(10);
+				while (!File.Exists(file) && DateTime.Now < end)
+				{
+					game.Run(0.05f);
+				}
+				game.Run(0.5f);
+				Assert.Equal("TELRELOR placeholder bundle /bundles/machine4_1.unity3d", File.ReadAllText(file));
+				Assert.False(progress.gameObject.activeInHierarchy);
+
+				Assert.True(game.Click("machine 2/goButton"));
+				Assert.True(game.RunUntil(() => game.Find<Machine>() != null));
+				Assert.Equal(4, (int)GameManagerStatics.tournamentMachineId);
+			}
+		}
+
+		[Fact]
+		public void TheHourBonusOpensASuitcaseAndCountsDownToTheNext()
+		{
+			using (var game = LoggedIn())
+			{
+				Assert.True(game.RunUntil(() => game.Find<TimeBonus>().readyObject.activeSelf));
+				Assert.True(game.Click("timeBonus/button"));
+				Assert.True(game.RunUntil(() => game.Find<Windows>().WindowOpened(WindowType.suitcaseOpening)));
+				game.Run(1.5f);
+				Assert.Matches("^0[34]:[0-5]\\d:[0-5]\\d$", game.Text("timeBonus/timeText"));
+				Assert.False(game.Find<TimeBonus>().readyObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TheDayQuestCountsTheNewWinningsAndPaysItsBricksOnce()
+		{
+			using (var game = LoggedIn())
+			{
+				Assert.Equal("0 / 600", game.Text("dailyQuest/progressText"));
+				var anna = game.Server.FindPlayer("b_anna");
+				anna.Wins += 700;
+				SolvoTix.CSingleton<TCPConnection>.Instance.UserInfoHit();
+				Assert.True(game.RunUntil(() => game.Text("dailyQuest/progressText") == "600 / 600"));
+				Assert.True(game.RunUntil(() => anna.Bricks == 65));
+				anna.Wins += 100;
+				SolvoTix.CSingleton<TCPConnection>.Instance.UserInfoHit();
+				game.Run(5f);
+				Assert.Equal(65, anna.Bricks);
+			}
+		}
+
+		[Fact]
+		public void TheTabsSwitchBetweenShopCardsCasinosMessagesAndSettings()
+		{
+			using (var game = LoggedIn())
+			{
+				var tabs = game.Find<WindowBookmarks>();
+				Assert.True(tabs.ClosedBookmarks());
+				Assert.True(game.Click("buttonsToggle0/uiItem"));
+				game.Run(1f);
+				Assert.True(tabs.bookmarks[0].gameObject.activeSelf);
+				Assert.Equal(Bookmarks.shop, GameManagerStatics.actualBookmark);
+				Assert.False(tabs.ClosedBookmarks());
+
+				Assert.True(game.Click("buttonsToggle4/uiItem"));
+				Assert.False(game.Click("buttonsToggle4/uiItem"));
+				game.Run(1f);
+				Assert.False(tabs.bookmarks[0].gameObject.activeSelf);
+				Assert.True(tabs.bookmarks[4].gameObject.activeSelf);
+
+				Assert.True(game.Click("buttonsToggle2/uiItem"));
+				game.Run(1f);
+				Assert.False(tabs.bookmarks[4].gameObject.activeSelf);
+				Assert.True(tabs.ClosedBookmarks());
+				Assert.Equal(Bookmarks.casinos, GameManagerStatics.actualBookmark);
+			}
+		}
+
+		[Fact]
+		public void TheProfileShowsMedalsTheRankChangeSinceYesterdayAndTheNextLevelsReward()
+		{
+			string yesterday = DateTime.Now.Date.AddDays(-1).ToBinary().ToString();
+			using (var game = LoggedIn("lastBaseRank", "5", "lastRankPosition", "3", "lastBaseRankDate", yesterday))
+			{
+				game.Run(2f);
+				Assert.True(game.Click("playerProfileButton"));
+				Assert.True(game.RunUntil(() => game.Text("profileMenu/rankText") != "Wait..."));
+				Assert.Equal("1x", game.Text("profileMenu/goldText"));
+				Assert.Equal("2x", game.Text("profileMenu/bronzeText"));
+				Assert.Equal("1 ^c0f0f(+2)", game.Text("profileMenu/rankText"));
+				Assert.Equal("Wooden suitcase", game.Text("items0/infoText"));
+			}
+		}
+
+		[Fact]
+		public void ANewLevelsRewardIsClaimedFromTheServerAndShown()
+		{
+			using (var game = LoggedIn("newLevelBonus", "1"))
+			{
+				Assert.True(game.RunUntil(() => game.Text("newLevel/ribbonText") != null));
+				Assert.Equal("Level 2", game.Text("newLevel/ribbonText"));
+				Assert.Equal("Wooden suitcase", game.Text("newLevel/items0/infoText"));
+				Assert.True(game.RunUntil(() => game.Server.FindPlayer("b_anna").LBonus == 2));
+				Assert.True(game.Click("newLevel/okButton"));
+				Assert.True(game.RunUntil(() => game.Find<Windows>().WindowType != WindowType.newLevel));
+			}
+		}
+
+		[Fact]
+		public void SettingsChangeAndKeepTheLanguageKeepTheSoundAndOpenTheLinks()
+		{
+			string folder;
+			using (var game = LoggedIn("settings_sounds", "0"))
+			{
+				folder = game.DataFolder;
+				Assert.Equal(0f, AudioListener.volume);
+				game.Click("buttonsToggle4/uiItem");
+				game.Run(1f);
+				var output = new StringWriter();
+				TextWriter console = Console.Out;
+				Console.SetOut(output);
+				try
+				{
+					Assert.True(game.Click("settings/helpButton"));
+				}
+				finally
+				{
+					Console.SetOut(console);
+				}
+				Assert.Contains("OpenURL: http://127.0.0.1:47101/bravilin", output.ToString());
+
+				Assert.True(game.Click("languages/cs"));
+				Assert.Equal("cs", SolvoTix.CSingleton<SolvoTix.CTranslation>.Instance.CurrentLanguage);
+			}
+			using (var game = new Game(folder))
+			{
+				Assert.True(game.RunUntil(() => game.Text("LevelSelectController/levelText") == "Úroveň 3"));
+				Assert.Equal(0f, AudioListener.volume);
+			}
+		}
+
+		[Fact]
+		public void DialogsRunEachCallbackOnceAndANewVersionWaitsForTheUpdate()
+		{
+			using (var game = LoggedIn())
+			{
+				game.Run(2f);
+				var windows = game.Find<Windows>();
+				int ok = 0, cancel = 0;
+				windows.ShowDialog("Title", "Message", DialogVindow.DialogVindowMode.okCancel, () => ok++, () => cancel++);
+				game.Run(1f);
+				Assert.Equal("Message", game.Text("dialog/message"));
+				Assert.True(game.Click("dialog/cancelButton"));
+				Assert.False(game.Click("dialog/cancelButton"));
+				game.Run(1f);
+				Assert.False(windows.WindowOpened());
+				windows.ShowDialog("Title", "Only OK", DialogVindow.DialogVindowMode.ok, () => ok++);
+				game.Run(1f);
+				Assert.False(game.Click("dialog/cancelButton"));
+				Assert.True(game.Click("dialog/okButton"));
+				Assert.False(game.Click("dialog/okButton"));
+				Assert.Equal(1, ok);
+				Assert.Equal(1, cancel);
+
+				game.Run(1f);
+				typeof(GameServer.Server).GetField("version", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(game.Server, "2.0");
+				SolvoTix.CSingleton<TCPConnection>.Instance.WelcomeHit();
+				Assert.True(game.RunUntil(() => windows.WindowOpened(WindowType.newVersion)));
+				Assert.False(game.Find<GameManager>().VersionOK);
+			}
+		}
+	}
+}

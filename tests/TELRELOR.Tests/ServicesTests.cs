@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Assets.SimpleAndroidNotifications;
+using GameAnalyticsSDK;
+using UnityEngine;
+using Xunit;
+
+namespace TELRELOR.Tests
+{
+	/// <summary>Ads, cross-promotion, Facebook, notifications and analytics, on their stand-ins.</summary>
+	[Collection("engine")]
+	public class ServicesTests
+	{
+		static string Prefs(params string[] prefs)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs>" + string.Concat(Enumerable.Range(0, prefs.Length / 2)
+				.Select(i => "<pref key=\"" + prefs[2 * i] + "\">" + prefs[2 * i + 1] + "</pref>")) + "</prefs>");
+			return folder;
+		}
+
+		/// <summary>The seeded player Anna (level 3) past the tutorial, with these prefs too.</summary>
+		static string Anna(params string[] prefs)
+		{
+			return Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray());
+		}
+
+		static int Interstitials()
+		{
+			return GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=Category_AdMob"));
+		}
+
+		/// <summary>Into the first casino and back out to the street, where the lobby checks for an ad.</summary>
+		static void InAndOut(Game game)
+		{
+			Assert.True(game.Click("casinos0/uiItem"));
+			game.Run(2);
+			Assert.True(game.Click("goWelcomeButton"));
+			game.Run(2);
+		}
+
+		[Fact]
+		public void AnInterstitialShowsAtTheServersMinimalLevelAfterItsCoolDownAndNeverToASpender()
+		{
+			using (var game = new Game(Anna()))
+			{
+				game.Server.MinimalSecondsBetweenAds = 2;
+				Assert.True(game.RunUntil(() => AdManager.Instance.MinimalSecondsBetweenAds == 2, 10));
+				int shown = Interstitials();
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+				Assert.Contains(GameAnalytics.Events.ToList(), e => e.StartsWith("adImpression userID=b_anna userLevel=3 source=Interstitial"));
+
+				game.Server.AdsMinimalLevel = 4;
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+				Assert.True(game.RunUntil(() => AdManager.Instance.AdsMinimalLevel == 4, 10));
+				Thread.Sleep(2100);
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+
+				game.Server.AdsMinimalLevel = 3;
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+				Assert.True(game.RunUntil(() => AdManager.Instance.AdsMinimalLevel == 3, 10));
+				InAndOut(game);
+				Assert.Equal(shown + 2, Interstitials());
+			}
+			using (var game = new Game(Anna("gs_CREDITS_BUY_MONEY", "20")))
+			{
+				game.Server.MinimalSecondsBetweenAds = 0;
+				Assert.True(game.RunUntil(() => AdManager.Instance.MinimalSecondsBetweenAds == 0, 10));
+				int shown = Interstitials();
+				InAndOut(game);
+				InAndOut(game);
+				Assert.Equal(shown, Interstitials());
+			}
+		}
+
+		[Fact]
+		public void TheShopsRewardedVideoPaysBricksWhenItFinishesAndNotWhenItFails()
+		{
+			Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", "fail");
+			try
+			{
+				using (var game = new Game(Anna()))
+				{
+					Assert.True(game.RunUntil(() => game.Text("LevelSelectController/actualBrickText") == "60", 10));
+					Assert.True(game.Click("buttonsToggle0/uiItem"));
+					game.Run(3);
+					Assert.False(game.Click("rewardedVideoShop/buttonRewShop"));
+					Assert.Equal(60, game.Server.FindPlayer("b_anna").Bricks);
+
+					// A failed load is asked again 20 seconds later.
+					Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", null);
+					game.Run(22);
+					Assert.True(game.Click("rewardedVideoShop/buttonRewShop"));
+					Assert.True(game.RunUntil(() => game.Text("LevelSelectController/actualBrickText") == "61", 10));
+					Assert.Equal(61, game.Server.FindPlayer("b_anna").Bricks);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", null);
+			}
+		}
+
+		[Fact]
+		public void FacebookLogInSetsThePlayerAndPictureLogOutClearsThePictureAndAFailedLogInOffersItAgain()
+		{
+			string user = Environment.GetEnvironmentVariable("TELRELOR_FACEBOOK_USER");
+			try
+			{
+				// Past the tutorial with no account yet: the login window comes up.
+				using (var game = new Game(Prefs("secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1", "firstCasinosAnimationShown", "1")))
+				{
+					Window login = game.Find<Windows>().loginWindow;
+					Assert.True(game.RunUntil(() => login.gameObject.activeInHierarchy, 10));
+					Environment.SetEnvironmentVariable("TELRELOR_FACEBOOK_USER", "");
+					Assert.True(game.Click("loginWindow/fcbLoginButton"));
+					game.Run(1);
+					Assert.Equal("", (string)GameManager.Instance.UserId);
+					Assert.True(login.fcbLoginButton.gameObject.activeSelf && login.fcbLoginButton.enabled);
+					Assert.False(login.fcbLogoutButton.gameObject.activeSelf);
+
+					Environment.SetEnvironmentVariable("TELRELOR_FACEBOOK_USER", "Ema Novak");
+					Assert.True(game.Click("loginWindow/fcbLoginButton"));
+					game.Run(1);
+					Assert.Equal("Ema Novak", game.Text("loginWindow/fcbPlayerName"));
+					Assert.Equal("Ema Novak", (string)GameManager.Instance.PlayerName);
+					string id = null;
+					Prime31.Facebook.instance.getMe((e, me) => id = me.id);
+					Assert.Equal("f_" + id, (string)GameManager.Instance.UserId);
+					Assert.True(login.fcbPicture.gameObject.activeSelf && login.fcbPicture.texture != null);
+					Assert.False(login.fcbGuestPicture.activeSelf);
+					Assert.False(login.fcbLoginButton.gameObject.activeSelf);
+
+					Assert.True(game.Click("loginWindow/fcbLogoutButton"));
+					game.Run(1);
+					Assert.False(login.fcbPicture.gameObject.activeSelf);
+					Assert.True(login.fcbGuestPicture.activeSelf);
+					Assert.True(login.fcbLoginButton.gameObject.activeSelf);
+					Assert.False(File.Exists(Path.Combine(game.DataFolder, "profileImage.png")));
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TELRELOR_FACEBOOK_USER", user);
+			}
+		}
+
+		[Fact]
+		public void RemindersAreScheduledWhenTheSettingIsOnAndCancelledWhenItIsOff()
+		{
+			using (var game = new Game(Anna()))
+			{
+				game.Run(1);
+				Assert.Equal(new[] { 5, 7, 15 }, NotificationManager.Scheduled.Select(n => (int)n.Delay.TotalDays).OrderBy(d => d));
+				Utils.SetBoolPref("settings_notifications", false);
+				game.Find<LevelSelectController>().InitNotifications();
+				Assert.Empty(NotificationManager.Scheduled);
+				Notifications.SetBonusNotifications();
+				Assert.Empty(NotificationManager.Scheduled);
+			}
+		}
+	}
+}

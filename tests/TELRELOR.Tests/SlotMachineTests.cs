@@ -1,0 +1,219 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace TELRELOR.Tests
+{
+	/// <summary>The slot machine, played from a tournament tile of the lobby.</summary>
+	[Collection("engine")]
+	public class SlotMachineTests
+	{
+		/// <summary>As a tournament tile does: the tournament's values, then the game scene.</summary>
+		static Machine EnterMachine(Game game, int chips, int machine = 1)
+		{
+			game.Run(2);
+			GameManagerStatics.machineAssetToLoad = machine;
+			GameManagerStatics.tournamentId = game.Server.tournaments.First(t => t.AutomatId == 1).Id;
+			GameManagerStatics.tournamentChips = chips;
+			GameManagerStatics.tournamentMachineId = machine;
+			GameManagerStatics.tournamentMaxBet = 250;
+			GameManagerStatics.tournamentBoosts = "1,2,3,11,12,";
+			Utils.LoadTELRELORLevel("game");
+			Assert.True(game.RunUntil(() => game.Find<Machine>() != null && game.Text("Machine/creditsText") != null, 20));
+			game.Run(2);
+			return game.Find<Machine>();
+		}
+
+		static int Number(string text)
+		{
+			return int.Parse(text.Replace(",", "").Replace("+", ""));
+		}
+
+		/// <summary>The reels as shown, row by row, and what the first five pay lines pay on them by the machines file.</summary>
+		static int ScreenWin(Game game, int bet)
+		{
+			XElement items = XDocument.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "machines.xml")).Root.Element("items");
+			var symbols = items.Elements("item").ToDictionary(x => (string)x.Attribute("sprite"), x => ((string)x.Attribute("symbol"))[0]);
+			var pays = items.Elements("item").ToDictionary(x => ((string)x.Attribute("symbol"))[0], x => ((string)x.Attribute("win") ?? "0,0,0,0,0,0").Split(',').Select(int.Parse).ToArray());
+			var shown = Example.Program.Screen();
+			char[,] reels = new char[3, 5];
+			for (int i = 0; i < 15; i++)
+			{
+				string line = shown.Single(l => l.StartsWith("Machine/slots" + i + " ["));
+				reels[i % 3, i / 3] = symbols[line.Substring(line.IndexOf('[') + 1).TrimEnd(']')];
+			}
+			int[][] lines = { new[] { 1, 1, 1, 1, 1 }, new[] { 0, 0, 0, 0, 0 }, new[] { 2, 2, 2, 2, 2 }, new[] { 0, 1, 2, 1, 0 }, new[] { 2, 1, 0, 1, 2 } };
+			int win = 0;
+			foreach (int[] l in lines)
+			{
+				string s = new string(Enumerable.Range(0, 5).Select(r => reels[l[r], r]).ToArray());
+				int best = 0;
+				for (int i = 0; i < 5; i++)
+				{
+					char symbol = 'W';
+					int n = 0;
+					for (int j = i; j < 5 && (s[j] == 'W' || s[j] == symbol || (symbol == 'W' && s[j] != 'G')); j++, n++)
+					{
+						symbol = s[j] == 'W' ? symbol : s[j];
+					}
+					best = Math.Max(best, pays[symbol][n] * bet);
+				}
+				win += best;
+			}
+			return win;
+		}
+
+		static int Credits(Game game)
+		{
+			return Number(game.Text("Machine/creditsText"));
+		}
+
+		[Fact]
+		public void ATapSpinsForTheBetPaysTheLinesOnTheReelsAndAWinCanGoToTheRiskGame()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 1000);
+				Assert.True(game.Click("plusButton"));
+				Assert.True(game.Click("plusButton"));
+				Assert.Equal("+5", game.Text("InfoPanel/betTextMesh"));
+				UnityEngine.Random.InitState(7);
+				int chips = 1000, win = 0;
+				for (int spin = 0; spin < 15 && win == 0; spin++)
+				{
+					Assert.True(game.Click("spinButton"));
+					Assert.Equal(chips - 5, Credits(game));
+					game.Run(8);
+					win = ScreenWin(game, 5);
+					chips += win - 5;
+					Assert.Equal(chips, Credits(game));
+					Assert.Equal(win, Number(game.Text("Machine/winText")));
+				}
+				Assert.NotEqual(0, win);
+
+				Assert.True(game.Click("riskButton"));
+				game.Run(1);
+				Assert.Equal(chips - win, Credits(game));
+				Assert.True(game.Click("riskGame/takeButton"));
+				game.Run(2);
+				Assert.Null(game.Find<RiskGame>());
+				Assert.Equal(chips, Credits(game));
+			}
+		}
+
+		[Fact]
+		public void TheBetStepsWithinItsBoundsAndSpinsOnlyWhenThePlayerCanPay()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 30);
+				foreach (string bet in new[] { "+2", "+5", "+10", "+20", "+25" })
+				{
+					Assert.True(game.Click("plusButton"));
+					Assert.Equal(bet, game.Text("InfoPanel/betTextMesh"));
+				}
+				Assert.True(game.Click("plusButton"));
+				Assert.Equal("+50", game.Text("InfoPanel/betTextMesh"));
+				Assert.Contains("InfoPanel/spinButton [Btn_Spin_D]", Example.Program.Screen());
+				Assert.False(game.Click("spinButton"));
+				for (int i = 0; i < 4; i++)
+				{
+					Assert.True(game.Click("plusButton"));
+				}
+				Assert.Equal("+250", game.Text("InfoPanel/betTextMesh"));
+				Assert.False(game.Click("plusButton"));
+				for (int i = 0; i < 10; i++)
+				{
+					Assert.True(game.Click("minusButton"));
+				}
+				Assert.Equal("+1", game.Text("InfoPanel/betTextMesh"));
+				Assert.Contains("InfoPanel/spinButton [Btn_Spin]", Example.Program.Screen());
+
+				// Minus at the lowest bet wraps to the highest, which the chips do not cover.
+				Assert.True(game.Click("minusButton"));
+				Assert.Equal("+250", game.Text("InfoPanel/betTextMesh"));
+				Assert.True(game.Click("spinButton"));
+				game.Run(1);
+				Assert.Equal(30, Credits(game));
+				Assert.True(game.Find<NeedChipsBubble>().gameObject.activeSelf);
+			}
+		}
+
+		static void Hold(Game game)
+		{
+			tk2dUIItem spin = game.Find<InfoPanel>().spinButton.UIItem;
+			Assert.True(spin.SimulateDown());
+			game.Run(1.1f);
+			spin.SimulateUp();
+			game.Run(0.5f);
+		}
+
+		[Fact]
+		public void AutoSpinPlaysTheChosenRoundsAndStopsWhenAWindowOpensOrTheChipsRunOut()
+		{
+			using (var game = new Game())
+			{
+				Machine machine = EnterMachine(game, 100);
+				UnityEngine.Random.InitState(3);
+				Hold(game);
+				Assert.Equal(100, Credits(game));
+				Assert.True(game.Click("roundButtons0"));
+				int rounds = 0, won = 0;
+				string remaining = game.Text("spinButton/remainingTextMesh");
+				Assert.True(game.RunUntil(() =>
+				{
+					string now = game.Text("spinButton/remainingTextMesh");
+					if (now != remaining)
+					{
+						remaining = now;
+						rounds++;
+						won += Number(game.Text("Machine/winText"));
+					}
+					return !machine.autoSpin;
+				}, 120));
+				Assert.Equal(10, rounds);
+				Assert.Equal("0", remaining);
+				Assert.Equal(100 - 10 + won, Credits(game));
+
+				for (int i = 0; i < 5; i++)
+				{
+					Assert.True(game.Click("plusButton"));
+				}
+				Hold(game);
+				Assert.True(game.Click("roundButtons3"));
+				Assert.True(game.RunUntil(() => !machine.autoSpin, 300));
+				Assert.InRange(Credits(game), 1, 24);
+				Assert.True(game.Find<NeedChipsBubble>().gameObject.activeSelf);
+
+				for (int i = 0; i < 5; i++)
+				{
+					Assert.True(game.Click("minusButton"));
+				}
+				Hold(game);
+				Assert.True(game.Click("roundButtons1"));
+				game.Run(3);
+				Assert.True(game.Click("winTableButton"));
+				game.Run(3);
+				Assert.False(machine.autoSpin);
+				int chips = Credits(game);
+				game.Run(5);
+				Assert.Equal(chips, Credits(game));
+			}
+		}
+
+		[Fact]
+		public void HomeAsksAndThenGoesBackToTheLobby()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 1000);
+				Assert.True(game.Click("gameController/homeButton"));
+				game.Run(1);
+				Assert.True(game.Click("donePlaying/homeButton"));
+				Assert.True(game.RunUntil(() => game.Find<Machine>() == null && game.Text("LevelSelectController/levelText") != null, 20));
+			}
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using UnityEngine;
+using Xunit;
+
+namespace TELRELOR.Tests
+{
+	[Collection("engine")]
+	public class TutorialTests
+	{
+		/// <summary>A touch anywhere for one frame: it ends a clickEnd step.</summary>
+		static void Tap()
+		{
+			Input.touches = new[] { new Touch() };
+			EngineHost.Frame();
+			Input.touches = new Touch[0];
+		}
+
+		static bool ShowsStep(Game game, string id)
+		{
+			return game.RunUntil(() => game.Find<Tutorial>() != null && game.Find<Tutorial>().IsActive && GameManagerStatics.tutorialActiveId == id, 15);
+		}
+
+		/// <summary>From the street, the tutorial casino's tile starts its tournament, played to the end and home again.</summary>
+		static void PlayTutorialCasino(Game game, string tournamentId)
+		{
+			Assert.True(game.Click("tutorialCasinoButton"));
+			game.Run(2);
+			Assert.True(game.Click("machineTutorial/goButton"));
+			Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));
+			Assert.True(GameManagerStatics.tutorialGame);
+			Assert.Equal(tournamentId, (string)GameManagerStatics.tournamentId);
+			Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null && !LoadingController.LoadingVisible, 200));
+			game.Run(2);
+		}
+
+		[Fact]
+		public void ANewPlayersTutorialStepsShowInTheLobbyAndTheGameAndADoneStepStaysDone()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(ShowsStep(game, "tut_casino01"));
+				game.Run(1);
+				var tutorial = game.Find<Tutorial>();
+				Assert.Equal("Tap the casino to play your first tournament!", game.Text("Tutorial/tutText"));
+				Assert.True(tutorial.arrow.gameObject.activeSelf && tutorial.shade.gameObject.activeSelf && tutorial.queen.gameObject.activeSelf);
+				Assert.True(tutorial.spotlight.activeSelf && tutorial.finger.activeSelf);
+				Assert.Equal(1 << LayerMask.NameToLayer("tutorial"), Camera.main.GetComponent<tk2dUICamera>().FilteredMask.value);
+
+				Tap();
+				Assert.False(tutorial.IsActive);
+				Assert.True(Storage.GetBool("tut_tut_casino01", false));
+				game.Run(2);
+				Assert.False(tutorial.IsActive);
+
+				Assert.True(game.Click("tutorialCasinoButton"));
+				game.Run(2);
+				Assert.True(game.Click("machineTutorial/goButton"));
+				Assert.True(ShowsStep(game, "tut_players"));
+				Assert.Equal("These are your rivals. Win more than them!", game.Text("Tutorial/tutText"));
+				Tap();
+				Assert.True(ShowsStep(game, "tut_winIcon"));
+				Assert.True(Storage.GetBool("tut_tut_players", false));
+			}
+		}
+
+		[Fact]
+		public void TheTutorialCasinosTournamentsKeepTheirRewardsAndPassingBothEndsTheTutorialsLobby()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(ShowsStep(game, "tut_casino01"));
+				Tap();
+				PlayTutorialCasino(game, "00001");
+				var gm = SolvoTix.CSingleton<GameManager>.Instance;
+				Assert.True(gm.FirstTutorialCasinoPass);
+				Assert.False(gm.SecondTutorialCasinoPass);
+				Assert.Equal("tut_casino02", game.Find<LevelSelectController>().tutorialCasinoButton.tag);
+				Assert.Equal("Unlocks at level 5.", game.Text("casinos1/lockText"));
+				Assert.Equal("11,000", game.Text("LevelSelectController/actualDollarsText"));
+				Assert.Equal("2|101|11000|35|0|1:1:1,3:1:1,4:1:1,6:1:1", Storage.GetString("tutorialGameValues", null));
+
+				PlayTutorialCasino(game, "00002");
+				Assert.True(gm.SecondTutorialCasinoPass);
+				Assert.Equal("2|201|12000|35|0|1:1:1,3:1:1,4:1:1,6:1:1", Storage.GetString("tutorialGameValues", null));
+				Assert.True(game.Find<Windows>().loginWindow.gameObject.activeSelf);
+			}
+		}
+	}
+}
