@@ -364,9 +364,9 @@ namespace Example
 			((tk2dUIToggleButton)((Array)Get(tabs, "buttonsToggle")).GetValue(2)).IsOn = true;
 			((GameObject)Get(tabs, "toolbarDownCover")).SetActive(false);
 			// The shop's pages: the day's cards, the suitcases (the page's items show myCasino's suitcases 2, 1, 0), dollars,
-			// and the brick packs with the video for bricks.
+			// and the brick packs (the video for bricks is the shop's one rewardedVideoShop above).
 			var shopPages = (GameObject[])Get((Component)Get(tabs, "shopWindow"), "shopPages");
-			string[] pageParts = { "CardsPage", "SuitcasePage", null, "RewardedVideoShop" };
+			string[] pageParts = { "CardsPage", "SuitcasePage", null, null };
 			for (int i = 0; i < shopPages.Length; i++)
 			{
 				shopPages[i].AddComponent(GameType("AlphaHelper"));
@@ -422,7 +422,12 @@ namespace Example
 			((Component)Get((Component)toggles.GetValue(2), "uiItem")).gameObject.tag = "tut_GoCasinos";
 			((Component)Get((Component)toggles.GetValue(1), "uiItem")).gameObject.tag = "tut_MyBoosts";
 			// The login window signs in with Facebook.
-			Set((Component)Get(shared[0], "loginWindow"), "facebookIntegration", true);
+			var login = (Component)Get(shared[0], "loginWindow");
+			Set(login, "facebookIntegration", true);
+			// Its close button hides it, as the prefab wires it (tk2dUIItem's message to HideWindow).
+			var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = ((Component)Get(login, "fcbLoginButton")).gameObject.layer };
+			close.transform.SetParent(login.transform, false);
+			close.GetComponent<tk2dUIItem>().OnClick += () => login.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(login, null);
 			HideWindows(roots);
 			((Component)pages.GetValue(2)).gameObject.SetActive(true);
 			// The casino inside waits hidden until a casino is opened.
@@ -455,14 +460,40 @@ namespace Example
 				Root(roots, "Tutorial", layer: "tutorial"),
 			};
 			Root(roots, "WinBonusEffect", "winBonusEffect", tag: "winBonusEffect");
-			var builder = Prefabs(shared.ToArray()).Use("Windows.donePlaying", GameType("DonePlaying"));
+			// The free bonus game's video button stands beside the machine.
+			Root(roots, "RewardedVideoAdBonusGame");
+			var builder = Prefabs(shared.ToArray()).Use("Windows.donePlaying", GameType("DonePlaying"))
+				.ListCount("TournamentGame.players", 6).ListCount("BoostMenu.buttons", 5).ListCount("BoostMenu.icons", 5).ListCount("BoostMenu.timeTexts", 5)
+				.ListCount("SmileysMenu.smileys", 6);
 			foreach (GameObject go in roots)
 			{
 				builder.Fill(go);
 			}
+			// Each smiley of the menu is a SmileyAction button for its id.
+			Component smileysMenu = (Component)Get(shared[1], "smileysMenu");
+			var smileys = (System.Collections.IList)Get(smileysMenu, "smileys");
+			for (int i = 0; i < smileys.Count; i++)
+			{
+				Component smiley = ((Component)smileys[i]).gameObject.AddComponent(GameType("SmileyAction"));
+				Set(smiley, "smileyId", i);
+				Set(smiley, "smileyMenu", smileysMenu);
+				builder.Fill(smiley, 0);
+			}
 			// The tutorial's targets: the players' standings and the win.
 			((GameObject)Get(shared[3], "chipsValue")).tag = "tut_players";
 			((Component)Get(shared[2], "winText")).gameObject.tag = "tut_winIcon";
+			// The pay table holds its symbols page; it and the mega win close on a button that sends the window HideWindow.
+			var winTablePage = new GameObject("winTableSymbols");
+			winTablePage.transform.SetParent(((Component)Get(shared[0], "winTable")).transform, false);
+			winTablePage.AddComponent(GameType("WinTableSymbols"));
+			builder.Fill(winTablePage);
+			foreach (string name in new[] { "winTable", "megaWin" })
+			{
+				var window = (Component)Get(shared[0], name);
+				var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem));
+				close.transform.SetParent(window.transform, false);
+				close.GetComponent<tk2dUIItem>().OnClick += () => window.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(window, null);
+			}
 			HideWindows(roots);
 			Activate(null, roots);
 		}

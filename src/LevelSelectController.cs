@@ -888,7 +888,7 @@ namespace TELRELOR
 					bool adWanted = true;
 					if (tutorial != null)
 					{
-						if (!tutorial.IsActive)
+						if (tutorial.IsActive)
 						{
 							adWanted = false;
 						}

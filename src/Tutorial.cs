@@ -188,7 +188,7 @@ namespace TELRELOR
         {
             if (!string.IsNullOrEmpty(this.activeTutInfo.firstPass))
             {
-                FirstPass.SendEvent(this.activeTutInfo.firstPass);
+                FirstPass.SendEvent((FirstPass.Events)Enum.Parse(typeof(FirstPass.Events), this.activeTutInfo.firstPass));
             }
         }
 

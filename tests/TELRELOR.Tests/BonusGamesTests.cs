@@ -163,7 +163,7 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void TheTombClimbsRowByRowUntilTheHeartsAreLostAndCreditsTheRowReached()
+		public void TheTombClimbsRowByRowUntilTheHeartsAreLostOrTheTopIsReachedAndCreditsTheRowReached()
 		{
 			using (var game = new Game())
 			{
@@ -171,7 +171,7 @@ namespace TELRELOR.Tests
 				Assert.Equal("+20", game.Text("rows/row1/rightText"));
 				Assert.Equal("+200", game.Text("rows/row10/rightText"));
 				int rows = 0, hearts = 3;
-				for (int pick = 0; hearts > 0; pick++)
+				for (int pick = 0; hearts > 0 && rows < 10; pick++)
 				{
 					Assert.True(game.Click(pick % 2 == 0 ? "leftButton" : "rightButton"));
 					game.Run(5);
@@ -185,7 +185,22 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void TheVampireRedrawsThePrizeFiveTimesAndTakeCreditsIt()
+		public void ThreeBonusSymbolsOfASpinOpenTheMachinesBonusGame()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 1);
+				// Seed 72 draws three G.
+				UnityEngine.Random.InitState(72);
+				Assert.True(game.Click("spinButton"));
+				Assert.True(game.RunUntil(() => game.Find<BonusGameWheel>() != null, 10));
+				Assert.Equal(3, Example.Program.Screen().Count(l => l.StartsWith("Machine/slots") && l.EndsWith("[item_bonus]")));
+			}
+		}
+
+		/// <summary>The vampire's machine sends a bonus win to the risk game.</summary>
+		[Fact]
+		public void TheVampireRedrawsThePrizeFiveTimesAndTakeSendsItToTheRiskGame()
 		{
 			using (var game = new Game())
 			{
@@ -203,6 +218,10 @@ namespace TELRELOR.Tests
 				Assert.True(game.Click("takeButton"));
 				game.Run(5);
 				Assert.Null(game.Find<BonusGameVampireTip>());
+				Assert.Equal(1000, Credits(game));
+				Assert.Equal(prize, Number(game.Text("riskGame/winText")));
+				Assert.True(game.Click("riskGame/takeButton"));
+				game.Run(2);
 				Assert.Equal(1000 + prize, Credits(game));
 			}
 		}

@@ -167,5 +167,29 @@ namespace TELRELOR.Tests
 				Assert.Empty(NotificationManager.Scheduled);
 			}
 		}
+
+		[Fact]
+		public void AFirstProgressEventGoesOnceForANewInstall()
+		{
+			string folder = Prefs();
+			for (int start = 0; start < 2; start++)
+			{
+				// The first tournament left unplayed: the next start shows its step again.
+				using (var game = new Game(folder))
+				{
+					Assert.True(game.RunUntil(() => GameManagerStatics.tutorialActiveId == "tut_casino01", 15));
+					int sent = FirstPassHits();
+					Input.touches = new[] { new Touch() };
+					EngineHost.Frame();
+					Input.touches = new Touch[0];
+					Assert.Equal(start == 0 ? sent + 1 : sent, FirstPassHits());
+				}
+			}
+		}
+
+		static int FirstPassHits()
+		{
+			return GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass action=Login"));
+		}
 	}
 }

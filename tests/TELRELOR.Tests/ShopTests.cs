@@ -14,15 +14,20 @@ namespace TELRELOR.Tests
 	public class ShopTests
 	{
 		/// <summary>A new player (level 1, 10,000 dollars, 35 bricks) past the tutorial, logged in.</summary>
-		static Game LoggedIn()
+		internal static Game LoggedIn(string folder = null, Action<Game> beforeLogin = null)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs><pref key=\"userId\">shopper</pref><pref key=\"playerName\">Me</pref>" +
-				"<pref key=\"secondTutorialCasinoPass\">1</pref><pref key=\"firstTutorialCasinoPass\">1</pref><pref key=\"firstCasinosAnimationShown\">1</pref></prefs>");
+			if (folder == null)
+			{
+				folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs><pref key=\"userId\">shopper</pref><pref key=\"playerName\">Me</pref>" +
+					"<pref key=\"secondTutorialCasinoPass\">1</pref><pref key=\"firstTutorialCasinoPass\">1</pref><pref key=\"firstCasinosAnimationShown\">1</pref></prefs>");
+			}
 			var game = new Game(folder);
-			game.Server.players["shopper"] = new Player { Uid = "shopper", Name = "Me", Wins = 1, Dollars = 10000, Bricks = 35 };
-			Assert.True(game.RunUntil(() => GameManager.Instance.ActualBricks == 35));
+			game.Server.players["shopper"] = new Player { Uid = "shopper", Name = "Me", Wins = 1, Dollars = 10000, Bricks = 35, DailyBoosts = "1;1700000000;3:7" };
+			if (beforeLogin != null)
+				beforeLogin(game);
+			Assert.True(game.RunUntil(() => GameManager.Instance.ActualBricks == game.Server.players["shopper"].Bricks));
 			game.Run(1);
 			return game;
 		}
@@ -93,7 +98,7 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void ASuitcaseShowsItsContentsAndIsBoughtForBricks()
+		public void ASuitcaseIsBoughtForBricksAndOpensItemByItemCreditingTheServer()
 		{
 			using (var game = LoggedIn())
 			{
@@ -105,9 +110,87 @@ namespace TELRELOR.Tests
 				game.Run(1);
 				Assert.Equal("+1,500 - +3,000", game.Text("shopInfoSuitcasePage/dollarsSuitcase"));
 				Assert.Equal("2 - 5", game.Text("shopInfoSuitcasePage/bricksSuitcase"));
+				int cardsBefore = GameManager.Instance.boosts.items.Values.Where(b => b.ActivatedCard).Sum(b => (int)b.ActualLevelProgress);
 				Assert.True(game.Click("buySuitcase"));
 				Assert.True(game.RunUntil(() => Me(game).Bricks == 20));
 				Assert.Matches("^0;[0-9]+;3;15;1$", Me(game).Actions.Last());
+
+				// The large suitcase opens: dollars (1,500-3,000 at level 1), maybe 2-5 bricks, then its cards, one per click.
+				var shown = new System.Collections.Generic.List<string>();
+				Windows windows = game.Find<Windows>();
+				Assert.True(game.RunUntil(() => windows.WindowObject is SuitcaseOpening));
+				while (game.RunUntil(() => !string.IsNullOrEmpty(game.Text("suitcaseOpening/title")) || windows.WindowObject == null) && windows.WindowObject != null)
+				{
+					game.Run(1.5f);
+					shown.Add(game.Text("suitcaseOpening/title") + " " + game.Text("suitcaseOpening/numberText"));
+					Assert.True(game.Click("suitcaseOpening/button"));
+					game.Run(0.5f);
+				}
+				int dollars = int.Parse(shown[0].Substring("Dollars ".Length).Replace(",", ""));
+				Assert.InRange(dollars, 1500, 3000);
+				int bricks = shown[1].StartsWith("Bricks ") ? int.Parse(shown[1].Substring("Bricks ".Length)) : 0;
+				Assert.True(bricks == 0 || bricks >= 2 && bricks <= 5);
+				int cards = shown.Skip(bricks == 0 ? 1 : 2).Sum(t => int.Parse(t.Substring(t.LastIndexOf(' ') + 1).TrimEnd('x')));
+				Assert.InRange(cards, 4, 8);
+				Assert.True(game.RunUntil(() => Me(game).Dollars == 10000 + dollars && Me(game).Bricks == 20 + bricks));
+				Assert.Equal(cardsBefore + cards, Me(game).Boosts2.Split(';')[1].Split(',').Sum(b => int.Parse(b.Split(':')[2])));
+				Assert.Equal((10000 + dollars).ToString("N0"), game.Text("actualDollarsText"));
+			}
+		}
+
+		[Fact]
+		public void TheDaysCardOfferIsBoughtForBricksOnce()
+		{
+			using (var game = LoggedIn())
+			{
+				Assert.True(game.Click("dollarsButton"));
+				game.Run(1);
+				Assert.True(game.Click("shopLeftButton"));
+				game.Run(1);
+				Assert.True(game.Click("shopLeftButton"));
+				game.Run(1);
+				Assert.True(game.Click("cards0/infoButton"));
+				game.Run(1);
+				Assert.Equal("+7", game.Text("shopInfoCardPage/priceCard"));
+				Assert.Equal("FAST SPINS", game.Text("shopInfoCardPage/nameCard"));
+				int progress = GameManager.Instance.boosts.items[BoostType.fastSpins].ActualLevelProgress;
+				Assert.True(game.Click("buyCard"));
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 28));
+				game.Run(1);
+				Assert.Equal(28, Me(game).Bricks);
+				Assert.Contains("3:1:" + (progress + 1), Me(game).Boosts2);
+				Assert.Matches("^0;[0-9]+;0;7;3$", Me(game).Actions.Single());
+			}
+		}
+
+		[Fact]
+		public void BrickPacksAreCreditedOnlyWhenPaidAndConfirmedTokensResentOnNextStart()
+		{
+			string folder;
+			using (var game = LoggedIn())
+			{
+				folder = game.DataFolder;
+				Assert.True(game.Click("bricksButton"));
+				game.Run(1);
+				Assert.True(game.Click("bricks_pack_2"));
+				game.Run(2);
+				Assert.Equal(35, Me(game).Bricks);
+				Assert.Equal("", PlayerPrefs.GetString("prch"));
+
+				Soomla.Store.SoomlaStore.TestMarkPaid("bricks_pack_2");
+				Assert.True(Program.Click("bricks_pack_2"));
+				game.Server.MarkPaid(PlayerPrefs.GetString("prch").Split('\n')[0], 0, 60);
+				Assert.True(game.RunUntil(() => game.Text("actualBrickText") == "95"));
+				Assert.Equal("", PlayerPrefs.GetString("prch"));
+
+				// Paid at the store, the game ends before the server is asked: the token is kept and sent by the next start.
+				Soomla.Store.SoomlaStore.TestMarkPaid("bricks_pack_1");
+				Assert.True(Program.Click("bricks_pack_1"));
+			}
+			using (var game = LoggedIn(folder, g => g.Server.MarkPaid(PlayerPrefs.GetString("prch").Split('\n')[0], 0, 10)))
+			{
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 45 && game.Text("actualBrickText") == "45"));
+				Assert.Equal("", PlayerPrefs.GetString("prch"));
 			}
 		}
 	}

@@ -104,6 +104,67 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
+		public void AWinIsCountedUpOnTheLineHighlightWithItsSoundAndThePayTableShowsTheMachinesSymbols()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 1000);
+				UnityEngine.Random.InitState(7);
+				int win = 0;
+				for (int spin = 0; spin < 15 && win == 0; spin++)
+				{
+					Assert.True(game.Click("spinButton"));
+					game.Run(8);
+					win = Number(game.Text("Machine/winText"));
+				}
+				Assert.Equal("+" + win, game.Text("lineWinHighlight/textMesh"));
+				Assert.Contains(game.Find<WinLinesSounds>().GetComponentsInChildren<AudioSource>(), s => s.isPlaying && (s.clip.name == "win" || s.clip.name == "wild"));
+
+				Assert.True(game.Click("winTableButton"));
+				game.Run(1);
+				var shown = Example.Program.Screen();
+				Assert.Contains(shown, l => l.EndsWith("winTableSymbols/bonusSprite [item_bonus]"));
+				Assert.Contains(shown, l => l.EndsWith("winTableSymbols/wildSprite [item_wild]"));
+				Assert.True(game.Click("winTable/closeButton"));
+				game.Run(1);
+				Assert.False(game.Find<Windows>().WindowOpened());
+			}
+		}
+
+		[Fact]
+		public void ThreeSpecialSymbolsStartTheMegaWinWhoseStopwatchDoublesTheWinsUntilItRunsOut()
+		{
+			using (var game = new Game())
+			{
+				Machine machine = EnterMachine(game, 1000);
+				// Seed 16 draws a winning screen with three M.
+				UnityEngine.Random.InitState(16);
+				Assert.True(game.Click("spinButton"));
+				game.Run(8);
+				Assert.Equal(3, Example.Program.Screen().Count(l => l.StartsWith("Machine/slots") && l.EndsWith("[item_special]")));
+				int win = Number(game.Text("Machine/winText"));
+				Assert.True(win > 0);
+				Assert.True(game.Find<Windows>().WindowOpened(WindowType.megaWin));
+				Assert.Equal("00:30", game.Text("stopWatch/timeText"));
+				Assert.True(game.Click("megaWin/closeButton"));
+				game.Run(1);
+
+				UnityEngine.Random.InitState(16);
+				Assert.True(game.Click("spinButton"));
+				game.Run(8);
+				Assert.Equal(2 * win, Number(game.Text("Machine/winText")));
+				Assert.False(game.Find<Windows>().WindowOpened());
+				Assert.Equal("00:" + (30 - 9), game.Text("stopWatch/timeText"));
+
+				Assert.True(game.RunUntil(() => !machine.stopWatch.gameObject.activeSelf, 30));
+				UnityEngine.Random.InitState(16);
+				Assert.True(game.Click("spinButton"));
+				game.Run(8);
+				Assert.Equal(win, Number(game.Text("Machine/winText")));
+			}
+		}
+
+		[Fact]
 		public void TheBetStepsWithinItsBoundsAndSpinsOnlyWhenThePlayerCanPay()
 		{
 			using (var game = new Game())

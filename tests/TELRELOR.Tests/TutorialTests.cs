@@ -82,6 +82,21 @@ namespace TELRELOR.Tests
 				Assert.True(gm.SecondTutorialCasinoPass);
 				Assert.Equal("2|201|12000|35|0|1:1:1,3:1:1,4:1:1,6:1:1", Storage.GetString("tutorialGameValues", null));
 				Assert.True(game.Find<Windows>().loginWindow.gameObject.activeSelf);
+
+				// Logging in registers the player and sends the kept rewards once; the street opens.
+				Assert.True(game.Click("loginWindow/fcbLoginButton"));
+				Assert.True(game.Click("loginWindow/closeButton"));
+				Assert.True(game.RunUntil(() => game.Text("LevelSelectController/actualDollarsText") == "11,500", 20));
+				var player = game.Server.FindPlayer(gm.UserId);
+				Assert.Equal(new[] { 201L, 11500L, 40L }, new[] { player.Wins, player.Dollars, player.Bricks });
+				Assert.Equal("1;1:1:1,3:1:1,4:2:0,6:1:1", player.Boosts2);
+				Assert.Equal("Level 1", game.Text("LevelSelectController/levelText"));
+				game.Server.DropConnections();
+				game.Run(5);
+				Assert.Equal(201L, player.Wins);
+				Assert.Equal("Unlocks at level 5.", game.Text("casinos1/lockText"));
+				Assert.True(game.Click("casinos0/uiItem"));
+				Assert.True(game.RunUntil(() => game.Find<Interier>() != null, 5));
 			}
 		}
 	}
