@@ -10,8 +10,9 @@ namespace TELRELOR
     /// <summary>
     /// The tournament's boost buttons, one for each id of GameManagerStatics.tournamentBoosts
     /// ("1,2,3,11,12,"; 0 is an empty place). A boost can be used when its card is activated, its
-    /// refresh time has passed, it is not on already, the player is not frozen and the game is not
-    /// over; an attack also needs another player. The first refresh of a new game is shortened by
+    /// refresh time has passed, it is not on already (an attack is never on for the sender: the same
+    /// attack received stays on the player), the player is not frozen and the game is not over; an
+    /// attack also needs another player. The first refresh of a new game is shortened by
     /// ConfigGame. An attack goes to the player just above (the first player attacks the second),
     /// to the server with the points ("attack", "target", "value"); refresh takes its seconds off
     /// the other refresh times; any other boost is applied to the player, and one of the time mode
@@ -144,7 +145,7 @@ namespace TELRELOR
 
             Boost boost = gm.boosts[bt];
             return boost.ActivatedCard && Time.time >= readyTimes[i] && tournamentGame.mePlayer != null
-                && !tournamentGame.TournamentDone && !tournamentGame.BoostActive(bt) && !tournamentGame.BoostActive(BoostType.freeze)
+                && !tournamentGame.TournamentDone && (boost.Attack || !tournamentGame.BoostActive(bt)) && !tournamentGame.BoostActive(BoostType.freeze)
                 && (!boost.Attack || GameManagerStatics.tutorialGame || (int)tournamentGame.UsersCount > 1);
         }
 

@@ -193,5 +193,71 @@ namespace TELRELOR.Tests
 				Assert.Equal("", PlayerPrefs.GetString("prch"));
 			}
 		}
+
+		[Fact]
+		public void TheShopsVideoRefusesAfterTheDaysLimitUntilANewDay()
+		{
+			using (var game = LoggedIn())
+			{
+				// Four of the day's five videos seen: the fifth is the last.
+				Storage.SetString("shopAds", "1|" + DateTime.Now + "|4");
+				Assert.True(game.Click("bricksButton"));
+				game.Run(3);
+				Assert.True(game.Click("rewardedVideoShop/buttonRewShop"));
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 36));
+				game.Run(3);
+				Assert.False(game.Click("rewardedVideoShop/buttonRewShop"));
+
+				// The count saved yesterday is dropped when the shop opens again.
+				Storage.SetString("shopAds", "1|" + DateTime.Now.AddDays(-1) + "|5");
+				Assert.True(game.Click("buttonsToggle2/uiItem"));
+				game.Run(1);
+				Assert.True(game.Click("bricksButton"));
+				game.Run(3);
+				Assert.True(game.Click("rewardedVideoShop/buttonRewShop"));
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 37));
+			}
+		}
+
+		[Fact]
+		public void TheBuyBricksWindowOffersARunningUnboughtHotDealFirstWhichPaidCreditsBricksAndSpins()
+		{
+			using (var game = LoggedIn())
+			{
+				// The first connection started a deal; one started 61 minutes ago is over and the packs show.
+				Windows windows = game.Find<Windows>();
+				DateTime start = GameManager.Instance.StartHotDealTime;
+				GameManager.Instance.StartHotDealTime = start.AddMinutes(-61);
+				windows.ShowBuyBrickWindow(null);
+				game.Run(1);
+				Assert.Null(game.Text("hotDealMenu/spinsText"));
+				Assert.Equal("$9.99", game.Text("bricks_pack_3/buttonText"));
+				Assert.True(game.Click("buyBricksWindow(Clone)/closeButton"));
+				game.Run(1);
+
+				// The running deal shows first; unpaid at the store, nothing is credited.
+				GameManager.Instance.StartHotDealTime = start;
+				windows.ShowBuyBrickWindow(null);
+				game.Run(1);
+				Assert.Equal("5x", game.Text("hotDealMenu/spinsText"));
+				Assert.Null(game.Text("bricks_pack_3/buttonText"));
+				Assert.True(game.Click("hotDealMenu/buyButton"));
+				game.Run(2);
+				Assert.Equal(35, Me(game).Bricks);
+				Assert.Equal("5x", game.Text("hotDealMenu/spinsText"));
+
+				Soomla.Store.SoomlaStore.TestMarkPaid("bricks_pack_hot");
+				Assert.True(Program.Click("hotDealMenu/buyButton"));
+				game.Server.MarkPaid(PlayerPrefs.GetString("prch").Split('\n')[0], 0, 120);
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 35 + 60 + 120 && Me(game).SBonus == 5 && game.Text("bricks_pack_3/buttonText") == "$9.99"));
+				Assert.Null(game.Text("hotDealMenu/spinsText"));
+				// Bought, the deal is not offered again.
+				Assert.True(game.Click("buyBricksWindow(Clone)/closeButton"));
+				game.Run(1);
+				windows.ShowBuyBrickWindow(null);
+				game.Run(1);
+				Assert.Null(game.Text("hotDealMenu/spinsText"));
+			}
+		}
 	}
 }
