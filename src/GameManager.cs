@@ -505,6 +505,10 @@ namespace TELRELOR
             {
                 CSingleton<AdManager>.Instance.ShowAd();
             }
+            else if (showAdType == AdManager.ShowAdType.crossSellPromo)
+            {
+                Utils.GetComponentByObjectTag<Windows>("windows").ShowWindow(WindowType.crossSellPromo);
+            }
             return showAdType;
         }
 

@@ -175,7 +175,7 @@ namespace TELRELOR {
 		}
 
 		private void OnRewardVideoFailed(AdManager.AdProvider provider, AdManager.RewardedVideoSource source) {					
-			if (source != AdManager.RewardedVideoSource.freeBonusGameButton) { return;}
+			if (source != AdManager.RewardedVideoSource.freeBonusGameButton || videoSeen) { return;}
 			
 			videoSeen = false;
 			// The 60-second cutoff matches Update, so a failure near the end does not revive the

@@ -82,6 +82,50 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
+		public void EveryNthAdIsTheCrossPromotionWhoseInstallIsPaidThroughGetBonusOnTheReturn()
+		{
+			using (var game = new Game(Anna("lastInterstitialCounter", "1")))
+			{
+				game.Server.MinimalSecondsBetweenAds = 0;
+				game.Server.CrossSellPromoN = 2;
+				// The list and the picture come over real HTTP: the frames wait for them in real time.
+				Assert.True(game.RunUntil(() => { Thread.Sleep(10); return AdManager.Instance.CrossSellPromoN == 2 && SolvoTix.CPromoManager.Instance.PromoAppInfo != null; }, 10));
+				int shown = Interstitials();
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+				Assert.Null(game.Find<CrossSellPromo>());
+				InAndOut(game);
+				Assert.Equal(shown + 1, Interstitials());
+				CrossSellPromo promo = game.Find<CrossSellPromo>();
+				Assert.True(promo != null && promo.gameObject.activeInHierarchy);
+				Assert.Equal("Install Crystal Reels", game.Text("CrossSellPromo(Clone)/title"));
+				Assert.Equal("Get +5,000 dollars", game.Text("CrossSellPromo(Clone)/offer"));
+				Assert.True(promo.image.gameObject.activeSelf && promo.image.texture != null);
+
+				TextWriter console = Console.Out;
+				var log = new StringWriter();
+				Console.SetOut(log);
+				try
+				{
+					Assert.True(game.Click("installButton"));
+				}
+				finally
+				{
+					Console.SetOut(console);
+				}
+				Assert.Contains("OpenURL: " + game.Server.BundleBaseUrl + "store/crystalreels", log.ToString());
+				// Back from the store: the reward is paid once and the app is not offered again.
+				long dollars = game.Server.FindPlayer("b_anna").Dollars;
+				EngineHost.SendMessageTo(game.Find<LevelSelectController>(), "OnApplicationPause", false);
+				Assert.True(game.RunUntil(() => game.Server.FindPlayer("b_anna").Dollars == dollars + 5000, 10));
+				Assert.Null(SolvoTix.CPromoManager.Instance.PromoAppInfo);
+				EngineHost.SendMessageTo(game.Find<LevelSelectController>(), "OnApplicationPause", false);
+				game.Run(2);
+				Assert.Equal(dollars + 5000, game.Server.FindPlayer("b_anna").Dollars);
+			}
+		}
+
+		[Fact]
 		public void TheShopsRewardedVideoPaysBricksWhenItFinishesAndNotWhenItFails()
 		{
 			Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", "fail");
@@ -101,6 +145,58 @@ namespace TELRELOR.Tests
 					Assert.True(game.Click("rewardedVideoShop/buttonRewShop"));
 					Assert.True(game.RunUntil(() => game.Text("LevelSelectController/actualBrickText") == "61", 10));
 					Assert.Equal(61, game.Server.FindPlayer("b_anna").Bricks);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", null);
+			}
+		}
+
+		static bool VideoButtonOn()
+		{
+			return Example.Program.Screen().Contains("RewardedVideoAdBonusGame/buttonSprite [Btn_O_L]");
+		}
+
+		/// <summary>Frames with real time beside them, for the server's answers.</summary>
+		static bool Paced(Game game, Func<bool> condition, float seconds)
+		{
+			return game.RunUntil(() => { Thread.Sleep(10); return condition(); }, seconds);
+		}
+
+		[Fact]
+		public void TheTournamentsFreeBonusGameWaitsForALoadedVideoIsOffInTheLastMinuteAndComesOnceEvenIfTheNextLoadFails()
+		{
+			Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", "fail");
+			try
+			{
+				using (var game = new Game(Anna()))
+				{
+					Assert.True(Paced(game, () => game.Text("LevelSelectController/actualBrickText") == "60", 10));
+					Assert.True(game.Click("casinos0/uiItem"));
+					Assert.True(game.RunUntil(() => game.Text("machine 1/goButtonText") == "GO", 10));
+					Assert.True(game.Click("machine 1/goButton"));
+					Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));
+					game.Run(30);
+					Assert.False(game.Click("buttonBonusGame"));
+
+					Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", null);
+					Assert.True(game.RunUntil(VideoButtonOn, 25));
+					GameServer.Tournament tournament = game.Server.tournaments.First(t => t.Id == GameManagerStatics.tournamentId);
+					int cut = game.Find<TournamentGame>().RemainingSeconds - 50;
+					tournament.Finish -= cut;
+					Assert.True(Paced(game, () => !VideoButtonOn(), 30));
+					tournament.Finish += cut;
+					Assert.True(Paced(game, VideoButtonOn, 30));
+
+					// The video plays and the reload after it fails: the game opens once and the button stays off.
+					Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", "fail");
+					Assert.True(game.Click("buttonBonusGame"));
+					var windows = game.Find<Windows>();
+					Assert.True(game.RunUntil(() => windows.WindowType == WindowType.bonusGame, 3));
+					Environment.SetEnvironmentVariable("TELRELOR_REWARDED_VIDEO", null);
+					game.Run(30);
+					Assert.False(VideoButtonOn());
 				}
 			}
 			finally

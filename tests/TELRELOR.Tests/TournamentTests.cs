@@ -145,11 +145,10 @@ namespace TELRELOR.Tests
 				Assert.True(Wait(game, () => Row(game, 0, "nameText") == "Boris"));
 				Assert.Equal(new[] { "3", "Me", "1,000" }, Rank(game, 2));
 
-				// A spin changes the chips, and the points that the server holds follow them.
+				// Spins change the chips (a spin may win its bet back), and the points that the server holds follow them.
 				var me = t.Entries.First(e => e.Uid == "b_clara");
-				Assert.True(game.Click("spinButton"));
-				Assert.True(Wait(game, () => me.Points != 1000));
-				Assert.Equal((long)GameManager.Instance.ActualChips, me.Points);
+				Assert.True(Wait(game, () => me.Points != 1000 || (game.Click("spinButton") && false), 30));
+				Assert.True(Wait(game, () => me.Points == (long)GameManager.Instance.ActualChips));
 
 				// The time left counts down with the clock, between the standings that set it again.
 				Wait(game, () => false, 6, true);
@@ -212,6 +211,8 @@ namespace TELRELOR.Tests
 				Assert.True(Wait(game, () => me.NotApplied.Count == 0));
 				game.Run(1);
 				Assert.Equal(chips - 40, (long)GameManager.Instance.ActualChips);
+				// Being sucked does not keep my own sucker from coming back.
+				Assert.True(game.RunUntil(() => game.Find<BoostMenu>().buttons[1].enabled, 130));
 			}
 		}
 
