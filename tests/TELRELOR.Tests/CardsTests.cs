@@ -13,11 +13,7 @@ namespace TELRELOR.Tests
 		/// <summary>The server's Anna, past the tutorial, with the given cards and dollars; her level's bonus is taken.</summary>
 		static Game Anna(string boosts2, long dollars = 40000)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "playerprefs.xml"), "<prefs><pref key=\"secondTutorialCasinoPass\">1</pref>" +
-				"<pref key=\"userId\">b_anna</pref><pref key=\"playerName\">Anna</pref></prefs>");
-			var game = new Game(dir);
+			var game = new Game(Game.Prefs("secondTutorialCasinoPass", "1", "userId", "b_anna", "playerName", "Anna"));
 			GameServer.Player anna = game.Server.FindPlayer("b_anna");
 			anna.Boosts2 = boosts2;
 			anna.Dollars = dollars;

@@ -28,6 +28,16 @@ namespace TELRELOR.Tests
 
 		public string DataFolder { get; private set; }
 
+		/// <summary>A fresh prefs folder holding these prefs (key, value, key, value ...), as earlier runs left them.</summary>
+		public static string Prefs(params string[] prefs)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs>" + string.Concat(Enumerable.Range(0, prefs.Length / 2)
+				.Select(i => "<pref key=\"" + prefs[2 * i] + "\">" + prefs[2 * i + 1] + "</pref>")) + "</prefs>");
+			return folder;
+		}
+
 		public GameServer.Server Server
 		{
 			get { return Scenes.Server; }

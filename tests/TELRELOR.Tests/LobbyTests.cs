@@ -13,12 +13,8 @@ namespace TELRELOR.Tests
 		/// <summary>The seeded player Anna (level 3, 40,000 dollars, first in rank) past the tutorial, with these prefs too.</summary>
 		static Game LoggedIn(params string[] prefs)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			var all = new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1", "firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray();
-			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs>" + string.Concat(Enumerable.Range(0, all.Length / 2)
-				.Select(i => "<pref key=\"" + all[2 * i] + "\">" + all[2 * i + 1] + "</pref>")) + "</prefs>");
-			var game = new Game(folder);
+			var game = new Game(Game.Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray()));
 			game.RunUntil(() => game.Text("casinos0/playersText") == "3");
 			return game;
 		}

@@ -13,19 +13,10 @@ namespace TELRELOR.Tests
 	[Collection("engine")]
 	public class ServicesTests
 	{
-		static string Prefs(params string[] prefs)
-		{
-			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs>" + string.Concat(Enumerable.Range(0, prefs.Length / 2)
-				.Select(i => "<pref key=\"" + prefs[2 * i] + "\">" + prefs[2 * i + 1] + "</pref>")) + "</prefs>");
-			return folder;
-		}
-
 		/// <summary>The seeded player Anna (level 3) past the tutorial, with these prefs too.</summary>
 		static string Anna(params string[] prefs)
 		{
-			return Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+			return Game.Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
 				"firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray());
 		}
 
@@ -212,7 +203,7 @@ namespace TELRELOR.Tests
 			try
 			{
 				// Past the tutorial with no account yet: the login window comes up.
-				using (var game = new Game(Prefs("secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1", "firstCasinosAnimationShown", "1")))
+				using (var game = new Game(Game.Prefs("secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1", "firstCasinosAnimationShown", "1")))
 				{
 					Window login = game.Find<Windows>().loginWindow;
 					Assert.True(game.RunUntil(() => login.gameObject.activeInHierarchy, 10));
@@ -267,7 +258,7 @@ namespace TELRELOR.Tests
 		[Fact]
 		public void AFirstProgressEventGoesOnceForANewInstall()
 		{
-			string folder = Prefs();
+			string folder = Game.Prefs();
 			for (int start = 0; start < 2; start++)
 			{
 				// The first tournament left unplayed: the next start shows its step again.

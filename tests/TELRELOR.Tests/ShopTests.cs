@@ -16,14 +16,8 @@ namespace TELRELOR.Tests
 		/// <summary>A new player (level 1, 10,000 dollars, 35 bricks) past the tutorial, logged in.</summary>
 		internal static Game LoggedIn(string folder = null, Action<Game> beforeLogin = null)
 		{
-			if (folder == null)
-			{
-				folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
-				File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs><pref key=\"userId\">shopper</pref><pref key=\"playerName\">Me</pref>" +
-					"<pref key=\"secondTutorialCasinoPass\">1</pref><pref key=\"firstTutorialCasinoPass\">1</pref><pref key=\"firstCasinosAnimationShown\">1</pref></prefs>");
-			}
-			var game = new Game(folder);
+			var game = new Game(folder ?? Game.Prefs("userId", "shopper", "playerName", "Me", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1"));
 			game.Server.players["shopper"] = new Player { Uid = "shopper", Name = "Me", Wins = 1, Dollars = 10000, Bricks = 35, DailyBoosts = "1;1700000000;3:7" };
 			if (beforeLogin != null)
 				beforeLogin(game);

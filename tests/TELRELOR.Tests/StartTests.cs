@@ -25,11 +25,7 @@ namespace TELRELOR.Tests
 		/// <summary>The seeded player Anna, past the tutorial, as her prefs keep her.</summary>
 		static Game Anna()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "telrelor-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, "playerprefs.xml"), "<prefs><pref key=\"userId\">b_anna</pref><pref key=\"playerName\">Anna</pref>" +
-				"<pref key=\"firstTutorialCasinoPass\">1</pref><pref key=\"secondTutorialCasinoPass\">1</pref><pref key=\"newLevelBonus\">3</pref></prefs>");
-			return new Game(folder);
+			return new Game(Game.Prefs("userId", "b_anna", "playerName", "Anna", "firstTutorialCasinoPass", "1", "secondTutorialCasinoPass", "1", "newLevelBonus", "3"));
 		}
 
 		static void AssertLobby(Game game, string dollars)
