@@ -312,6 +312,9 @@ namespace Example
 				Root(roots, "Tutorial", layer: "tutorial"),
 				Root(roots, "LevelSelectController", tag: "sceneController"),
 			};
+			// The tutorial wakes after the controller, whose Awake loads the lobby's tutorial steps (after a game, too).
+			roots.Remove(shared[4].gameObject);
+			roots.Add(shared[4].gameObject);
 			var builder = Prefabs(shared.ToArray())
 				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6)
 				.ListCount("WinEffect.dollarsIcons", 3).ListCount("WinEffect.winsIcons", 3)
@@ -421,6 +424,11 @@ namespace Example
 			var toggles = (Array)Get(tabs, "buttonsToggle");
 			((Component)Get((Component)toggles.GetValue(2), "uiItem")).gameObject.tag = "tut_GoCasinos";
 			((Component)Get((Component)toggles.GetValue(1), "uiItem")).gameObject.tag = "tut_MyBoosts";
+			// The card steps: the wild card (third on the page, after freeze and fast spins), then the card window's upgrade and close.
+			var boostItems = (Array)Get((Component)Get(shared[5], "myCardsWindow"), "boostItems");
+			((Component)Get((Component)boostItems.GetValue(2), "infoButton")).gameObject.tag = "tut_BoostWild";
+			((Component)Get(shared[0], "cardInfo")).transform.Find("buyButton").gameObject.tag = "tut_BoostUpgrade";
+			((Component)Get(shared[0], "cardInfo")).transform.Find("closeButton").gameObject.tag = "tut_CloseMyCardInfo";
 			// The login window signs in with Facebook.
 			var login = (Component)Get(shared[0], "loginWindow");
 			Set(login, "facebookIntegration", true);
@@ -479,9 +487,12 @@ namespace Example
 				Set(smiley, "smileyMenu", smileysMenu);
 				builder.Fill(smiley, 0);
 			}
-			// The tutorial's targets: the players' standings and the win.
+			// The tutorial's targets: the players' standings, the win, and the tutorial tournament's first two boosts (freeze, fast spins).
 			((GameObject)Get(shared[3], "chipsValue")).tag = "tut_players";
 			((Component)Get(shared[2], "winText")).gameObject.tag = "tut_winIcon";
+			var boostButtons = (System.Collections.IList)Get((Component)Get(shared[3], "boostMenu"), "buttons");
+			((Component)boostButtons[0]).gameObject.tag = "tut_Freeze";
+			((Component)boostButtons[1]).gameObject.tag = "tut_FastSpins";
 			// The pay table holds its symbols page; it and the mega win close on a button that sends the window HideWindow.
 			var winTablePage = new GameObject("winTableSymbols");
 			winTablePage.transform.SetParent(((Component)Get(shared[0], "winTable")).transform, false);

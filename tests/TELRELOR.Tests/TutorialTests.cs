@@ -59,6 +59,62 @@ namespace TELRELOR.Tests
 				Tap();
 				Assert.True(ShowsStep(game, "tut_winIcon"));
 				Assert.True(Storage.GetBool("tut_tut_players", false));
+
+				// The boost steps point at the tournament's freeze and fast spins buttons; their click zone ends them.
+				Tap();
+				Assert.True(ShowsStep(game, "tut_Freeze"));
+				Assert.Equal("Freeze the player above you!", game.Text("Tutorial/tutText"));
+				tutorial = game.Find<Tutorial>();
+				Assert.True(tutorial.finger.activeSelf && tutorial.clickZone.gameObject.activeSelf);
+				Assert.Equal(game.Find<BoostMenu>().buttons[0].transform.position, tutorial.clickZone.transform.position);
+				Assert.True(game.Click("Tutorial/clickZone"));
+				Assert.True(Storage.GetBool("tut_tut_Freeze", false));
+				Assert.True(ShowsStep(game, "tut_FastSpins"));
+				Assert.Equal(game.Find<BoostMenu>().buttons[1].transform.position, tutorial.clickZone.transform.position);
+				Assert.True(game.Click("Tutorial/clickZone"));
+				Assert.False(tutorial.IsActive);
+				Assert.True(Storage.GetBool("tut_tut_FastSpins", false));
+			}
+		}
+
+		[Fact]
+		public void AfterTheFirstTutorialCasinoTheCardStepsOpenTheWildCardUpgradeItAndCloseIt()
+		{
+			using (var game = new Game())
+			{
+				Assert.True(ShowsStep(game, "tut_casino01"));
+				Tap();
+				Assert.True(game.Click("tutorialCasinoButton"));
+				game.Run(2);
+				Assert.True(game.Click("machineTutorial/goButton"));
+				foreach (string id in new[] { "tut_players", "tut_winIcon", "tut_Freeze", "tut_FastSpins" })
+				{
+					Assert.True(ShowsStep(game, id));
+					Tap();
+					game.Click("Tutorial/clickZone");
+				}
+				Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null && !LoadingController.LoadingVisible, 200));
+
+				// Each step waits for its target's own click (its event), the target alone on the tutorial layer.
+				Assert.True(ShowsStep(game, "tut_GoCasinos"));
+				Assert.True(game.Click("buttonsToggle2/uiItem"));
+				Assert.True(ShowsStep(game, "tut_MyBoosts"));
+				Assert.True(game.Click("buttonsToggle1/uiItem"));
+				Assert.EndsWith("4:1:2,6:1:1", Storage.GetString("tutorialGameValues", null));
+				Assert.True(ShowsStep(game, "tut_BoostWild"));
+				Assert.Equal("Tap the Wild card.", game.Text("Tutorial/tutText"));
+				Assert.Equal(1 << LayerMask.NameToLayer("tutorial"), Camera.main.GetComponent<tk2dUICamera>().FilteredMask.value);
+				Assert.True(game.Click("boostItems2/infoButton"));
+				Assert.True(ShowsStep(game, "tut_BoostUpgrade"));
+				Assert.Equal("cardInfo", game.Find<Windows>().OpenedWindowName());
+				Assert.True(game.Click("cardInfo/buyButton"));
+				Assert.True(ShowsStep(game, "tut_CloseMyCardInfo"));
+				Assert.Equal(2, (int)SolvoTix.CSingleton<GameManager>.Instance.boosts[BoostType.crazyWild].ActualLevel);
+				Assert.Equal("10500", game.Text("LevelSelectController/actualDollarsText"));
+				Assert.True(game.RunUntil(() => game.Click("cardInfo/closeButton"), 10));
+				Assert.False(game.Find<Tutorial>().IsActive);
+				Assert.True(Storage.GetBool("tut_tut_CloseMyCardInfo", false));
+				Assert.Null(game.Find<Windows>().OpenedWindowName());
 			}
 		}
 
