@@ -256,7 +256,7 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void AFirstProgressEventGoesOnceForANewInstall()
+		public void AFirstProgressEventGoesOnceAndOnlyForANewInstall()
 		{
 			string folder = Game.Prefs();
 			for (int start = 0; start < 2; start++)
@@ -271,6 +271,16 @@ namespace TELRELOR.Tests
 					Input.touches = new Touch[0];
 					Assert.Equal(start == 0 ? sent + 1 : sent, FirstPassHits());
 				}
+			}
+			// A milestone reached while the install is not a new one is never reported, not even later.
+			using (var game = new Game(folder))
+			{
+				int sent = GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass"));
+				FirstPass.NewInstallationForFirstPassEvents = false;
+				FirstPass.SendEvent(FirstPass.Events.SecondMachine);
+				FirstPass.NewInstallationForFirstPassEvents = true;
+				FirstPass.SendEvent(FirstPass.Events.SecondMachine);
+				Assert.Equal(sent, GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass")));
 			}
 		}
 
