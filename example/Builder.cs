@@ -159,7 +159,7 @@ namespace Example
 		{
 			if (t == typeof(GameObject) || t == typeof(Transform))
 			{
-				var child = new GameObject(name);
+				var child = new GameObject(name) { layer = parent.gameObject.layer };
 				child.transform.SetParent(parent, false);
 				return t == typeof(Transform) ? (object)child.transform : child;
 			}
@@ -186,7 +186,8 @@ namespace Example
 			{
 				return null;
 			}
-			var go = new GameObject(name);
+			// A prefab's parts are on its layer.
+			var go = new GameObject(name) { layer = parent.gameObject.layer };
 			go.transform.SetParent(parent, false);
 			Component c = go.AddComponent(t);
 			if (single)

@@ -136,10 +136,10 @@ namespace Example
 			var go = new GameObject("Main Camera") { tag = "MainCamera" };
 			go.SetActive(false);
 			roots.Add(go);
-			go.AddComponent<tk2dUICamera>();
 			// As a tk2d camera: a world unit is a screen pixel.
 			Camera camera = go.AddComponent<Camera>();
 			camera.orthographicSize = Screen.height / 2f;
+			go.AddComponent<tk2dUICamera>();
 			return camera;
 		}
 
@@ -315,7 +315,11 @@ namespace Example
 			// The tutorial wakes after the controller, whose Awake loads the lobby's tutorial steps (after a game, too).
 			roots.Remove(shared[4].gameObject);
 			roots.Add(shared[4].gameObject);
-			var builder = Prefabs(shared.ToArray())
+			// The scene's cameras: references to a UI camera are the main camera's, the casino camera's are set below.
+			var casinoCamera = new GameObject("casinoCamera", typeof(Camera), typeof(tk2dUICamera));
+			casinoCamera.SetActive(false);
+			roots.Add(casinoCamera);
+			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>())
 				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6)
 				.ListCount("WinEffect.dollarsIcons", 3).ListCount("WinEffect.winsIcons", 3)
 				.ListCount("MyCardsWindow.boostItems", 6).ListCount("MyCardsWindow.buttonsGroup", 6)
@@ -436,6 +440,13 @@ namespace Example
 			var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = ((Component)Get(login, "fcbLoginButton")).gameObject.layer };
 			close.transform.SetParent(login.transform, false);
 			close.GetComponent<tk2dUIItem>().OnClick += () => login.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(login, null);
+			// The casino camera draws the street and the casino, the main camera the rest.
+			roots[0].GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("casino"));
+			casinoCamera.GetComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("casino");
+			Set(shared.Last(), "casinoCamera", casinoCamera.GetComponent<tk2dUICamera>());
+			Set(shared[2], "uiCamera", casinoCamera.GetComponent<tk2dUICamera>());
+			// Windows and the tutorial shut the street's camera off while they are up.
+			Set(shared[0], "disableCameras", new List<tk2dUICamera> { casinoCamera.GetComponent<tk2dUICamera>() });
 			HideWindows(roots);
 			((Component)pages.GetValue(2)).gameObject.SetActive(true);
 			// The casino inside waits hidden until a casino is opened.
@@ -470,7 +481,7 @@ namespace Example
 			Root(roots, "WinBonusEffect", "winBonusEffect", tag: "winBonusEffect");
 			// The free bonus game's video button stands beside the machine.
 			Root(roots, "RewardedVideoAdBonusGame");
-			var builder = Prefabs(shared.ToArray()).Use("Windows.donePlaying", GameType("DonePlaying"))
+			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>()).Use("Windows.donePlaying", GameType("DonePlaying"))
 				.ListCount("TournamentGame.players", 6).ListCount("BoostMenu.buttons", 5).ListCount("BoostMenu.icons", 5).ListCount("BoostMenu.timeTexts", 5)
 				.ListCount("SmileysMenu.smileys", 6);
 			foreach (GameObject go in roots)

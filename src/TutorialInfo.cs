@@ -49,11 +49,14 @@ namespace TELRELOR
             return null;
         }
 
+        /// <summary>
+        /// Marks the steps of every scene, not only this one's, so the game scene's steps follow the lobby's.
+        /// </summary>
         public void SetAllToDone(bool value)
         {
-            foreach (TutInfo ti in this.tutInfos)
+            foreach (XElement xtut in Utils.LoadConfigXML("tutorials").Root.Descendants("tut"))
             {
-                Storage.SetBool("tut_" + ti.Id, value);
+                Storage.SetBool("tut_" + xtut.StringAttribute("id", null), value);
             }
             Storage.Save();
         }

@@ -5,6 +5,7 @@ using UnityEngine;
 
 namespace tk2d
 {
+	[RequireComponent(typeof(Camera))]
 	public class tk2dUICamera : MonoBehaviour
 	{
 		LayerMask raycastLayerMask = -1;
@@ -30,8 +31,8 @@ namespace tk2d
 
 		bool isPressed;
 
-		// A touch reaches the item only while it is enabled, active, and on a layer that some UI
-		// camera's raycast mask takes in (any layer when there is no UI camera).
+		// A touch reaches the item only while it is enabled, active, and on a layer that some enabled UI
+		// camera both draws and takes in by its raycast mask (any layer when there is no UI camera).
 		bool CanBeHit()
 		{
 			if (!enabled || !gameObject.activeInHierarchy)
@@ -45,7 +46,8 @@ namespace tk2d
 			}
 			foreach (tk2dUICamera cam in cameras)
 			{
-				if ((cam.FilteredMask.value & (1 << gameObject.layer)) != 0)
+				Camera view = cam.GetComponent<Camera>();
+				if (cam.enabled && view.enabled && (view.cullingMask & cam.FilteredMask.value & (1 << gameObject.layer)) != 0)
 				{
 					return true;
 				}

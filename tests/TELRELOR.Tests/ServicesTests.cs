@@ -166,6 +166,8 @@ namespace TELRELOR.Tests
 					Assert.True(Paced(game, () => game.Text("LevelSelectController/actualBrickText") == "60", 10));
 					Assert.True(game.Click("casinos0/uiItem"));
 					Assert.True(game.RunUntil(() => game.Text("machine 1/goButtonText") == "GO", 10));
+					// The casino fades in before it takes clicks.
+					game.Run(1);
 					Assert.True(game.Click("machine 1/goButton"));
 					Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));
 					game.Run(30);

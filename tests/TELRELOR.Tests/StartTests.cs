@@ -62,6 +62,8 @@ namespace TELRELOR.Tests
 					game.RunUntil(() => game.Text("LevelSelectController/actualBrickText") == "77", 10);
 					Assert.True(game.Click("casinos0/uiItem"));
 					game.RunUntil(() => game.Text("machine 1/goButtonText") == "GO", 10);
+					// The casino fades in before it takes clicks.
+					game.Run(1);
 					Assert.True(game.Click("machine 1/goButton"));
 					Assert.True(LoadingController.LoadingVisible);
 					Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));

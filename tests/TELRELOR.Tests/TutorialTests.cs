@@ -44,6 +44,8 @@ namespace TELRELOR.Tests
 				Assert.True(tutorial.arrow.gameObject.activeSelf && tutorial.shade.gameObject.activeSelf && tutorial.queen.gameObject.activeSelf);
 				Assert.True(tutorial.spotlight.activeSelf && tutorial.finger.activeSelf);
 				Assert.Equal(1 << LayerMask.NameToLayer("tutorial"), Camera.main.GetComponent<tk2dUICamera>().FilteredMask.value);
+				Assert.False(game.Click("dollarsButton"));
+				Assert.False(game.Click("casinos1/uiItem"));
 
 				Tap();
 				Assert.False(tutorial.IsActive);
