@@ -230,13 +230,15 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Runs frames for the given game time.</summary>
+		/// <summary>Runs frames for the given game time; each frame also lets a millisecond of real time pass, so
+		/// that what other threads bring (the server's replies, downloads) arrives as it would between frames.</summary>
 		public static void Run(float seconds)
 		{
 			float end = Time.time + seconds;
 			while (Time.time < end - FrameTime / 2)
 			{
 				Frame();
+				System.Threading.Thread.Sleep(1);
 			}
 		}
 
@@ -251,7 +253,7 @@ namespace UnityEngine
 					return false;
 				}
 				Frame();
-				System.Threading.Thread.Sleep(0);
+				System.Threading.Thread.Sleep(1);
 			}
 			return true;
 		}

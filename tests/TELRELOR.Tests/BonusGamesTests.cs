@@ -198,6 +198,37 @@ namespace TELRELOR.Tests
 			}
 		}
 
+		/// <summary>A logged-in player in tournament 1 (machine 1) is frozen by Anna at the open wheel.</summary>
+		[Fact]
+		public void TheFreezeBoostDisablesTheWheelWhileItRuns()
+		{
+			string folder;
+			using (var first = new Game())
+			{
+				first.Run(0.5f);
+				GameManager.Instance.SecondTutorialCasinoPass = true;
+				GameManager.Instance.UserId = "b_clara";
+				Storage.Save();
+				folder = first.DataFolder;
+			}
+			using (var game = new Game(folder))
+			{
+				OpenBonusGame(game, EnterMachine(game, 1, 0));
+				var t = game.Server.tournaments.First(k => k.Id == GameManagerStatics.tournamentId);
+				lock (game.Server) t.Entries.First(e => e.Uid == "b_clara").NotApplied.Add("1,b_anna,5,freeze");
+				var tnt = game.Find<TournamentGame>();
+				for (int i = 0; i < 100 && !tnt.BoostActive(BoostType.freeze); i++)
+				{
+					game.Run(0.1f);
+					System.Threading.Thread.Sleep(20);
+				}
+				Assert.True(tnt.BoostActive(BoostType.freeze));
+				Assert.False(game.Click("startButton"));
+				Assert.True(game.RunUntil(() => game.Click("startButton"), 10));
+				Assert.False(tnt.BoostActive(BoostType.freeze));
+			}
+		}
+
 		/// <summary>The vampire's machine sends a bonus win to the risk game.</summary>
 		[Fact]
 		public void TheVampireRedrawsThePrizeFiveTimesAndTakeSendsItToTheRiskGame()
