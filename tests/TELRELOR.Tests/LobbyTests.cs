@@ -101,6 +101,8 @@ namespace TELRELOR.Tests
 				AddTournament(game, 4, 0, 900);
 				game.Click("casinos0/uiItem");
 				Assert.True(game.RunUntil(() => game.Text("machine 2/titleText") == "Pharaoh's Tomb"));
+				// The casino fades in before it takes clicks.
+				game.Run(1f);
 				Assert.False(game.Click("machine 2/goButton"));
 				var progress = game.Find<Interier>().machinesHolder.transform.Find("machine 2").GetComponentInChildren<ProgressBar>(true);
 
