@@ -72,7 +72,7 @@ namespace Example
 			EngineHost.RegisterPrefab("buyBricksWindow", BuyBricksWindow);
 			EngineHost.RegisterPrefab("crossSellPromo", () => Prefab("CrossSellPromo"));
 			// The cross-promotion's list comes from the server stand-in's HTTP port.
-			Component promo = (Component)Type.GetType("SolvoTix.CSingleton`1, TELRELOR").MakeGenericType(Type.GetType("SolvoTix.CPromoManager, TELRELOR")).GetProperty("Instance").GetValue(null);
+			Component promo = Singleton("SolvoTix.CPromoManager");
 			Set(promo, "promoUrl", Server.BundleBaseUrl + "promo");
 			// The bonus games that machines.xml names, each a window of its class with its game's name.
 			foreach (string[] game in new[] { new[] { "wheel", "BonusGameWheel" }, new[] { "chest", "BonusGameChest" }, new[] { "cleopatra", "BonusGameCleopatra" },

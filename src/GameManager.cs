@@ -302,14 +302,14 @@ namespace TELRELOR
 
         public DateTime StartHotDealTime
         {
-            get { return GetDateTime("startHotDealTime"); }
-            set { SetDateTime("startHotDealTime", value); }
+            get { return Utils.GetDateTimePref("startHotDealTime"); }
+            set { Utils.SetDateTimePref("startHotDealTime", value); }
         }
 
         public DateTime NextHotDealTime
         {
-            get { return GetDateTime("nextHotDealTime"); }
-            set { SetDateTime("nextHotDealTime", value); }
+            get { return Utils.GetDateTimePref("nextHotDealTime"); }
+            set { Utils.SetDateTimePref("nextHotDealTime", value); }
         }
 
         public bool QuickSpin
@@ -328,16 +328,6 @@ namespace TELRELOR
         private void SetLong(string key, long value)
         {
             Storage.SetString(key, value.ToString());
-        }
-
-        private DateTime GetDateTime(string key)
-        {
-            return new DateTime(GetLong(key));
-        }
-
-        private void SetDateTime(string key, DateTime value)
-        {
-            SetLong(key, value.Ticks);
         }
 
         #endregion
