@@ -621,10 +621,11 @@ namespace TELRELOR
         private IEnumerator ShowWins(List<WinInfo> wins, int win)
         {
             int shown = 0;
+            int multiplier = SpecialGameMultiplier();
             RefreshCreditsInfo(win);
             foreach (WinInfo wi in wins)
             {
-                int lineWin = Mathf.Min((int)wi.winValue, win - shown);
+                int lineWin = Mathf.Min((int)wi.winValue * multiplier, win - shown);
                 winLinesSounds.Play(wi.isWild);
                 lineWinHighlight.Animate(lineWin, shown, null);
                 yield return new WaitForSeconds(WinHighlightTime);

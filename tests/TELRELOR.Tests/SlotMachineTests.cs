@@ -132,6 +132,27 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
+		public void OnPirateChestEachMAddsOnceTheWinAndTheLineHighlightShowsTheWinAsCredited()
+		{
+			using (var game = new Game())
+			{
+				EnterMachine(game, 1000, 2);
+				UnityEngine.Random.InitState(7);
+				int win = 0, m = 0;
+				for (int spin = 0; spin < 40 && (win == 0 || m == 0); spin++)
+				{
+					Assert.True(game.Click("spinButton"));
+					game.Run(8);
+					win = Number(game.Text("Machine/winText"));
+					m = Example.Program.Screen().Count(l => l.StartsWith("Machine/slots") && l.EndsWith("[item_special]"));
+				}
+				Assert.True(m > 0);
+				Assert.Equal((1 + m) * ScreenWin(game, Number(game.Text("InfoPanel/betTextMesh"))), win);
+				Assert.Equal("+" + win, game.Text("lineWinHighlight/textMesh"));
+			}
+		}
+
+		[Fact]
 		public void ThreeSpecialSymbolsStartTheMegaWinWhoseStopwatchDoublesTheWinsUntilItRunsOut()
 		{
 			using (var game = new Game())
