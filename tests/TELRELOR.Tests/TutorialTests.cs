@@ -33,6 +33,34 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
+		public void TheTutorialsBubblesShowInCzechAndTheShopsSuitcaseNamesInEnglishAndCzech()
+		{
+			using (var game = new Game(Game.Prefs("Language", "cs")))
+			{
+				Assert.True(ShowsStep(game, "tut_casino01"));
+				game.Run(1);
+				Assert.Equal("Klepněte na kasino a zahrajte si svůj první turnaj!", game.Text("Tutorial/tutText"));
+			}
+			using (var game = ShopTests.LoggedIn())
+			{
+				Assert.True(game.Click("dollarsButton"));
+				game.Run(1);
+				Assert.True(game.Click("shopLeftButton"));
+				game.Run(1);
+				Assert.True(game.Click("suitcaseItem3/infoButton"));
+				game.Run(1);
+				Assert.Equal("Gold suitcase", game.Text("shopInfoSuitcasePage/nameSuitcase"));
+				Assert.True(game.Click("shopInfoSuitcasePage/closeButton"));
+				game.Run(1);
+				// What a flag in SettingsWindow does.
+				SolvoTix.CSingleton<SolvoTix.CTranslation>.Instance.ChangeLanguage("cs");
+				Assert.True(game.Click("suitcaseItem1/infoButton"));
+				game.Run(1);
+				Assert.Equal("Velký kufr", game.Text("shopInfoSuitcasePage/nameSuitcase"));
+			}
+		}
+
+		[Fact]
 		public void ANewPlayersTutorialStepsShowInTheLobbyAndTheGameAndADoneStepStaysDone()
 		{
 			using (var game = new Game())
