@@ -7,12 +7,13 @@ namespace MyCasino
 {
     /// <summary>
     /// The player's casino shop read from the "myCasino" file: the daily boost card slots, the
-    /// suitcases on sale and the price coefficient for boosts the server has not priced.
+    /// suitcases and dollar packages on sale and the price coefficient for boosts the server has not priced.
     /// </summary>
     public class MyCasinoInfo : IXmlInfo
     {
         public List<CasinoItem> dailyBoostItems = new List<CasinoItem>();
         public List<CasinoItem> suitcaseItems = new List<CasinoItem>();
+        public List<CasinoItem> dollarItems = new List<CasinoItem>();
 
         public MyCasinoInfo(XElement xel)
         {
@@ -35,6 +36,11 @@ namespace MyCasino
             foreach (var xitem in xel.Elements("suitcase"))
             {
                 suitcaseItems.Add(new CasinoSuitcaseItem(xitem));
+            }
+
+            foreach (var xitem in xel.Elements("dollars"))
+            {
+                dollarItems.Add(new CasinoDollarItem(xitem));
             }
         }
     }

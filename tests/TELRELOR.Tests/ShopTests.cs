@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Example;
 using GameServer;
 using TELRELOR;
@@ -69,21 +68,29 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void DollarsAreBoughtForBricksUnlessTooFewBricks()
+		public void TheDollarsPageListsPackagesScaledByTheLevelBoughtForBricksUnlessTooFewBricks()
 		{
 			using (var game = LoggedIn())
 			{
-				Windows windows = game.Find<Windows>();
-				windows.ShowPopUpShopInfo(new MyCasino.CasinoDollarItem(XElement.Parse("<dollars key='Base.Dollars' price='10' amount='5000'/>")));
+				GameManager.Instance.ActualLevel = 3;
+				GameManager.Instance.NewLevelBonus = 3;
+				Assert.True(game.Click("dollarsButton"));
 				game.Run(1);
-				Assert.Equal("+5,000", game.Text("shopInfoDollarPage/amountDollars"));
+				// Level 3: 1.2 times myCasino's 5,000 and 20,000.
+				Assert.Equal("+6,000", game.Text("dollarsItem1/amountDollars"));
+				Assert.Equal("+24,000", game.Text("dollarsItem2/amountDollars"));
+				Assert.True(game.Click("dollarsItem1/infoButton"));
+				game.Run(1);
+				Assert.Equal("+6,000", game.Text("shopInfoDollarPage/amountDollars"));
 				Assert.True(game.Click("buyDollars"));
 				Assert.True(game.RunUntil(() => Me(game).Bricks == 25));
 				Assert.True(game.RunUntil(() => game.Text("actualBrickText") == "25"));
-				Assert.Equal(15000, Me(game).Dollars);
-				Assert.Matches("^0;[0-9]+;1;10;5000$", Me(game).Actions.Last());
+				Assert.Equal(16000, Me(game).Dollars);
+				Assert.Matches("^0;[0-9]+;1;10;6000$", Me(game).Actions.Last());
 
-				windows.ShowPopUpShopInfo(new MyCasino.CasinoDollarItem(XElement.Parse("<dollars key='Base.Dollars' price='26' amount='5000'/>")));
+				Assert.True(game.Click("shopInfoDollarPage/closeButton"));
+				game.Run(1);
+				Assert.True(game.Click("dollarsItem2/infoButton"));
 				game.Run(1);
 				Assert.False(game.Click("buyDollars"));
 				game.Run(1);
