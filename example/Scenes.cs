@@ -370,7 +370,7 @@ namespace Example
 			((Component)pages.GetValue(1)).transform.SetParent(tabs.transform, false);
 			((tk2dUIToggleButton)((Array)Get(tabs, "buttonsToggle")).GetValue(2)).IsOn = true;
 			((GameObject)Get(tabs, "toolbarDownCover")).SetActive(false);
-			// The shop's pages: the day's cards, the suitcases (the page's items show myCasino's suitcases 2, 1, 0), dollars (0, 1, 2),
+			// The shop's pages: the day's cards, the suitcases (the page's items show myCasino's suitcases 2, 1, 0), dollars,
 			// and the brick packs (the video for bricks is the shop's one rewardedVideoShop above).
 			var shopPages = (GameObject[])Get((Component)Get(tabs, "shopWindow"), "shopPages");
 			string[] pageParts = { "CardsPage", "SuitcasePage", null, null };
