@@ -101,7 +101,8 @@ namespace Example
 			{
 				if (sprite.enabled)
 				{
-					shown.Add(PathOf(sprite.transform) + " [" + sprite.CurrentSprite.name + "]");
+					// A clipped sprite (a progress bar) shows the part of its width that is drawn.
+					shown.Add(PathOf(sprite.transform) + " [" + sprite.CurrentSprite.name + "]" + (sprite is tk2dClippedSprite ? " " + ((tk2dClippedSprite)sprite).ClipRect.width.ToString("0.00", CultureInfo.InvariantCulture) : ""));
 				}
 			}
 			return shown;

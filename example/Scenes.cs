@@ -85,9 +85,14 @@ namespace Example
 					return go;
 				});
 			}
-			// Machine bundles come from the server stand-in's HTTP port.
+			// Machine bundles and the settings' links come from the server stand-in's HTTP port: urls.xml's paths on it.
 			object urls = GameType("GameManager").GetField("urls").GetValue(Singleton("GameManager"));
-			urls.GetType().GetMethod("Load").Invoke(urls, new object[] { new XElement("urls", new XElement("url", new XAttribute("name", "bundles"), new XAttribute("value", Server.BundleBaseUrl + "bundles/"))) });
+			XElement urlsFile = XElement.Load(Path.Combine(EngineHost.ResourcesPath, "urls.xml"));
+			foreach (XAttribute value in urlsFile.Elements("url").Attributes("value"))
+			{
+				value.Value = Server.BundleBaseUrl + new Uri(value.Value).PathAndQuery.TrimStart('/');
+			}
+			urls.GetType().GetMethod("Load").Invoke(urls, new object[] { urlsFile });
 			EngineHost.LoadFirstScene(LevelSelect);
 			return new Session();
 		}

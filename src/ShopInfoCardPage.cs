@@ -126,7 +126,8 @@ namespace TELRELOR
                 return;
             }
 
-            enoughCurrency = gm.ActualBricks >= (int)casinoItem.Price;
+            // A card bought today has left the day's offers that userInfo brings, so it stays refused.
+            enoughCurrency = gm.ActualBricks >= (int)casinoItem.Price && gm.boosts.dailyBoosts.ContainsKey((int)boostType);
             if (!enoughCurrency)
                 WannaDeactivate();
             else

@@ -75,4 +75,9 @@ namespace GameServer
 	{
 		public int Position, Dollars, Wins;
 	}
+
+	public class Card
+	{
+		public int Id, Level, Price;
+	}
 }

@@ -17,10 +17,11 @@ namespace GameServer
 {
 	public class Server
 	{
-		// Error numbers the game knows: 5 is bmError.socialClientUnidentified, 16 ends a tournament game.
+		// Error numbers the game knows: 5 is bmError.socialClientUnidentified, 16 ends a tournament game; 17 refuses a join the player can't pay.
 		public const int ErrorUnknownCommand = 1;
 		public const int ErrorUnknownUser = 5;
 		public const int ErrorTournamentOver = 16;
+		public const int ErrorNotEnoughDollars = 17;
 		// purInfo's status: 0 is a done purchase (StoreItemValues.DONE), anything else is not paid.
 		public const int StatusUnpaid = 1;
 		// Attack boosts by their server id (BoostType): a sucker takes value percent of the target's points.
@@ -34,6 +35,7 @@ namespace GameServer
 		public readonly List<Casino> casinos = new List<Casino>();
 		public readonly List<Tournament> tournaments = new List<Tournament>();
 		public readonly List<Prize> prizes = new List<Prize>();
+		public readonly List<Card> cards = new List<Card>();
 		// The ad limits that userInfo hands the game, and the cross-promotion list served over HTTP at /promo.
 		public int AdsMinimalLevel, MinimalSecondsBetweenAds, CrossSellPromoN;
 		public XElement promo;
@@ -44,6 +46,7 @@ namespace GameServer
 		private XElement newPlayer;
 		private string version;
 		private int appliedReset, levelSize, nextUid;
+		private int bundleSize, bundleBytesPerSecond;
 		private TcpListener listener, httpListener;
 
 		public Server(string seedFile = null)
@@ -107,6 +110,10 @@ namespace GameServer
 			MinimalSecondsBetweenAds = (int)ads.Attribute("minimalSecondsBetweenAds");
 			CrossSellPromoN = (int)ads.Attribute("crossSellPromoN");
 			promo = seed.Element("promo");
+			bundleSize = (int)seed.Element("bundles").Attribute("size");
+			bundleBytesPerSecond = (int)seed.Element("bundles").Attribute("bytesPerSecond");
+			foreach (var x in seed.Element("cards").Elements("card"))
+				cards.Add(new Card { Id = (int)x.Attribute("id"), Level = (int)x.Attribute("level"), Price = (int)x.Attribute("price") });
 			foreach (var x in seed.Element("players").Elements("player"))
 			{
 				var p = NewPlayer((string)x.Attribute("uid"), (string)x.Attribute("name"));
@@ -261,6 +268,7 @@ namespace GameServer
 				case "userInfo":
 					if (p.History.Count > 0)
 						c.Send(Reply("getHistory", new XElement("tournaments", p.History)));
+					DailyOffer(p);
 					return UserValues(cmd, p,
 						new XElement("uid", p.Uid),
 						new XElement("boosts2", p.Boosts2),
@@ -281,6 +289,14 @@ namespace GameServer
 					// lbonus is the level whose bonus was taken and sBonus the player's spin count: both are set, not added.
 					if (args.ContainsKey("lbonus")) p.LBonus = Math.Max(p.LBonus, Int(args, "lbonus"));
 					if (args.ContainsKey("sBonus")) p.SBonus = Int(args, "sBonus");
+					if (args.ContainsKey("boosts2") && Int(args, "bricks") < 0)
+					{
+						// A card of the day's offer bought: its price paid in bricks and its cards in boosts2 changed. It is not offered again that day.
+						var offer = p.DailyBoosts.Split(';');
+						string bought = offer.Length < 3 ? null : offer[2].Split(',').FirstOrDefault(o => o.EndsWith(":" + -Int(args, "bricks")) && OfferedCard(p.Boosts2, o) != OfferedCard(args["boosts2"], o));
+						if (bought != null)
+							p.DailyBoosts = offer[0] + ";" + offer[1] + ";" + string.Join(",", offer[2].Split(',').Where(o => o != bought));
+					}
 					if (args.ContainsKey("boosts2")) p.Boosts2 = args["boosts2"];
 					return UserValues(cmd, p);
 				case "casinosList":
@@ -301,6 +317,8 @@ namespace GameServer
 					var e = t.Entries.FirstOrDefault(k => k.Uid == uid);
 					if (e == null)
 					{
+						if (p.Dollars < t.BuyIn)
+							return Error(cmd, ErrorNotEnoughDollars, "not enough dollars");
 						p.Dollars -= t.BuyIn;
 						e = new Entry { Uid = uid };
 						t.Entries.Add(e);
@@ -358,6 +376,27 @@ namespace GameServer
 					return Reply(cmd);
 			}
 			return Error(cmd, ErrorUnknownCommand, "unknown command");
+		}
+
+		// The day's offer, "1;made;id:price,...": three cards unlocked at the player's level, drawn anew on each new (UTC) day.
+		private void DailyOffer(Player p)
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), made;
+			var offer = p.DailyBoosts.Split(';');
+			if (offer.Length == 3 && long.TryParse(offer[1], out made) && made / 86400 == now / 86400)
+				return;
+			int level;
+			long actWin, actSize;
+			p.Level(levelSize, out level, out actWin, out actSize);
+			var random = new Random();
+			p.DailyBoosts = "1;" + now + ";" + string.Join(",", cards.Where(k => k.Level <= level).OrderBy(k => random.Next()).Take(3).Select(k => k.Id + ":" + k.Price));
+		}
+
+		// The player's cards of the offered card's type in boosts2 ("version;type:level:cards,..."), or null.
+		private static string OfferedCard(string boosts2, string offered)
+		{
+			string type = offered.Split(':')[0];
+			return boosts2.Split(';').Last().Split(',').FirstOrDefault(b => b.Split(':')[0] == type);
 		}
 
 		private XElement UserValues(string cmd, Player p, params object[] more)
@@ -478,7 +517,8 @@ namespace GameServer
 			}
 		}
 
-		// /promo answers the cross-promotion list, its paths made addresses on this port; any other path a small placeholder made here.
+		// /promo answers the cross-promotion list, its paths made addresses on this port; a bundle under /bundles/ a placeholder of
+		// the seed's size, sent at its pace; any other path a small placeholder made here.
 		private void Serve(TcpClient client)
 		{
 			try
@@ -499,9 +539,20 @@ namespace GameServer
 							x.Value = BundleBaseUrl + x.Value.TrimStart('/');
 						body = Encoding.UTF8.GetBytes(new XElement("xml", new XElement("list", list.Elements()), new XElement("settings", "{}")).ToString());
 					}
+					int step = body.Length;
+					if (path.StartsWith("/bundles/"))
+					{
+						Array.Resize(ref body, Math.Max(body.Length, bundleSize));
+						step = Math.Max(1, bundleBytesPerSecond / 10);
+					}
 					byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
 					stream.Write(head, 0, head.Length);
-					stream.Write(body, 0, body.Length);
+					for (int i = 0; i < body.Length; i += step)
+					{
+						if (i > 0)
+							Thread.Sleep(100);
+						stream.Write(body, i, Math.Min(step, body.Length - i));
+					}
 				}
 			}
 			catch (Exception)

@@ -10,7 +10,7 @@ namespace TELRELOR.Tests
 	[Collection("engine")]
 	public class LobbyTests
 	{
-		/// <summary>The seeded player Anna (level 3, 40,000 dollars, first in rank) past the tutorial, with these prefs too.</summary>
+		/// <summary>The seeded player Anna (level 3, 40,000 dollars, second in rank) past the tutorial, with these prefs too.</summary>
 		static Game LoggedIn(params string[] prefs)
 		{
 			var game = new Game(Game.Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
@@ -93,35 +93,88 @@ namespace TELRELOR.Tests
 			}
 		}
 
-		[Fact]
-		public void AMachineNotOnThisDeviceIsDownloadedFromTheServerThenPlayed()
+		/// <summary>The seeded player Dana (level 16, 60,000 dollars) past the tutorial, in the casino of that id.</summary>
+		static Game Dana(int casino, string folder = null)
 		{
-			using (var game = LoggedIn())
-			{
-				AddTournament(game, 4, 0, 900);
-				game.Click("casinos0/uiItem");
-				Assert.True(game.RunUntil(() => game.Text("machine 2/titleText") == "Pharaoh's Tomb"));
-				// The casino fades in before it takes clicks.
-				game.Run(1f);
-				Assert.False(game.Click("machine 2/goButton"));
-				var progress = game.Find<Interier>().machinesHolder.transform.Find("machine 2").GetComponentInChildren<ProgressBar>(true);
+			var game = new Game(folder ?? Game.Prefs("userId", "b_dana", "playerName", "Dana", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1", "newLevelBonus", "16"));
+			Assert.True(game.RunUntil(() => game.Text("LevelSelectController/levelText") == "Level 16"));
+			Assert.True(game.Click("casinos" + casino + "/uiItem"));
+			Assert.True(game.RunUntil(() => game.Text("machine 1/titleText") != null));
+			// The casino fades in before it takes clicks.
+			game.Run(1f);
+			return game;
+		}
 
-				Assert.True(game.Click("machine 2/downloadInfo/downloadButton"));
-				Assert.True(game.RunUntil(() => progress.gameObject.activeInHierarchy, 1));
+		/// <summary>Runs frames for up to ten real seconds until the condition holds: a download runs in real time, over HTTP.</summary>
+		static bool RealTime(Game game, Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (!condition() && DateTime.Now < end)
+			{
+				game.Run(0.05f);
+			}
+			return condition();
+		}
+
+		[Fact]
+		public void ASeededPlayersBundleMachineDownloadsWithAMovingBarThenItsTournamentIsEnteredForItsBuyIn()
+		{
+			using (var game = Dana(1))
+			{
+				Assert.Equal(new[] { "Cleopatra", "Pharaoh's Tomb", "Vampire Night" }, Enumerable.Range(0, 3).Select(i => game.Text("machine " + i + "/titleText")));
+				Assert.False(game.Click("machine 1/goButton"));
+				var progress = game.Find<Interier>().machinesHolder.transform.Find("machine 1").GetComponentInChildren<ProgressBar>(true);
+
+				Assert.True(game.Click("machine 1/downloadInfo/downloadButton"));
 				string file = Path.Combine(game.DataFolder, "machine4_1.unity3d");
-				// The download runs in real time, over HTTP.
-				DateTime end = DateTime.Now.AddSeconds(10);
-				while (!File.Exists(file) && DateTime.Now < end)
-				{
-					game.Run(0.05f);
-				}
+				var shown = new System.Collections.Generic.List<float>();
+				Assert.True(RealTime(game, () => { shown.Add(progress.progress.ClipRect.width); return File.Exists(file); }));
+				Assert.True(shown.Where(w => w > 0f && w < 1f).Distinct().Count() > 1, "the bar moves: " + string.Join(" ", shown.Distinct()));
 				game.Run(0.5f);
-				Assert.Equal("TELRELOR placeholder bundle /bundles/machine4_1.unity3d", File.ReadAllText(file));
+				Assert.StartsWith("TELRELOR placeholder bundle /bundles/machine4_1.unity3d", File.ReadAllText(file));
 				Assert.False(progress.gameObject.activeInHierarchy);
 
-				Assert.True(game.Click("machine 2/goButton"));
-				Assert.True(game.RunUntil(() => game.Find<Machine>() != null));
+				Assert.True(game.Click("machine 1/goButton"));
+				Assert.True(game.RunUntil(() => game.Find<Machine>() != null && game.Text("Machine/creditsText") == "1,000"));
 				Assert.Equal(4, (int)GameManagerStatics.tournamentMachineId);
+				Assert.True(game.RunUntil(() => game.Server.FindPlayer("b_dana").Dollars == 59000));
+			}
+		}
+
+		[Fact]
+		public void ABundleThatCannotBeSavedShowsTheDownloadsDialogAndTheMachineStaysToDownload()
+		{
+			string folder = Game.Prefs("userId", "b_dana", "playerName", "Dana", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1", "newLevelBonus", "16");
+			Directory.CreateDirectory(Path.Combine(folder, "machine4_1.unity3d"));
+			using (var game = Dana(1, folder))
+			{
+				Assert.True(game.Click("machine 1/downloadInfo/downloadButton"));
+				Assert.True(RealTime(game, () => game.Text("dialog/message") != null));
+				Assert.Equal("Unable to download Pharaoh's Tomb.", game.Text("dialog/message"));
+				Assert.True(game.Click("dialog/okButton"));
+				game.Run(1f);
+				Assert.False(game.Click("machine 1/goButton"));
+				Assert.True(game.Click("machine 1/downloadInfo/downloadButton"));
+			}
+		}
+
+		[Fact]
+		public void ATournamentThePlayerCannotPayIsRefusedOnTheTileAndAJoinSentAnywayByTheServer()
+		{
+			using (var game = Dana(2))
+			{
+				Assert.Equal("100,000", game.Text("machine 1/buyInText"));
+				Assert.False(game.Click("machine 1/goButton"));
+				var t = game.Server.tournaments.First(k => k.CasinoId == 2 && k.BuyIn == 100000);
+				int error = 0;
+				TCPConnection.Instance.OnUpdatePoints += r => error = r.Error;
+				TCPConnection.Instance.Hit("updatePoints", false, "uid", "b_dana", "tournamentId", t.Id, "casinoId", "2", "points", "100000");
+				Assert.True(game.RunUntil(() => error != 0));
+				Assert.Equal(GameServer.Server.ErrorNotEnoughDollars, error);
+				Assert.Equal(60000, game.Server.FindPlayer("b_dana").Dollars);
+				Assert.DoesNotContain(t.Entries, e => e.Uid == "b_dana");
 			}
 		}
 
@@ -195,7 +248,7 @@ namespace TELRELOR.Tests
 				Assert.True(game.RunUntil(() => game.Text("profileMenu/rankText") != "Wait..."));
 				Assert.Equal("1x", game.Text("profileMenu/goldText"));
 				Assert.Equal("2x", game.Text("profileMenu/bronzeText"));
-				Assert.Equal("1 ^c0f0f(+2)", game.Text("profileMenu/rankText"));
+				Assert.Equal("2 ^c0f0f(+1)", game.Text("profileMenu/rankText"));
 				Assert.Equal("Wooden suitcase", game.Text("items0/infoText"));
 			}
 		}
@@ -235,7 +288,7 @@ namespace TELRELOR.Tests
 				{
 					Console.SetOut(console);
 				}
-				Assert.Contains("OpenURL: http://127.0.0.1:47101/bravilin", output.ToString());
+				Assert.Contains("OpenURL: " + game.Server.BundleBaseUrl + "bravilin", output.ToString());
 
 				Assert.True(game.Click("languages/cs"));
 				Assert.Equal("cs", SolvoTix.CSingleton<SolvoTix.CTranslation>.Instance.CurrentLanguage);

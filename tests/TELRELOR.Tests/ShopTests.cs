@@ -18,7 +18,7 @@ namespace TELRELOR.Tests
 		{
 			var game = new Game(folder ?? Game.Prefs("userId", "shopper", "playerName", "Me", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
 				"firstCasinosAnimationShown", "1"));
-			game.Server.players["shopper"] = new Player { Uid = "shopper", Name = "Me", Wins = 1, Dollars = 10000, Bricks = 35, DailyBoosts = "1;1700000000;3:7" };
+			game.Server.players["shopper"] = new Player { Uid = "shopper", Name = "Me", Wins = 1, Dollars = 10000, Bricks = 35 };
 			if (beforeLogin != null)
 				beforeLogin(game);
 			Assert.True(game.RunUntil(() => GameManager.Instance.ActualBricks == game.Server.players["shopper"].Bricks));
@@ -133,27 +133,50 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void TheDaysCardOfferIsBoughtForBricksOnce()
+		public void TheDaysThreeCardsOfTheLevelAreOfferedABoughtOneIsNotSoldAgainThatDayAndANewDayDrawsAnew()
 		{
 			using (var game = LoggedIn())
 			{
+				// At level 1 the offer draws from freeze, fast spins, crazy wild and slot.
+				string[] offer = Me(game).DailyBoosts.Split(';')[2].Split(',');
+				Assert.Equal(3, offer.Length);
+				Assert.All(offer, o => Assert.Contains(o.Split(':')[0], new[] { "1", "3", "4", "6" }));
 				Assert.True(game.Click("dollarsButton"));
 				game.Run(1);
 				Assert.True(game.Click("shopLeftButton"));
 				game.Run(1);
 				Assert.True(game.Click("shopLeftButton"));
 				game.Run(1);
+				string name = game.Text("cards0/boostName");
+				Assert.NotNull(game.Text("cards2/boostName"));
 				Assert.True(game.Click("cards0/infoButton"));
 				game.Run(1);
-				Assert.Equal("+7", game.Text("shopInfoCardPage/priceCard"));
-				Assert.Equal("FAST SPINS", game.Text("shopInfoCardPage/nameCard"));
-				int progress = GameManager.Instance.boosts.items[BoostType.fastSpins].ActualLevelProgress;
+				int price = int.Parse(offer[0].Split(':')[1]);
+				Assert.Equal("+" + price, game.Text("shopInfoCardPage/priceCard"));
+				Assert.Equal(name, game.Text("shopInfoCardPage/nameCard"));
+				var type = (BoostType)int.Parse(offer[0].Split(':')[0]);
+				int progress = GameManager.Instance.boosts.items[type].ActualLevelProgress;
 				Assert.True(game.Click("buyCard"));
-				Assert.True(game.RunUntil(() => Me(game).Bricks == 28));
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 35 - price));
+				game.Run(2);
+				Assert.Equal(35 - price, Me(game).Bricks);
+				Assert.Equal(progress + 1, (int)GameManager.Instance.boosts.items[type].ActualLevelProgress);
+				Assert.Equal(offer.Skip(1), Me(game).DailyBoosts.Split(';')[2].Split(','));
+				Assert.False(game.Click("buyCard"));
+				Assert.Matches("^0;[0-9]+;0;" + price + ";" + (int)type + "$", Me(game).Actions.Single());
+
+				Assert.True(game.Click("shopInfoCardPage/closeButton"));
 				game.Run(1);
-				Assert.Equal(28, Me(game).Bricks);
-				Assert.Contains("3:1:" + (progress + 1), Me(game).Boosts2);
-				Assert.Matches("^0;[0-9]+;0;7;3$", Me(game).Actions.Single());
+				Assert.True(game.Click("buttonsToggle1/uiItem"));
+				game.Run(1);
+				Assert.True(game.Click("buttonsToggle0/uiItem"));
+				game.Run(1);
+				Assert.Null(game.Text("cards2/boostName"));
+				Assert.NotEqual(name, game.Text("cards0/boostName"));
+
+				Me(game).DailyBoosts = "1;" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 86400) + ";";
+				TCPConnection.Instance.UserInfoHit();
+				Assert.True(game.RunUntil(() => GameManager.Instance.boosts.dailyBoosts.Count == 3));
 			}
 		}
 
