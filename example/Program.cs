@@ -48,6 +48,16 @@ namespace Example
 					output.WriteLine(Click(arg) ? "clicked " + arg : "no active button " + arg);
 					EngineHost.Frame();
 					break;
+				case "tap":
+				case "drag":
+					float[] p = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+					Touch(new Vector2(p[0], p[1]), p.Length > 3 ? new Vector2(p[2], p[3]) : new Vector2(p[0], p[1]), p.Length > 3 ? 10 : 0);
+					output.WriteLine((words[0] == "tap" ? "tapped " : "dragged ") + arg);
+					break;
+				case "hold":
+					string[] held = arg.Split(' ');
+					output.WriteLine(Hold(held[0], float.Parse(held[1], CultureInfo.InvariantCulture)) ? "held " + arg : "no active button " + held[0]);
+					break;
 				case "screen":
 					foreach (string shown in Screen())
 					{
@@ -55,7 +65,7 @@ namespace Example
 					}
 					break;
 				default:
-					output.WriteLine("commands: click NAME, wait SECONDS, screen, quit");
+					output.WriteLine("commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, hold NAME SECONDS, wait SECONDS, screen, quit");
 					break;
 			}
 			return true;
@@ -84,6 +94,61 @@ namespace Example
 				}
 			}
 			return false;
+		}
+
+		/// <summary>A finger down at a screen point for a frame, moved to another over the given frames, lifted there the frame after.</summary>
+		public static void Touch(Vector2 from, Vector2 to, int frames)
+		{
+			Input.SetTouch(from, true);
+			EngineHost.Frame();
+			for (int i = 1; i <= frames; i++)
+			{
+				Input.SetTouch(Vector3.Lerp(from, to, (float)i / frames), true);
+				EngineHost.Frame();
+			}
+			Input.SetTouch(to, false);
+			EngineHost.Frame();
+			Input.touches = new Touch[0];
+		}
+
+		/// <summary>Presses the tk2dUIItem of the active object named NAME with a finger on its screen point, holds it for that many seconds of frames, then releases it.</summary>
+		public static bool Hold(string path, float seconds)
+		{
+			foreach (tk2dUIItem item in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
+			{
+				if ((PathOf(item.transform).EndsWith("/" + path) || PathOf(item.transform) == path) && Handled(item.SimulateDown))
+				{
+					Camera view = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && (c.cullingMask & (1 << item.gameObject.layer)) != 0) ?? Camera.main;
+					Vector2 point = view.WorldToScreenPoint(item.transform.position);
+					float end = Time.time + seconds;
+					do
+					{
+						Input.SetTouch(point, true);
+						EngineHost.Frame();
+					}
+					while (Time.time < end - EngineHost.FrameTime / 2);
+					Handled(() => { item.SimulateUp(); return true; });
+					Input.SetTouch(point, false);
+					EngineHost.Frame();
+					Input.touches = new Touch[0];
+					return true;
+				}
+			}
+			return false;
+		}
+
+		// As the engine does, a handler's exception is logged and the game goes on.
+		static bool Handled(Func<bool> press)
+		{
+			try
+			{
+				return press();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				return true;
+			}
 		}
 
 		/// <summary>What the renderer would show: each active text mesh as path: text, each active sprite's name.</summary>
