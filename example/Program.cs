@@ -58,6 +58,10 @@ namespace Example
 					string[] held = arg.Split(' ');
 					output.WriteLine(Hold(held[0], float.Parse(held[1], CultureInfo.InvariantCulture)) ? "held " + arg : "no active button " + held[0]);
 					break;
+				case "where":
+					Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + arg) || PathOf(t) == arg);
+					output.WriteLine(found == null ? "no active object " + arg : arg + " at " + ScreenPoint(found).x.ToString("0", CultureInfo.InvariantCulture) + " " + ScreenPoint(found).y.ToString("0", CultureInfo.InvariantCulture));
+					break;
 				case "screen":
 					foreach (string shown in Screen())
 					{
@@ -65,7 +69,7 @@ namespace Example
 					}
 					break;
 				default:
-					output.WriteLine("commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, hold NAME SECONDS, wait SECONDS, screen, quit");
+					output.WriteLine("commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, hold NAME SECONDS, where NAME, wait SECONDS, screen, quit");
 					break;
 			}
 			return true;
@@ -118,8 +122,7 @@ namespace Example
 			{
 				if ((PathOf(item.transform).EndsWith("/" + path) || PathOf(item.transform) == path) && Handled(item.SimulateDown))
 				{
-					Camera view = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && (c.cullingMask & (1 << item.gameObject.layer)) != 0) ?? Camera.main;
-					Vector2 point = view.WorldToScreenPoint(item.transform.position);
+					Vector2 point = ScreenPoint(item.transform);
 					float end = Time.time + seconds;
 					do
 					{
@@ -135,6 +138,13 @@ namespace Example
 				}
 			}
 			return false;
+		}
+
+		/// <summary>Where the camera that draws the object shows it on the screen.</summary>
+		public static Vector2 ScreenPoint(Transform t)
+		{
+			Camera view = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && (c.cullingMask & (1 << t.gameObject.layer)) != 0) ?? Camera.main;
+			return view.WorldToScreenPoint(t.position);
 		}
 
 		// As the engine does, a handler's exception is logged and the game goes on.

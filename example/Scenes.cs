@@ -443,6 +443,7 @@ namespace Example
 			// The casino camera draws the street and the casino, the main camera the rest.
 			roots[0].GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("casino"));
 			casinoCamera.GetComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("casino");
+			casinoCamera.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
 			Set(shared.Last(), "casinoCamera", casinoCamera.GetComponent<tk2dUICamera>());
 			Set(shared[2], "uiCamera", casinoCamera.GetComponent<tk2dUICamera>());
 			// Windows and the tutorial shut the street's camera off while they are up.
