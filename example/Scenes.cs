@@ -315,11 +315,11 @@ namespace Example
 			// The tutorial wakes after the controller, whose Awake loads the lobby's tutorial steps (after a game, too).
 			roots.Remove(shared[4].gameObject);
 			roots.Add(shared[4].gameObject);
-			// The scene's cameras: references to a UI camera are the main camera's, the casino camera's are set below.
+			// The scene's cameras: references to a camera or a UI camera are the main camera's, the casino camera's are set below.
 			var casinoCamera = new GameObject("casinoCamera", typeof(Camera), typeof(tk2dUICamera));
 			casinoCamera.SetActive(false);
 			roots.Add(casinoCamera);
-			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>())
+			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>(), roots[0].GetComponent<Camera>())
 				.ListCount("Exterier.casinos", 6).ListCount("Interier.backgrounds", 6)
 				.ListCount("WinEffect.dollarsIcons", 3).ListCount("WinEffect.winsIcons", 3)
 				.ListCount("MyCardsWindow.boostItems", 6).ListCount("MyCardsWindow.buttonsGroup", 6)
@@ -482,7 +482,7 @@ namespace Example
 			Root(roots, "WinBonusEffect", "winBonusEffect", tag: "winBonusEffect");
 			// The free bonus game's video button stands beside the machine.
 			Root(roots, "RewardedVideoAdBonusGame");
-			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>()).Use("Windows.donePlaying", GameType("DonePlaying"))
+			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>(), roots[0].GetComponent<Camera>()).Use("Windows.donePlaying", GameType("DonePlaying"))
 				.ListCount("TournamentGame.players", 6).ListCount("BoostMenu.buttons", 5).ListCount("BoostMenu.icons", 5).ListCount("BoostMenu.timeTexts", 5)
 				.ListCount("SmileysMenu.smileys", 6);
 			foreach (GameObject go in roots)

@@ -1,5 +1,6 @@
 // Stand-in for 2D Toolkit (tk2d): the camera anchor. Each frame it places its object at a point of
-// the camera's view (a corner, an edge's middle or the centre) moved by an offset in pixels.
+// the camera's view (a corner, an edge's middle or the centre) moved by an offset in pixels; as with a
+// tk2d camera, that point is its local position, so an anchor under a moving parent moves with it.
 using UnityEngine;
 
 namespace tk2d
@@ -26,8 +27,7 @@ namespace tk2d
 			float x = (point % 3 - 1) * halfWidth + AnchorOffsetPixels.x * unitsPerPixel;
 			float y = (point / 3 - 1) * halfHeight + AnchorOffsetPixels.y * unitsPerPixel;
 
-			Vector3 camPos = cam.transform.position;
-			transform.position = new Vector3(camPos.x + x, camPos.y + y, transform.position.z);
+			transform.localPosition = new Vector3(x, y, transform.localPosition.z);
 		}
 	}
 }

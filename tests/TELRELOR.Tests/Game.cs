@@ -60,6 +60,14 @@ namespace TELRELOR.Tests
 			return clicked;
 		}
 
+		/// <summary>Runs a typed command (tap, drag, hold, where ...) as example/ reads it; what it printed.</summary>
+		public string Command(string line)
+		{
+			var output = new StringWriter();
+			Program.Command(line, output);
+			return output.ToString().Trim();
+		}
+
 		/// <summary>The text of the active text mesh whose path ends with the given one, or null.</summary>
 		public string Text(string path)
 		{
