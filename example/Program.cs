@@ -48,6 +48,18 @@ namespace Example
 					output.WriteLine(Click(arg) ? "clicked " + arg : "no active button " + arg);
 					EngineHost.Frame();
 					break;
+				case "server":
+					// The server stand-in stops (its connections drop) or listens again on its ports.
+					if (arg == "stop")
+					{
+						Scenes.Server.Stop();
+					}
+					else if (arg == "start")
+					{
+						Scenes.Server.Start(Scenes.Server.Port, Scenes.Server.HttpPort);
+					}
+					output.WriteLine("server " + arg);
+					break;
 				case "screen":
 					foreach (string shown in Screen())
 					{

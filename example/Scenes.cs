@@ -315,6 +315,8 @@ namespace Example
 			// The tutorial wakes after the controller, whose Awake loads the lobby's tutorial steps (after a game, too).
 			roots.Remove(shared[4].gameObject);
 			roots.Add(shared[4].gameObject);
+			// The dialog that shows while the server connection is lost.
+			Root(roots, "LostConnectionDialog", layer: "window");
 			// The scene's cameras: references to a UI camera are the main camera's, the casino camera's are set below.
 			var casinoCamera = new GameObject("casinoCamera", typeof(Camera), typeof(tk2dUICamera));
 			casinoCamera.SetActive(false);
@@ -363,6 +365,11 @@ namespace Example
 			Component settings = settingsObject.AddComponent(GameType("SettingsWindow"));
 			builder.Fill(settings.gameObject);
 			pages.SetValue(settings, 4);
+			var messagesObject = new GameObject("messages");
+			messagesObject.transform.SetParent(tabs.transform, false);
+			Component messages = messagesObject.AddComponent(GameType("MessagesWindow"));
+			builder.Fill(messages.gameObject);
+			pages.SetValue(messages, 3);
 			// The tabs stand in the lobby, the my cards page among them.
 			tabs.gameObject.SetActive(false);
 			tabs.transform.SetParent(null, false);
@@ -481,6 +488,7 @@ namespace Example
 			Root(roots, "WinBonusEffect", "winBonusEffect", tag: "winBonusEffect");
 			// The free bonus game's video button stands beside the machine.
 			Root(roots, "RewardedVideoAdBonusGame");
+			Root(roots, "LostConnectionDialog", layer: "window");
 			var builder = Prefabs(shared.ToArray()).Share(roots[0].GetComponent<tk2dUICamera>()).Use("Windows.donePlaying", GameType("DonePlaying"))
 				.ListCount("TournamentGame.players", 6).ListCount("BoostMenu.buttons", 5).ListCount("BoostMenu.icons", 5).ListCount("BoostMenu.timeTexts", 5)
 				.ListCount("SmileysMenu.smileys", 6);

@@ -563,6 +563,7 @@ namespace TELRELOR
 			tcp.OnGetBonus += OnGetBonus;
 			tcp.OnServerTime += OnGetServerTime;
 			tcp.OnGetHistory += OnGetHistory;
+			tcp.OnMessages += OnGetMessages;
 
 			tcp.OnReconnected += OnReconnected;
 			tcp.OnConnectError += OnSocketConnectError;
@@ -588,6 +589,7 @@ namespace TELRELOR
 			tcp.OnGetBonus -= OnGetBonus;
 			tcp.OnServerTime -= OnGetServerTime;
 			tcp.OnGetHistory -= OnGetHistory;
+			tcp.OnMessages -= OnGetMessages;
 
 			tcp.OnReconnected -= OnReconnected;
 			tcp.OnConnectError -= OnSocketConnectError;
@@ -1250,6 +1252,13 @@ namespace TELRELOR
 
 			string ids = Utils.JoinValues(lst, ",");
 			tcp.Hit("deleteHistory", false, new string[] { "uid", gm.UserId, "ids", ids });
+		}
+
+		void OnGetMessages(XMLResultMessages messages)
+		{
+			unreadMessages = messages.UnreadMessages;
+			messagesIndicator.gameObject.SetActive(unreadMessages > 0);
+			RefreshValues();
 		}
 
 		void OnReconnected()

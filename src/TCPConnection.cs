@@ -33,6 +33,7 @@ namespace TELRELOR
 		public event Action<XMLResultTournamentUpdatePoints> OnUpdatePoints;
 		public event Action<XMLResultTournamentBoostItem> OnBoostItem;
 		public event Action<XMLResultTournamentGetAction> OnGetAction;
+		public event Action<XMLResultMessages> OnMessages;
 		public event Action OnReconnected;
 		public event Action OnConnectError;
 
@@ -103,6 +104,14 @@ namespace TELRELOR
 		public bool Ready()
 		{
 			return ready && socketConnected;
+		}
+
+		/// <summary>
+		/// The connection was ready and is lost; it is being made again, and hits wait for it.
+		/// </summary>
+		public bool Lost()
+		{
+			return wasReady && !Ready();
 		}
 
 		/// <summary>
@@ -427,6 +436,10 @@ namespace TELRELOR
 				case "getAction":
 					if (OnGetAction != null)
 						OnGetAction(new XMLResultTournamentGetAction(xel));
+					break;
+				case "messages":
+					if (OnMessages != null)
+						OnMessages(new XMLResultMessages(xel));
 					break;
 			}
 		}

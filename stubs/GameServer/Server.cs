@@ -117,6 +117,8 @@ namespace GameServer
 				p.Silver = (int?)x.Attribute("silver") ?? 0;
 				p.Bronze = (int?)x.Attribute("bronze") ?? 0;
 			}
+			foreach (var x in seed.Elements("messages").Elements("message"))
+				players[(string)x.Attribute("uid")].Messages.Add(new XElement("message", x.Elements()));
 			foreach (var x in seed.Element("prizes").Elements("prize"))
 				prizes.Add(new Prize { Position = (int)x.Attribute("position"), Dollars = (int)x.Attribute("dollars"), Wins = (int)x.Attribute("wins") });
 			foreach (var xc in seed.Element("casinos").Elements("casino"))
@@ -339,6 +341,14 @@ namespace GameServer
 				case "rankInfo":
 					return Reply(cmd, new XElement("medalGold", p.Gold), new XElement("medalSilver", p.Silver), new XElement("medalBronze", p.Bronze),
 						new XElement("position", players.Values.Count(k => k.Wins > p.Wins) + 1));
+				case "messages":
+				{
+					// Newest first; the messages sent are read from now on.
+					var sent = p.Messages.AsEnumerable().Reverse().Select(m => new XElement(m)).ToList();
+					foreach (var m in p.Messages)
+						m.SetElementValue("read", 1);
+					return Reply(cmd, new XElement("unreadMessagess", p.Messages.Count(m => (int)m.Element("read") == 0)), new XElement("messages", sent));
+				}
 				case "purInfo":
 				{
 					string token = args.GetValueOrDefault("token", "");
@@ -456,6 +466,7 @@ namespace GameServer
 					p.History.Add(new XElement("tournament", new XElement("id", t.Id), new XElement("buyIn", t.BuyIn),
 						new XElement("position", i + 1), new XElement("wins", prize.Wins), new XElement("dollars", prize.Dollars)));
 					p.Messages.Add(new XElement("message", new XElement("type", "wins"), new XElement("time", (long)now), new XElement("read", 0),
+						new XElement("content", "{0} tournament: place {1}, won {2} wins and {3} dollars."),
 						new XElement("values", new XElement("automatId", t.AutomatId), new XElement("position", i + 1),
 							new XElement("usersCount", ranked.Count), new XElement("wins", prize.Wins), new XElement("dollars", prize.Dollars))));
 				}

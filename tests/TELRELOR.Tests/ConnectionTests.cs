@@ -28,7 +28,7 @@ namespace TELRELOR.Tests
 		}
 
 		/// <summary>Runs frames until the condition holds, giving the socket up to ten seconds of real time.</summary>
-		static bool Wait(Game game, Func<bool> condition)
+		internal static bool Wait(Game game, Func<bool> condition)
 		{
 			var clock = Stopwatch.StartNew();
 			while (!game.RunUntil(condition, 0.1f))

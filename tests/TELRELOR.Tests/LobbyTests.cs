@@ -11,7 +11,7 @@ namespace TELRELOR.Tests
 	public class LobbyTests
 	{
 		/// <summary>The seeded player Anna (level 3, 40,000 dollars, first in rank) past the tutorial, with these prefs too.</summary>
-		static Game LoggedIn(params string[] prefs)
+		internal static Game LoggedIn(params string[] prefs)
 		{
 			var game = new Game(Game.Prefs(new[] { "userId", "b_anna", "playerName", "Anna", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
 				"firstCasinosAnimationShown", "1", "newLevelBonus", "3" }.Concat(prefs).ToArray()));
@@ -26,7 +26,7 @@ namespace TELRELOR.Tests
 			game.Server.tournaments.Add(t);
 		}
 
-		static void Drag(Game game, float dx)
+		internal static void Drag(Game game, float dx)
 		{
 			Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 			Input.SetMouseButton(0, true);
