@@ -740,6 +740,11 @@ namespace TELRELOR
 			{
 				forceHeartBeats = true;
 				gm.PlayerDataResetValue = ConfigGame.playerDataResetWantedValue;
+				// A window shown under the loading curtain loses its input when the curtain lifts.
+				while (LoadingController.LoadingVisible)
+				{
+					yield return new WaitForSeconds(0.2f);
+				}
 				windows.ShowWindow(WindowType.loginWindow);
 			}
 			else
