@@ -62,6 +62,18 @@ namespace Example
 					Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + arg) || PathOf(t) == arg);
 					output.WriteLine(found == null ? "no active object " + arg : arg + " at " + ScreenPoint(found).x.ToString("0", CultureInfo.InvariantCulture) + " " + ScreenPoint(found).y.ToString("0", CultureInfo.InvariantCulture));
 					break;
+				case "server":
+					// The server stand-in stops (its connections drop) or listens again on its ports.
+					if (arg == "stop")
+					{
+						Scenes.Server.Stop();
+					}
+					else if (arg == "start")
+					{
+						Scenes.Server.Start(Scenes.Server.Port, Scenes.Server.HttpPort);
+					}
+					output.WriteLine("server " + arg);
+					break;
 				case "screen":
 					foreach (string shown in Screen())
 					{
@@ -69,7 +81,7 @@ namespace Example
 					}
 					break;
 				default:
-					output.WriteLine("commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, hold NAME SECONDS, where NAME, wait SECONDS, screen, quit");
+					output.WriteLine("commands: click NAME, tap X Y, drag X1 Y1 X2 Y2, hold NAME SECONDS, where NAME, wait SECONDS, server stop|start, screen, quit");
 					break;
 			}
 			return true;

@@ -563,6 +563,7 @@ namespace TELRELOR
 			tcp.OnGetBonus += OnGetBonus;
 			tcp.OnServerTime += OnGetServerTime;
 			tcp.OnGetHistory += OnGetHistory;
+			tcp.OnMessages += OnGetMessages;
 
 			tcp.OnReconnected += OnReconnected;
 			tcp.OnConnectError += OnSocketConnectError;
@@ -588,6 +589,7 @@ namespace TELRELOR
 			tcp.OnGetBonus -= OnGetBonus;
 			tcp.OnServerTime -= OnGetServerTime;
 			tcp.OnGetHistory -= OnGetHistory;
+			tcp.OnMessages -= OnGetMessages;
 
 			tcp.OnReconnected -= OnReconnected;
 			tcp.OnConnectError -= OnSocketConnectError;
@@ -738,6 +740,11 @@ namespace TELRELOR
 			{
 				forceHeartBeats = true;
 				gm.PlayerDataResetValue = ConfigGame.playerDataResetWantedValue;
+				// A window shown under the loading curtain loses its input when the curtain lifts.
+				while (LoadingController.LoadingVisible)
+				{
+					yield return new WaitForSeconds(0.2f);
+				}
 				windows.ShowWindow(WindowType.loginWindow);
 			}
 			else
@@ -1250,6 +1257,13 @@ namespace TELRELOR
 
 			string ids = Utils.JoinValues(lst, ",");
 			tcp.Hit("deleteHistory", false, new string[] { "uid", gm.UserId, "ids", ids });
+		}
+
+		void OnGetMessages(XMLResultMessages messages)
+		{
+			unreadMessages = messages.UnreadMessages;
+			messagesIndicator.gameObject.SetActive(unreadMessages > 0);
+			RefreshValues();
 		}
 
 		void OnReconnected()
