@@ -17,7 +17,7 @@ namespace Example
 		public const string LevelSelect = "levelSelect";
 		public const string Game = "game";
 
-		static readonly string[] Layers = { "casino", "window", "disabled", "disabledBonusGame", "tutorial" };
+		static readonly string[] Layers = { "casino", "window", "disabled", "disabledBonusGame", "tutorial", "loading" };
 
 
 		static Dictionary<System.Reflection.FieldInfo, object> startStatics = new Dictionary<System.Reflection.FieldInfo, object>();
@@ -186,7 +186,10 @@ namespace Example
 		{
 			var go = new GameObject(type);
 			go.SetActive(false);
-			go.AddComponent(GameType(type));
+			Component window = go.AddComponent(GameType(type));
+			// A copy is made for each showing: it goes when it hides, and it comes with the shade.
+			Set(window, "wannaDestroy", true);
+			Set(window, "showShade", true);
 			Prefabs().Fill(go);
 			return go;
 		}
@@ -260,9 +263,22 @@ namespace Example
 			}
 		}
 
-		/// <summary>Windows wait hidden in the scene until they are shown; SuitcaseOpening stays active (its Start inits it and hides its parts).</summary>
+		/// <summary>Windows wait hidden in the scene until they are shown; SuitcaseOpening stays active (its Start inits it and hides its parts).
+		/// The pop-up windows that Windows shows come with its shade (the suitcase opening has its own), hidden while none is up.</summary>
 		static void HideWindows(List<GameObject> roots)
 		{
+			foreach (Component windows in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => c.GetType() == GameType("Windows")).ToList())
+			{
+				foreach (var f in windows.GetType().GetFields().Where(f => f.FieldType == GameType("Window")))
+				{
+					var popUp = (Component)f.GetValue(windows);
+					if (popUp != null && popUp.GetType().Name != "SuitcaseOpening")
+					{
+						Set(popUp, "showShade", true);
+					}
+				}
+				((Component)Get(windows, "shade")).gameObject.SetActive(false);
+			}
 			foreach (Component window in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(c => GameType("Window").IsInstanceOfType(c) && c.GetType().Name != "SuitcaseOpening").ToList())
 			{
 				Set(window, "wannaDeactivate", true);
@@ -293,7 +309,7 @@ namespace Example
 		{
 			if (GameObject.FindGameObjectWithTag("loading") == null)
 			{
-				Component loading = Root(roots, "LoadingController", tag: "loading");
+				Component loading = Root(roots, "LoadingController", tag: "loading", layer: "loading");
 				UnityEngine.Object.DontDestroyOnLoad(loading);
 			}
 		}
@@ -361,6 +377,9 @@ namespace Example
 			var settingsObject = new GameObject("settings");
 			settingsObject.transform.SetParent(tabs.transform, false);
 			Component settings = settingsObject.AddComponent(GameType("SettingsWindow"));
+			// Settings refresh the lobby's one profile menu.
+			Component profile = (Component)Get(shared[5], "profileMenu");
+			builder.Share(profile.gameObject.AddComponent(GameType("ProfileMenu")));
 			builder.Fill(settings.gameObject);
 			pages.SetValue(settings, 4);
 			// The tabs stand in the lobby, the my cards page among them.
@@ -397,8 +416,14 @@ namespace Example
 			// The shop takes no swipes while a suitcase opens.
 			Set((Component)Get(tabs, "shopWindow"), "suitcase", ((Component)Get((Component)Get(shared[0], "suitcaseOpening"), "suitcase")).gameObject);
 			((Component)Get(shared[0], "suitcaseOpening")).transform.SetParent(shared[0].transform, false);
-			Component profile = (Component)Get(shared[5], "profileMenu");
-			profile.gameObject.AddComponent(GameType("ProfileMenu"));
+			// The opening's item holds its icons, info, title and number, the number its text, the suitcase's tag its count.
+			Component opening = (Component)Get(shared[0], "suitcaseOpening");
+			foreach (string part in new[] { "moneyIcon", "boostsIcon", "info", "title", "number" })
+			{
+				((Component)Get(opening, part)).transform.SetParent(((GameObject)Get(opening, "item")).transform, false);
+			}
+			((Component)Get(opening, "numberText")).transform.SetParent(((Component)Get(opening, "number")).transform, false);
+			((Component)Get(opening, "suitcaseTagNumber")).transform.SetParent(((Component)Get(opening, "suitcaseTag")).transform, false);
 			builder.Fill(profile.gameObject);
 			profile.gameObject.SetActive(false);
 			// The tutorial casino: its button on the street (the first step's target) takes the player inside, where
@@ -440,6 +465,14 @@ namespace Example
 			var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = ((Component)Get(login, "fcbLoginButton")).gameObject.layer };
 			close.transform.SetParent(login.transform, false);
 			close.GetComponent<tk2dUIItem>().OnClick += () => login.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(login, null);
+			// The reset notice closes on its button too.
+			var reset = (Component)Get(shared[0], "resetInfoDialog");
+			var resetClose = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = reset.gameObject.layer };
+			resetClose.transform.SetParent(reset.transform, false);
+			resetClose.GetComponent<tk2dUIItem>().OnClick += () => reset.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(reset, null);
+			// Casino 0's spider hangs on its rope.
+			var spider = (GameObject)Get(shared[1], "spider");
+			builder.Fill(spider.AddComponent(GameType("Spider")).gameObject);
 			// The casino camera draws the street and the casino, the main camera the rest.
 			roots[0].GetComponent<Camera>().cullingMask = ~(1 << LayerMask.NameToLayer("casino"));
 			casinoCamera.GetComponent<Camera>().cullingMask = 1 << LayerMask.NameToLayer("casino");
@@ -498,12 +531,24 @@ namespace Example
 				Set(smiley, "smileyMenu", smileysMenu);
 				builder.Fill(smiley, 0);
 			}
-			// The tutorial's targets: the players' standings, the win, and the tutorial tournament's first two boosts (freeze, fast spins).
+			// The tutorial's targets: the players' standings, the win, and the buttons that hold the freeze (id 1) and fast spins (id 3)
+			// boosts, in the order of the tournament's boost ids. The buttons stand in a row, each with its icon and time.
 			((GameObject)Get(shared[3], "chipsValue")).tag = "tut_players";
 			((Component)Get(shared[2], "winText")).gameObject.tag = "tut_winIcon";
-			var boostButtons = (System.Collections.IList)Get((Component)Get(shared[3], "boostMenu"), "buttons");
-			((Component)boostButtons[0]).gameObject.tag = "tut_Freeze";
-			((Component)boostButtons[1]).gameObject.tag = "tut_FastSpins";
+			Component boostMenu = (Component)Get(shared[3], "boostMenu");
+			var boostButtons = (System.Collections.IList)Get(boostMenu, "buttons");
+			var boostIds = Convert.ToString(GameType("GameManagerStatics").GetField("tournamentBoosts").GetValue(null) ?? "").Split(',').Select(id => id.Trim()).ToList();
+			for (int i = 0; i < boostButtons.Count; i++)
+			{
+				Transform button = ((Component)boostButtons[i]).transform;
+				button.localPosition = new Vector3(i * 100f, 0f, 0f);
+				((Component)((System.Collections.IList)Get(boostMenu, "icons"))[i]).transform.SetParent(button, false);
+				((Component)((System.Collections.IList)Get(boostMenu, "timeTexts"))[i]).transform.SetParent(button, false);
+				if (i < boostIds.Count && (boostIds[i] == "1" || boostIds[i] == "3"))
+				{
+					button.gameObject.tag = boostIds[i] == "1" ? "tut_Freeze" : "tut_FastSpins";
+				}
+			}
 			// The pay table holds its symbols page; it and the mega win close on a button that sends the window HideWindow.
 			var winTablePage = new GameObject("winTableSymbols");
 			winTablePage.transform.SetParent(((Component)Get(shared[0], "winTable")).transform, false);

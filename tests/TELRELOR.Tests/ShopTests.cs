@@ -113,10 +113,10 @@ namespace TELRELOR.Tests
 				var shown = new System.Collections.Generic.List<string>();
 				Windows windows = game.Find<Windows>();
 				Assert.True(game.RunUntil(() => windows.WindowObject is SuitcaseOpening));
-				while (game.RunUntil(() => !string.IsNullOrEmpty(game.Text("suitcaseOpening/title")) || windows.WindowObject == null) && windows.WindowObject != null)
+				while (game.RunUntil(() => !string.IsNullOrEmpty(game.Text("suitcaseOpening/item/title")) || windows.WindowObject == null) && windows.WindowObject != null)
 				{
 					game.Run(1.5f);
-					shown.Add(game.Text("suitcaseOpening/title") + " " + game.Text("suitcaseOpening/numberText"));
+					shown.Add(game.Text("suitcaseOpening/item/title") + " " + game.Text("item/number/numberText"));
 					Assert.True(game.Click("suitcaseOpening/button"));
 					game.Run(0.5f);
 				}

@@ -62,17 +62,17 @@ namespace TELRELOR.Tests
 				Assert.True(ShowsStep(game, "tut_winIcon"));
 				Assert.True(Storage.GetBool("tut_tut_players", false));
 
-				// The boost steps point at the tournament's freeze and fast spins buttons; their click zone ends them.
+				// The boost steps point at the buttons of the tournament's freeze and fast spins ("3,4,1,6,11"); their click zone ends them.
 				Tap();
 				Assert.True(ShowsStep(game, "tut_Freeze"));
 				Assert.Equal("Freeze the player above you!", game.Text("Tutorial/tutText"));
 				tutorial = game.Find<Tutorial>();
 				Assert.True(tutorial.finger.activeSelf && tutorial.clickZone.gameObject.activeSelf);
-				Assert.Equal(game.Find<BoostMenu>().buttons[0].transform.position, tutorial.clickZone.transform.position);
+				Assert.Equal(game.Find<BoostMenu>().buttons[2].transform.position, tutorial.clickZone.transform.position);
 				Assert.True(game.Click("Tutorial/clickZone"));
 				Assert.True(Storage.GetBool("tut_tut_Freeze", false));
 				Assert.True(ShowsStep(game, "tut_FastSpins"));
-				Assert.Equal(game.Find<BoostMenu>().buttons[1].transform.position, tutorial.clickZone.transform.position);
+				Assert.Equal(game.Find<BoostMenu>().buttons[0].transform.position, tutorial.clickZone.transform.position);
 				Assert.True(game.Click("Tutorial/clickZone"));
 				Assert.False(tutorial.IsActive);
 				Assert.True(Storage.GetBool("tut_tut_FastSpins", false));
