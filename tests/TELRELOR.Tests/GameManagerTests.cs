@@ -47,7 +47,7 @@ namespace TELRELOR.Tests
 				GameManagerStatics.tournamentMachineId = 1;
 				GameManagerStatics.machineAssetToLoad = 1;
 				Utils.LoadTELRELORLevel("game");
-				Assert.True(game.RunUntil(() => game.Find<InfoPanel>() != null && game.Text("InfoPanel/betTextMesh") != null, 20));
+				Assert.True(game.RunUntil(() => game.Find<InfoPanel>() != null && game.Text("InfoPanel/betTextMesh") != null && !LoadingController.LoadingVisible, 20));
 				Gm.SetActualBet(50);
 				game.Find<InfoPanel>().UpdateBetInfo();
 
