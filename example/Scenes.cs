@@ -239,6 +239,7 @@ namespace Example
 			go.SetActive(false);
 			Component window = go.AddComponent(GameType("BuyBricksWindow"));
 			Set(window, "wannaDestroy", true);
+			Set(window, "showShade", true);
 			var menu = new GameObject("normalMenu");
 			menu.transform.SetParent(go.transform, false);
 			Set(window, "normalMenu", menu);
