@@ -115,7 +115,7 @@ namespace TELRELOR
             {
                 background.SetSprite("Tournament_Player_Frozen");
             }
-            else if (!string.IsNullOrEmpty(UserId) && UserId == gm.UserId)
+            else if (UserId == gm.UserId)
             {
                 background.SetSprite("Tournament_Player_Me");
             }

@@ -35,13 +35,13 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// The first step, in file order, that the player's level allows and that wants to show.
+        /// The first step, in file order, that the player's level allows, that wants to show and whose target is in the scene.
         /// </summary>
         public TutInfo CheckShowTutorial(SceneMode mode, Windows windows)
         {
             foreach (TutInfo ti in this.tutInfos)
             {
-                if (this.gm.ActualLevel >= ti.MinLevel && ti.WannaShow(windows))
+                if (this.gm.ActualLevel >= ti.MinLevel && ti.WannaShow(windows) && GameObject.FindWithTag(ti.Id) != null)
                 {
                     return ti;
                 }
