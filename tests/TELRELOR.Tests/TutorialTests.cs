@@ -1,3 +1,7 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -6,12 +10,10 @@ namespace TELRELOR.Tests
 	[Collection("engine")]
 	public class TutorialTests
 	{
-		/// <summary>A touch anywhere for one frame: it ends a clickEnd step.</summary>
+		/// <summary>The typed tap in the middle of the screen: it ends a clickEnd step.</summary>
 		static void Tap()
 		{
-			Input.touches = new[] { new Touch() };
-			EngineHost.Frame();
-			Input.touches = new Touch[0];
+			Program.Command("tap 640 360", TextWriter.Null);
 		}
 
 		static bool ShowsStep(Game game, string id)
@@ -117,6 +119,92 @@ namespace TELRELOR.Tests
 				Assert.False(game.Find<Tutorial>().IsActive);
 				Assert.True(Storage.GetBool("tut_tut_CloseMyCardInfo", false));
 				Assert.Null(game.Find<Windows>().OpenedWindowName());
+			}
+		}
+
+		[Fact]
+		public void ANewPlayerGoesThroughEveryStepInTheFilesOrderAndOnlyTheStepTakesInput()
+		{
+			using (var game = new Game())
+			{
+				var steps = XDocument.Load(Path.Combine(EngineHost.ResourcesPath, "tutorials.xml")).Descendants("tut").ToList();
+				System.Func<string, XElement> tut = id => steps.First(t => (string)t.Attribute("id") == id);
+				var done = new System.Collections.Generic.List<string>();
+				int logins = GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass action=Login"));
+				// Each step shows its bubble, refuses clicks off it and ends as its kind says: a tap, its target's click or the click zone.
+				System.Action<string, string, string[]> step = (id, end, refused) =>
+				{
+					Assert.True(ShowsStep(game, id));
+					game.Run(1);
+					Assert.True(game.Find<Tutorial>().queen.gameObject.activeSelf);
+					Assert.Equal(SolvoTix.CSingleton<SolvoTix.CTranslation>.Instance.GetText(tut(id).Attribute("text").Value), game.Text("Tutorial/tutText"));
+					Assert.All(refused, name => Assert.False(game.Click(name)));
+					if (end == null)
+					{
+						Assert.Equal("1", (string)tut(id).Attribute("clickEnd"));
+						Tap();
+					}
+					else
+					{
+						Assert.True(game.RunUntil(() => game.Click(end), 5));
+					}
+					Assert.True(Storage.GetBool("tut_" + id, false));
+					done.Add(id);
+				};
+				step("tut_casino01", null, new[] { "dollarsButton", "casinos1/uiItem" });
+				Assert.True(game.Click("tutorialCasinoButton"));
+				game.Run(2);
+				Assert.True(game.Click("machineTutorial/goButton"));
+				step("tut_players", null, new[] { "spinButton", "smileyMenuButton" });
+				Assert.Equal(new[] { "Me" }, game.Find<TournamentGame>().players.Where(p => p.background.CurrentSprite.name == "Tournament_Player_Me").Select(p => p.nameText.text));
+				step("tut_winIcon", null, new[] { "spinButton" });
+				step("tut_Freeze", "Tutorial/clickZone", new[] { "spinButton" });
+				step("tut_FastSpins", "Tutorial/clickZone", new[] { "smileyMenuButton" });
+				Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null, 200));
+				step("tut_GoCasinos", "buttonsToggle2/uiItem", new[] { "dollarsButton", "buttonsToggle1/uiItem" });
+				step("tut_MyBoosts", "buttonsToggle1/uiItem", new[] { "buttonsToggle0/uiItem" });
+				step("tut_BoostWild", "boostItems2/infoButton", new[] { "boostItems0/infoButton" });
+				step("tut_BoostUpgrade", "cardInfo/buyButton", new[] { "dollarsButton" });
+				step("tut_CloseMyCardInfo", "cardInfo/closeButton", new[] { "dollarsButton" });
+				step("tut_casino02", null, new[] { "dollarsButton" });
+				step("tut_Suitcase", null, new[] { "dollarsButton" });
+				Assert.True(game.RunUntil(() => game.Click("suitcaseOpening/button") && game.Find<Windows>().OpenedWindowName() == null, 20));
+				PlayTutorialCasino(game, "00002");
+				Assert.True(game.Find<Windows>().loginWindow.gameObject.activeSelf);
+
+				// Each scene's steps in the file's order, all but the lobby's last, whose target comes up for a logged-in player at level 6.
+				foreach (string scene in new[] { "levelSelect", "game" })
+				{
+					Assert.Equal(steps.Where(t => t.Parent.Name == scene).Select(t => (string)t.Attribute("id")).Where(id => id != "tut_TutorialNextCasinoStart"),
+						done.Where(id => tut(id).Parent.Name == scene));
+				}
+				Assert.Equal(logins + 1, GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass action=Login")));
+			}
+		}
+
+		[Fact]
+		public void AFirstStepLeftUndoneStillLimitsTheTournamentToItsStepsAndHoldsBackNoLaterStep()
+		{
+			using (var game = new Game())
+			{
+				// A click that is no touch takes the player in; the first step stays undone.
+				Assert.True(ShowsStep(game, "tut_casino01"));
+				Assert.True(game.Click("tutorialCasinoButton"));
+				game.Run(2);
+				Assert.True(game.Click("machineTutorial/goButton"));
+				Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));
+				Assert.True(ShowsStep(game, "tut_players"));
+				Assert.False(game.Click("spinButton"));
+				Assert.False(game.Click("smileyMenuButton"));
+				foreach (string id in new[] { "tut_players", "tut_winIcon", "tut_Freeze", "tut_FastSpins" })
+				{
+					Assert.True(ShowsStep(game, id));
+					Tap();
+					game.Click("Tutorial/clickZone");
+				}
+				Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null, 200));
+				Assert.False(Storage.GetBool("tut_tut_casino01", false));
+				Assert.True(ShowsStep(game, "tut_GoCasinos"));
 			}
 		}
 
