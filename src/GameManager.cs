@@ -88,6 +88,7 @@ namespace TELRELOR
                 casinos = new Casinos();
                 globalStats = new GlobalStats();
                 tutorialGameValues = new TutorialGameValues();
+                tutorialGameValues.Load();
 
                 foreach (var xmachine in Utils.LoadConfigXML("machines").Root.Elements("machine"))
                 {

@@ -261,6 +261,11 @@ namespace TELRELOR {
 			}
 		}
 
+		// Leaving the game scene keeps the record too, so the tournament's video stays used up.
+		private void OnDestroy () {
+			SaveDataRewarded();
+		}
+
 		public void SaveDataRewarded() {
 			if(!GameManagerStatics.dailyBonusLoadBonusGame) {
 				// Expired records are pruned before the current tournament is registered.

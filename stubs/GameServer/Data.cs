@@ -1,6 +1,9 @@
 // Stand-in for the game's server (not rebuilt): the players, casinos and tournaments it keeps in memory,
-// seeded from seed.xml beside it. A plain stand-in that lets the project's code run.
+// seeded from seed.xml beside it and kept in a file in the data folder. A plain stand-in that lets the project's code run.
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -74,5 +77,52 @@ namespace GameServer
 	public class Prize
 	{
 		public int Position, Dollars, Wins;
+	}
+
+	// How the stand-in keeps what it holds in seed.xml's shape: each public field as an attribute named as the field with a
+	// small first letter (a bool as 1 or 0), each list as a child element of that name holding its items.
+	public static class Fields
+	{
+		static string Key(System.Reflection.FieldInfo f)
+		{
+			return char.ToLowerInvariant(f.Name[0]) + f.Name.Substring(1);
+		}
+
+		public static XElement Write(object o, string name, params object[] content)
+		{
+			var x = new XElement(name);
+			foreach (var f in o.GetType().GetFields())
+			{
+				object v = f.GetValue(o);
+				if (v is bool)
+					x.SetAttributeValue(Key(f), (bool)v ? 1 : 0);
+				else if (v is IList)
+					x.Add(new XElement(Key(f), ((IList)v).Cast<object>().Select(k => k is XElement ? new XElement((XElement)k)
+						: k is string ? new XElement("item", k) : Write(k, k.GetType().Name.ToLowerInvariant()))));
+				else if (v != null)
+					x.SetAttributeValue(Key(f), Convert.ToString(v, CultureInfo.InvariantCulture));
+			}
+			x.Add(content);
+			return x;
+		}
+
+		public static object Read(object o, XElement x)
+		{
+			foreach (var f in o.GetType().GetFields())
+			{
+				var a = x.Attribute(Key(f));
+				var list = f.GetValue(o) as IList;
+				if (a != null)
+					f.SetValue(o, f.FieldType == typeof(bool) ? a.Value == "1" : Convert.ChangeType(a.Value, f.FieldType, CultureInfo.InvariantCulture));
+				else if (list != null && x.Element(Key(f)) != null)
+				{
+					Type t = f.FieldType.GetGenericArguments()[0];
+					list.Clear();
+					foreach (var e in x.Element(Key(f)).Elements())
+						list.Add(t == typeof(XElement) ? new XElement(e) : t == typeof(string) ? e.Value : Read(Activator.CreateInstance(t), e));
+				}
+			}
+			return o;
+		}
 	}
 }

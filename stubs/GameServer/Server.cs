@@ -2,6 +2,7 @@
 // A TCP listener on 127.0.0.1 speaking TCPConnection's wire format: one request per line,
 // <q c="command" v="3" key="value" .../>, and one reply per line, <x><r>command</r>...</x>, with the
 // elements that the game's XMLResult classes read. A second listener serves machine bundles over HTTP.
+// What it holds is written whole to server.xml in the data folder when it changes, and read from there at the start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,10 +46,17 @@ namespace GameServer
 		private string version;
 		private int appliedReset, levelSize, nextUid;
 		private TcpListener listener, httpListener;
+		// What it holds is kept in the data folder (TELRELOR_DATA, as the player's prefs) and read again at the next start.
+		private readonly string dataFile = Path.Combine(Path.GetFullPath(Environment.GetEnvironmentVariable("TELRELOR_DATA") ?? ".data"), "server.xml");
+		private XElement stored;
+		private string saved;
 
 		public Server(string seedFile = null)
 		{
-			Load(XElement.Load(seedFile ?? Path.Combine(AppContext.BaseDirectory, "GameServer", "seed.xml")));
+			stored = XElement.Load(File.Exists(dataFile) ? dataFile : seedFile ?? Path.Combine(AppContext.BaseDirectory, "GameServer", "seed.xml"));
+			Load(stored);
+			Restore();
+			saved = State().ToString();
 		}
 
 		/// <summary>Listens on 127.0.0.1; a port of 0 takes any free port. Returns the game port.</summary>
@@ -143,6 +151,42 @@ namespace GameServer
 			}
 		}
 
+		// Each player, casino and tournament takes every field that the stored file names.
+		private void Restore()
+		{
+			nextUid = (int?)stored.Element("nextUid") ?? 0;
+			foreach (var x in stored.Element("players").Elements("player"))
+				Fields.Read(players[(string)x.Attribute("uid")], x);
+			var xcasinos = stored.Element("casinos").Elements("casino").ToList();
+			for (int i = 0; i < casinos.Count; i++)
+				Fields.Read(casinos[i], xcasinos[i]);
+			var xtournaments = xcasinos.Elements("tournament").ToList();
+			for (int i = 0; i < tournaments.Count; i++)
+				Fields.Read(tournaments[i], xtournaments[i]);
+		}
+
+		private XElement State()
+		{
+			var state = new XElement(stored);
+			state.SetElementValue("nextUid", nextUid);
+			state.Element("players").ReplaceNodes(players.Values.Select(p => Fields.Write(p, "player")));
+			state.Element("casinos").ReplaceNodes(casinos.Select(k => Fields.Write(k, "casino",
+				tournaments.Where(t => t.CasinoId == k.Id).Select(t => Fields.Write(t, "tournament")))));
+			return state;
+		}
+
+		// The whole state is written when an answer has changed it; a new file takes the old one's place at once.
+		private void Save()
+		{
+			string state = State().ToString();
+			if (state == saved)
+				return;
+			Directory.CreateDirectory(Path.GetDirectoryName(dataFile));
+			File.WriteAllText(dataFile + ".new", state);
+			File.Move(dataFile + ".new", dataFile, true);
+			saved = state;
+		}
+
 		private Player NewPlayer(string uid, string name)
 		{
 			var p = new Player
@@ -200,6 +244,7 @@ namespace GameServer
 						if (args.ContainsKey("uid"))
 							connections[c] = Uri.UnescapeDataString(args["uid"]);
 						reply = Answer(cmd, args, c);
+						Save();
 					}
 					c.Send(reply);
 				}
