@@ -79,8 +79,9 @@ namespace GameServer
 		public int Position, Dollars, Wins;
 	}
 
-	// How the stand-in keeps what it holds in seed.xml's shape: each public field as an attribute named as the field with a
-	// small first letter (a bool as 1 or 0), each list as a child element of that name holding its items.
+	// How the stand-in keeps what it holds in seed.xml's shape: each public field of a plain value as an attribute named as
+	// the field with a small first letter (a bool as 1 or 0), each list as a child element of that name holding its items
+	// (strings as item elements, XML as it is, objects as elements named after their class, their fields the same way).
 	public static class Fields
 	{
 		static string Key(System.Reflection.FieldInfo f)
@@ -99,7 +100,7 @@ namespace GameServer
 				else if (v is IList)
 					x.Add(new XElement(Key(f), ((IList)v).Cast<object>().Select(k => k is XElement ? new XElement((XElement)k)
 						: k is string ? new XElement("item", k) : Write(k, k.GetType().Name.ToLowerInvariant()))));
-				else if (v != null)
+				else if (v is IConvertible)
 					x.SetAttributeValue(Key(f), Convert.ToString(v, CultureInfo.InvariantCulture));
 			}
 			x.Add(content);
@@ -112,7 +113,7 @@ namespace GameServer
 			{
 				var a = x.Attribute(Key(f));
 				var list = f.GetValue(o) as IList;
-				if (a != null)
+				if (a != null && typeof(IConvertible).IsAssignableFrom(f.FieldType))
 					f.SetValue(o, f.FieldType == typeof(bool) ? a.Value == "1" : Convert.ChangeType(a.Value, f.FieldType, CultureInfo.InvariantCulture));
 				else if (list != null && x.Element(Key(f)) != null)
 				{

@@ -79,7 +79,7 @@ namespace TELRELOR.Tests
 				Assert.Equal("+5,000", game.Text("shopInfoDollarPage/amountDollars"));
 				Assert.True(game.Click("buyDollars"));
 				Assert.True(game.RunUntil(() => Me(game).Bricks == 25));
-				Assert.True(game.RunUntil(() => game.Text("actualBrickText") == "25"));
+				Assert.True(game.RunUntil(() => game.Text("actualBrickText") == "25" && Me(game).Actions.Count > 0));
 				Assert.Equal(15000, Me(game).Dollars);
 				Assert.Matches("^0;[0-9]+;1;10;5000$", Me(game).Actions.Last());
 
@@ -106,7 +106,7 @@ namespace TELRELOR.Tests
 				Assert.Equal("2 - 5", game.Text("shopInfoSuitcasePage/bricksSuitcase"));
 				int cardsBefore = GameManager.Instance.boosts.items.Values.Where(b => b.ActivatedCard).Sum(b => (int)b.ActualLevelProgress);
 				Assert.True(game.Click("buySuitcase"));
-				Assert.True(game.RunUntil(() => Me(game).Bricks == 20));
+				Assert.True(game.RunUntil(() => Me(game).Bricks == 20 && Me(game).Actions.Count > 0));
 				Assert.Matches("^0;[0-9]+;3;15;1$", Me(game).Actions.Last());
 
 				// The large suitcase opens: dollars (1,500-3,000 at level 1), maybe 2-5 bricks, then its cards, one per click.
