@@ -471,6 +471,8 @@ namespace Example
 			tutorialCasino.SetActive(false);
 			((Component)Get(controller, "levelProgress")).gameObject.tag = "winIcon";
 			((Component)Get((Component)Get(controller, "timeBonus"), "button")).gameObject.tag = "suitcaseBT";
+			// The street's second casino, shown to the player after the first level bonus past the tutorial.
+			((Component)((System.Collections.IList)Get(shared[2], "casinos"))[1]).gameObject.tag = "tut_TutorialNextCasino";
 			var toggles = (Array)Get(tabs, "buttonsToggle");
 			((Component)Get((Component)toggles.GetValue(2), "uiItem")).gameObject.tag = "tut_GoCasinos";
 			((Component)Get((Component)toggles.GetValue(1), "uiItem")).gameObject.tag = "tut_MyBoosts";

@@ -273,5 +273,20 @@ namespace TELRELOR.Tests
 				Assert.True(game.RunUntil(() => game.Find<Interier>() != null, 5));
 			}
 		}
+
+		[Fact]
+		public void AtTheFirstLevelBonusPastTheTutorialTheStreetGoesToTheSecondCasinoAndItsStepShows()
+		{
+			using (var game = new Game(Game.Prefs("userId", "b_anna", "playerName", "Anna", "firstTutorialCasinoPass", "1", "secondTutorialCasinoPass", "1",
+				"firstCasinosAnimationShown", "1", "newLevelBonus", "5")))
+			{
+				var anna = game.Server.FindPlayer("b_anna");
+				anna.Wins = 10500;
+				anna.LBonus = 5;
+				Assert.True(ShowsStep(game, "tut_TutorialNextCasinoStart"));
+				Assert.Equal("A new tournament is waiting for you.", game.Text("Tutorial/tutText"));
+				Assert.True(game.RunUntil(() => game.Find<Exterier>().casinos[1].tag == "tut_TutorialNextCasinoStart" && game.Find<Exterier>().casinosGroup.transform.localPosition.x == -880f, 5));
+			}
+		}
 	}
 }
