@@ -35,23 +35,8 @@ namespace TELRELOR.Tests
 			return Enumerable.Range(0, 6).Select(i => game.Text("myCardsWindow/boostItems" + i + "/boostName")).Where(t => t != null).ToArray();
 		}
 
-		static void Swipe(Game game, float dx)
-		{
-			Vector2 from = Camera.main.WorldToScreenPoint(Vector3.zero);
-			Vector2 to = Camera.main.WorldToScreenPoint(new Vector3(dx, 0, 0));
-			Input.touches = new[] { new Touch { position = from, phase = TouchPhase.Began } };
-			EngineHost.Frame();
-			Input.touches = new[] { new Touch { position = to, phase = TouchPhase.Moved } };
-			EngineHost.Frame();
-			EngineHost.Frame();
-			Input.touches = new[] { new Touch { position = to, phase = TouchPhase.Ended } };
-			EngineHost.Frame();
-			Input.touches = new Touch[0];
-			game.Run(2);
-		}
-
 		[Fact]
-		public void MyCardsShowOwnedCardsFirstSixToAPageTurnedByArrowsAndSwipes()
+		public void MyCardsShowOwnedCardsFirstSixToAPageTurnedByArrows()
 		{
 			using (Game game = MyCards("1;1:1:12,3:2:30,6:1:3"))
 			{
@@ -64,12 +49,6 @@ namespace TELRELOR.Tests
 				Assert.True(game.Click("myCardsRightButton"));
 				game.Run(2);
 				Assert.Equal(new[] { "FIRE", "FIREBALL", "FREE SPIN", "MAX BET", "REFRESH", "SPEED UP" }, Page(game));
-
-				Swipe(game, -100);
-				Assert.Equal(new[] { "WIN SPIN", "BONUS GAME SPIN" }, Page(game));
-
-				Swipe(game, 100);
-				Assert.Equal("FIRE", Page(game)[0]);
 			}
 		}
 

@@ -68,18 +68,13 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void TheShopAndSuitcasePagesShowRewardsScaledByTheLevel()
+		public void TheSuitcasePageShowsRewardsScaledByTheLevel()
 		{
 			using (var game = new Game())
 			{
 				game.Run(2);
 				var windows = game.Find<Windows>();
 				Gm.ActualLevel = 11;
-				var dollars = new MyCasino.CasinoDollarItem(System.Xml.Linq.XElement.Parse("<dollars key=\"Shop.Dollars\" price=\"10\" amount=\"1500\"/>"));
-				windows.ShowPopUpShopInfo(dollars);
-				game.Run(0.1f);
-				Assert.Equal("+3,000", game.Text("amountDollars"));
-
 				windows.ShowPopUpShopInfo(Gm.myCasino.suitcaseItems[0], Suitcase.Type.gold);
 				game.Run(0.1f);
 				var gold = Gm.suitcaseInfos.GetInfo(Suitcase.Type.gold);

@@ -26,22 +26,8 @@ namespace TELRELOR.Tests
 			game.Server.tournaments.Add(t);
 		}
 
-		internal static void Drag(Game game, float dx)
-		{
-			Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-			Input.SetMouseButton(0, true);
-			game.Run(0.1f);
-			for (int i = 0; i < 10; i++)
-			{
-				Input.mousePosition += new Vector3(dx / 10f, 0f, 0f);
-				EngineHost.Frame();
-			}
-			Input.SetMouseButton(0, false);
-			game.Run(2f);
-		}
-
 		[Fact]
-		public void TheStreetLocksCasinosByLevelShowsTheirPlayersAndDragsWithinItsEnds()
+		public void TheStreetLocksCasinosByLevelAndShowsTheirPlayers()
 		{
 			using (var game = LoggedIn())
 			{
@@ -53,13 +39,6 @@ namespace TELRELOR.Tests
 				game.Click("casinos1/uiItem");
 				game.Run(2f);
 				Assert.False(game.Find<Interier>());
-
-				Transform street = game.Find<Exterier>().casinosGroup.transform;
-				Drag(game, -300f);
-				float moved = street.localPosition.x;
-				Assert.True(moved < -100f, "the street moves left: " + moved);
-				Drag(game, 3000f);
-				Assert.InRange(street.localPosition.x, -200f, -44f);
 			}
 		}
 

@@ -42,7 +42,8 @@ namespace TELRELOR.Tests
 				Assert.True(ConnectionTests.Wait(game, () => LostConnectionDialog.isVisible));
 				Assert.Equal("Connection error", game.Text("LostConnectionDialog/messageText"));
 
-				LobbyTests.Drag(game, -300f);
+				game.Command("drag 900 360 600 360");
+				game.Run(2f);
 				Assert.Equal(x, street.localPosition.x);
 				// The messages tab asks the server; the request waits for the connection.
 				Assert.True(game.Click("buttonsToggle3/uiItem"));

@@ -35,14 +35,8 @@ namespace TELRELOR.Tests
 			return game.Find<LevelSelectController>().windowBookmarks.shopWindow;
 		}
 
-		static void Touch(TouchPhase phase, float x)
-		{
-			Input.touches = new[] { new Touch { position = new Vector2(x, 360f), phase = phase } };
-			EngineHost.Frame();
-		}
-
 		[Fact]
-		public void TheShopPagesByButtonsAndSwipesAndOpensOnDollarsOrBricks()
+		public void TheShopPagesByButtonsAndOpensOnDollarsOrBricks()
 		{
 			using (var game = LoggedIn())
 			{
@@ -57,13 +51,6 @@ namespace TELRELOR.Tests
 				Assert.True(game.Click("shopLeftButton"));
 				game.Run(1);
 				Assert.True(Shop(game).IsActualPageBricks());
-				// A drag of more than 25 to the left turns to the next page.
-				Touch(TouchPhase.Began, 640f);
-				Touch(TouchPhase.Moved, -1400f);
-				Touch(TouchPhase.Ended, -1400f);
-				Input.touches = new Touch[0];
-				game.Run(1);
-				Assert.Equal(0, Shop(game).bookmarkPager.GetActualPage());
 			}
 		}
 

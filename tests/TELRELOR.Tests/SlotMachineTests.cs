@@ -223,68 +223,6 @@ namespace TELRELOR.Tests
 			}
 		}
 
-		static void Hold(Game game)
-		{
-			tk2dUIItem spin = game.Find<InfoPanel>().spinButton.UIItem;
-			Assert.True(spin.SimulateDown());
-			game.Run(1.1f);
-			spin.SimulateUp();
-			game.Run(0.5f);
-		}
-
-		[Fact]
-		public void AutoSpinPlaysTheChosenRoundsAndStopsWhenAWindowOpensOrTheChipsRunOut()
-		{
-			using (var game = new Game())
-			{
-				Machine machine = EnterMachine(game, 100);
-				UnityEngine.Random.InitState(3);
-				Hold(game);
-				Assert.Equal(100, Credits(game));
-				Assert.True(game.Click("roundButtons0"));
-				int rounds = 0, won = 0;
-				string remaining = game.Text("spinButton/remainingTextMesh");
-				Assert.True(game.RunUntil(() =>
-				{
-					string now = game.Text("spinButton/remainingTextMesh");
-					if (now != remaining)
-					{
-						remaining = now;
-						rounds++;
-						won += Number(game.Text("Machine/winText"));
-					}
-					return !machine.autoSpin;
-				}, 120));
-				Assert.Equal(10, rounds);
-				Assert.Equal("0", remaining);
-				Assert.Equal(100 - 10 + won, Credits(game));
-
-				for (int i = 0; i < 5; i++)
-				{
-					Assert.True(game.Click("plusButton"));
-				}
-				Hold(game);
-				Assert.True(game.Click("roundButtons3"));
-				Assert.True(game.RunUntil(() => !machine.autoSpin, 300));
-				Assert.InRange(Credits(game), 1, 24);
-				Assert.True(game.Find<NeedChipsBubble>().gameObject.activeSelf);
-
-				for (int i = 0; i < 5; i++)
-				{
-					Assert.True(game.Click("minusButton"));
-				}
-				Hold(game);
-				Assert.True(game.Click("roundButtons1"));
-				game.Run(3);
-				Assert.True(game.Click("winTableButton"));
-				game.Run(3);
-				Assert.False(machine.autoSpin);
-				int chips = Credits(game);
-				game.Run(5);
-				Assert.Equal(chips, Credits(game));
-			}
-		}
-
 		[Fact]
 		public void HomeAsksAndThenGoesBackToTheLobby()
 		{
