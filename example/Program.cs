@@ -59,7 +59,7 @@ namespace Example
 					output.WriteLine(Hold(held[0], float.Parse(held[1], CultureInfo.InvariantCulture)) ? "held " + arg : "no active button " + held[0]);
 					break;
 				case "where":
-					Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => PathOf(t).EndsWith("/" + arg) || PathOf(t) == arg);
+					Transform found = UnityEngine.Object.FindObjectsOfType<Transform>().FirstOrDefault(t => Named(t, arg));
 					output.WriteLine(found == null ? "no active object " + arg : arg + " at " + ScreenPoint(found).x.ToString("0", CultureInfo.InvariantCulture) + " " + ScreenPoint(found).y.ToString("0", CultureInfo.InvariantCulture));
 					break;
 				case "server":
@@ -92,21 +92,9 @@ namespace Example
 		{
 			foreach (tk2dUIItem item in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
 			{
-				if (PathOf(item.transform).EndsWith("/" + path) || PathOf(item.transform) == path)
+				if (Named(item.transform, path) && Handled(item.SimulateClick))
 				{
-					try
-					{
-						if (item.SimulateClick())
-						{
-							return true;
-						}
-					}
-					catch (Exception e)
-					{
-						// As the engine does, a handler's exception is logged and the game goes on.
-						Debug.LogException(e);
-						return true;
-					}
+					return true;
 				}
 			}
 			return false;
@@ -132,7 +120,7 @@ namespace Example
 		{
 			foreach (tk2dUIItem item in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
 			{
-				if ((PathOf(item.transform).EndsWith("/" + path) || PathOf(item.transform) == path) && Handled(item.SimulateDown))
+				if (Named(item.transform, path) && Handled(item.SimulateDown))
 				{
 					Vector2 point = ScreenPoint(item.transform);
 					float end = Time.time + seconds;
@@ -193,6 +181,12 @@ namespace Example
 				}
 			}
 			return shown;
+		}
+
+		/// <summary>The object is named NAME, or stands at the end of the path PARENT/NAME.</summary>
+		static bool Named(Transform t, string path)
+		{
+			return PathOf(t).EndsWith("/" + path) || PathOf(t) == path;
 		}
 
 		public static string PathOf(Transform t)

@@ -292,6 +292,14 @@ namespace Example
 			}
 		}
 
+		/// <summary>A window's close button on the given layer, as the prefab wires it (tk2dUIItem's message to HideWindow).</summary>
+		static void CloseButton(Component window, int layer)
+		{
+			var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = layer };
+			close.transform.SetParent(window.transform, false);
+			close.GetComponent<tk2dUIItem>().OnClick += () => window.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(window, null);
+		}
+
 		static object Get(Component c, string field)
 		{
 			return c.GetType().GetField(field).GetValue(c);
@@ -484,15 +492,11 @@ namespace Example
 			// The login window signs in with Facebook.
 			var login = (Component)Get(shared[0], "loginWindow");
 			Set(login, "facebookIntegration", true);
-			// Its close button hides it, as the prefab wires it (tk2dUIItem's message to HideWindow).
-			var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = ((Component)Get(login, "fcbLoginButton")).gameObject.layer };
-			close.transform.SetParent(login.transform, false);
-			close.GetComponent<tk2dUIItem>().OnClick += () => login.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(login, null);
+			// Its close button hides it.
+			CloseButton(login, ((Component)Get(login, "fcbLoginButton")).gameObject.layer);
 			// The reset notice closes on its button too.
 			var reset = (Component)Get(shared[0], "resetInfoDialog");
-			var resetClose = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem)) { layer = reset.gameObject.layer };
-			resetClose.transform.SetParent(reset.transform, false);
-			resetClose.GetComponent<tk2dUIItem>().OnClick += () => reset.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(reset, null);
+			CloseButton(reset, reset.gameObject.layer);
 			// Casino 0's spider hangs on its rope.
 			var spider = (GameObject)Get(shared[1], "spider");
 			builder.Fill(spider.AddComponent(GameType("Spider")).gameObject);
@@ -581,10 +585,7 @@ namespace Example
 			builder.Fill(winTablePage);
 			foreach (string name in new[] { "winTable", "megaWin" })
 			{
-				var window = (Component)Get(shared[0], name);
-				var close = new GameObject("closeButton", typeof(BoxCollider), typeof(tk2dUIItem));
-				close.transform.SetParent(window.transform, false);
-				close.GetComponent<tk2dUIItem>().OnClick += () => window.GetType().GetMethod("HideWindow", Type.EmptyTypes).Invoke(window, null);
+				CloseButton((Component)Get(shared[0], name), 0);
 			}
 			HideWindows(roots);
 			Activate(null, roots);
