@@ -77,9 +77,9 @@ namespace TELRELOR
             tk2dUICamera c = Camera.main.GetComponent<tk2dUICamera>();
             c.AssignRaycastLayerMask(-1);
             
-            // In the tutorial tournament, until its first step is done, input is limited to the
+            // While the first tutorial flag is set and the second is not, input is limited to the
             // "tutorial" layer.
-            if (GameManagerStatics.tutorialGame && !Storage.GetBool("tut_tut_players", false))
+            if (Storage.GetBool("tut_tut_casino01", false) && !Storage.GetBool("tut_tut_players", false))
             {
                 // Enable the raycast for the tutorial
                 c = Camera.main.GetComponent<tk2dUICamera>();

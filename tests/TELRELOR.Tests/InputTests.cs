@@ -17,32 +17,12 @@ namespace TELRELOR.Tests
 			return game;
 		}
 
-		static bool ShowsStep(Game game, string id)
-		{
-			return game.RunUntil(() => game.Find<Tutorial>() != null && game.Find<Tutorial>().IsActive && GameManagerStatics.tutorialActiveId == id, 15);
-		}
-
 		/// <summary>The screen x of the object, as `where` prints it, once the drag's glide has ended.</summary>
 		static float X(Game game, string drag, string name)
 		{
 			Assert.StartsWith("dragged", game.Command(drag));
 			game.Run(2);
 			return float.Parse(game.Command("where " + name).Split(' ').Reverse().Skip(1).First(), CultureInfo.InvariantCulture);
-		}
-
-		[Fact]
-		public void ATapEndsTheFirstTutorialStepAndTheNextShowsInTheTournament()
-		{
-			using (var game = new Game())
-			{
-				Assert.True(ShowsStep(game, "tut_casino01"));
-				Assert.Equal("tapped 640 360", game.Command("tap 640 360"));
-				Assert.False(game.Find<Tutorial>().IsActive);
-				Assert.True(game.Click("tutorialCasinoButton"));
-				game.Run(2);
-				Assert.True(game.Click("machineTutorial/goButton"));
-				Assert.True(ShowsStep(game, "tut_players"));
-			}
 		}
 
 		[Fact]

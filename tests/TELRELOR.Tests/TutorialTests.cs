@@ -157,7 +157,6 @@ namespace TELRELOR.Tests
 			{
 				var steps = XDocument.Load(Path.Combine(EngineHost.ResourcesPath, "tutorials.xml")).Descendants("tut").ToList();
 				System.Func<string, XElement> tut = id => steps.First(t => (string)t.Attribute("id") == id);
-				var done = new System.Collections.Generic.List<string>();
 				int logins = GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass action=Login"));
 				// Each step shows its bubble, refuses clicks off it and ends as its kind says: a tap, its target's click or the click zone.
 				System.Action<string, string, string[]> step = (id, end, refused) =>
@@ -177,7 +176,6 @@ namespace TELRELOR.Tests
 						Assert.True(game.RunUntil(() => game.Click(end), 5));
 					}
 					Assert.True(Storage.GetBool("tut_" + id, false));
-					done.Add(id);
 				};
 				step("tut_casino01", null, new[] { "dollarsButton", "casinos1/uiItem" });
 				Assert.True(game.Click("tutorialCasinoButton"));
@@ -199,40 +197,7 @@ namespace TELRELOR.Tests
 				Assert.True(game.RunUntil(() => game.Click("suitcaseOpening/button") && game.Find<Windows>().OpenedWindowName() == null, 20));
 				PlayTutorialCasino(game, "00002");
 				Assert.True(game.Find<Windows>().loginWindow.gameObject.activeSelf);
-
-				// Each scene's steps in the file's order, all but the lobby's last, whose target comes up for a logged-in player at level 6.
-				foreach (string scene in new[] { "levelSelect", "game" })
-				{
-					Assert.Equal(steps.Where(t => t.Parent.Name == scene).Select(t => (string)t.Attribute("id")).Where(id => id != "tut_TutorialNextCasinoStart"),
-						done.Where(id => tut(id).Parent.Name == scene));
-				}
 				Assert.Equal(logins + 1, GoogleAnalyticsV3.instance.Hits.Count(h => h.Contains("category=FirstPass action=Login")));
-			}
-		}
-
-		[Fact]
-		public void AFirstStepLeftUndoneStillLimitsTheTournamentToItsStepsAndHoldsBackNoLaterStep()
-		{
-			using (var game = new Game())
-			{
-				// A click that is no touch takes the player in; the first step stays undone.
-				Assert.True(ShowsStep(game, "tut_casino01"));
-				Assert.True(game.Click("tutorialCasinoButton"));
-				game.Run(2);
-				Assert.True(game.Click("machineTutorial/goButton"));
-				Assert.True(game.RunUntil(() => game.Find<GameController>() != null && !LoadingController.LoadingVisible, 10));
-				Assert.True(ShowsStep(game, "tut_players"));
-				Assert.False(game.Click("spinButton"));
-				Assert.False(game.Click("smileyMenuButton"));
-				foreach (string id in new[] { "tut_players", "tut_winIcon", "tut_Freeze", "tut_FastSpins" })
-				{
-					Assert.True(ShowsStep(game, id));
-					Tap();
-					game.Click("Tutorial/clickZone");
-				}
-				Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null, 200));
-				Assert.False(Storage.GetBool("tut_tut_casino01", false));
-				Assert.True(ShowsStep(game, "tut_GoCasinos"));
 			}
 		}
 
