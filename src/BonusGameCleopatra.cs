@@ -288,9 +288,18 @@ namespace TELRELOR
         IEnumerator HideAll(bool startShake = false)
         {
 
-            // Sequence: hide the cups, wait, mark each with the right/wrong icon by type, restore
-            // alpha, return to the recorded spots, then either settle the prize or reshuffle.
+            // Sequence: settle the prize when the game ends, hide the cups, wait, mark each with
+            // the right/wrong icon by type, restore alpha, return to the recorded spots, then
+            // either show the machine again or reshuffle.
             float time = animationTime;
+            if (state == gameState.ending)
+            {
+                // A non-positive total, including one driven negative by losses, falls back to
+                // min. For example, total 30 with coefficient 1.2 gives 36, and times bet 300
+                // gives 10800.
+                totalValue = (int)totalValue > 0 ? Mathf.RoundToInt(totalValue * gm.GetBonusGameWinCoefficient()) : Mathf.RoundToInt(min * gm.GetBonusGameWinCoefficient());
+                totalValue *= bet;
+            }
             for (int i = 0; i < 4; i++)
             {
                 cups[i].Hide();
@@ -329,11 +338,6 @@ namespace TELRELOR
             // If bonus game has been won, get the current value and add wincredits along with the statement "YOU WON X,XXXX, CREDITS".
             if (state == gameState.ending)
             {
-                // A non-positive total, including one driven negative by losses, falls back to
-                // min. For example, total 30 with coefficient 1.2 gives 36, and times bet 300
-                // gives 10800.
-                totalValue = (int)totalValue > 0 ? Mathf.RoundToInt(totalValue * gm.GetBonusGameWinCoefficient()) : Mathf.RoundToInt(min * gm.GetBonusGameWinCoefficient());
-                totalValue *= bet;
                 OnHidden();
             }
             else
@@ -631,6 +635,7 @@ namespace TELRELOR
         void ShowStuff()
         {
             min = 1;
+            gm.numOfLoses = 0;
             background.SetActive(true);
             LeanTween.moveLocalY(cleopatra.gameObject, cleopatra.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad);
             LeanTween.moveLocalY(tray.gameObject, tray.transform.localPosition.y + 810f, animationTime).setEase(LeanTweenType.easeInOutQuad);
@@ -700,9 +705,8 @@ namespace TELRELOR
                 {
                     ShowCloseButton(false);
                 }
+                // HideAll settles the prize before its first yield, so this shows what is credited.
                 StartCoroutine(HideAll());
-                // HideAll yields before it scales totalValue, so this reads the unscaled running
-                // total.
                 winBonusEffect.ShowYouWin(WinBonusTime, Utils.GetNumberWithSign((int)totalValue), DoHideWindow);
                 HideGameDelayed();
             }

@@ -145,6 +145,7 @@ namespace TELRELOR
             specialGame.SetActive(gm.machineInfo.specialGame);
             riskableWin = 0;
 
+            gm.ActualWin = 0;
             RefreshCreditsInfo(0);
             SetActualWinText(0);
             EnableButtons(true);

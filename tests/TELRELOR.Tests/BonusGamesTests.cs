@@ -141,24 +141,36 @@ namespace TELRELOR.Tests
 			}
 		}
 
+		/// <summary>Cleopatra's three picks, each a win or a loss of the prize, asserting that the banner shows what is credited; the credited amount.</summary>
+		static int PlayCups(Game game)
+		{
+			var cleopatra = game.Find<BonusGameCleopatra>();
+			int credits = Credits(game), total = 0;
+			for (int pick = 0; pick < 3; pick++)
+			{
+				Assert.True(game.RunUntil(() => cleopatra.GameState == gameState.choosing, 60));
+				Assert.Equal(1, Enumerable.Range(0, 4).Count(i => Sprite("cups" + i + "/item") == "icon_lose"));
+				total += Sprite("cups" + pick + "/item") == "icon_win" ? 1 : -1;
+				Assert.True(game.Click("cups" + pick + "/cup"));
+				Assert.NotEqual(gameState.choosing, cleopatra.GameState);
+			}
+			Assert.True(game.RunUntil(() => game.Find<BonusGameCleopatra>() == null, 60));
+			int won = Credits(game) - credits;
+			Assert.Equal(Math.Max(total, 1) * 100, won);
+			Assert.Equal(Utils.GetNumberWithSign(won), game.Text("winBonusEffect/winText"));
+			return won;
+		}
+
 		[Fact]
-		public void CleopatrasCupsShuffleAndThreePicksWinOrLoseThePrize()
+		public void CleopatrasCupsShuffleAndEachGameOfAStartTakesThreePicksThatWinOrLoseThePrizeShownAloneAsTheWin()
 		{
 			using (var game = new Game())
 			{
 				OpenBonusGame(game, EnterMachine(game, 3));
-				var cleopatra = game.Find<BonusGameCleopatra>();
-				int total = 0;
-				for (int pick = 0; pick < 3; pick++)
-				{
-					Assert.True(game.RunUntil(() => cleopatra.GameState == gameState.choosing, 60));
-					Assert.Equal(1, Enumerable.Range(0, 4).Count(i => Sprite("cups" + i + "/item") == "icon_lose"));
-					total += Sprite("cups" + pick + "/item") == "icon_win" ? 1 : -1;
-					Assert.True(game.Click("cups" + pick + "/cup"));
-					Assert.NotEqual(gameState.choosing, cleopatra.GameState);
-				}
-				Assert.True(game.RunUntil(() => game.Find<BonusGameCleopatra>() == null, 60));
-				Assert.Equal(1000 + Math.Max(total, 1) * 100, Credits(game));
+				PlayCups(game);
+				// The next tournament, before its first spin.
+				OpenBonusGame(game, EnterMachine(game, 3));
+				Assert.Equal(Utils.GetNumber(PlayCups(game)), game.Text("Machine/winText"));
 			}
 		}
 
