@@ -68,6 +68,11 @@ namespace TELRELOR
 
         private List<int> disableCamerasLayerMasks = new List<int>();
 
+        /// <summary>
+        /// Each ShowDialog's content, applied in order as the dialogs are shown.
+        /// </summary>
+        private Queue<System.Action> dialogContents = new Queue<System.Action>();
+
 
         private System.Func<bool> CheckForWaitFunction;
         private bool waitingForSomething = false;
@@ -324,17 +329,16 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// InitDialog runs at once even when ShowWindow queues the request, so the shared dialog
-        /// object takes the new content immediately.
+        /// The content waits in dialogContents until this dialog's turn comes, so a queued dialog
+        /// shows its own title, message and buttons.
         /// </summary>
         public void ShowDialog(string title, string message, DialogVindow.DialogVindowMode showMode = DialogVindow.DialogVindowMode.ok,
             System.Action onOKAction = null, System.Action onCancelAction = null, bool hideOnOKButton = true)
         {
             Window window = GetWindowReferenceObject(WindowType.dialog);
             DialogVindow vindow = window.GetComponent<DialogVindow>();
-            vindow.InitDialog(title, message, showMode, onOKAction, onCancelAction, hideOnOKButton);
+            dialogContents.Enqueue(() => vindow.InitDialog(title, message, showMode, onOKAction, onCancelAction, hideOnOKButton));
             ShowWindow(WindowType.dialog, null);
-            vindow = null;
             window = null;
         }
 
@@ -374,11 +378,17 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// Returns null when the request is queued. The first two checks are skipped while
-        /// WaitForSomething runs, so at most one waiting coroutine is started through them.
+        /// Returns null when the request is queued. A request made while WaitForSomething runs
+        /// joins the queue without starting another waiting coroutine.
         /// </summary>
         public Window ShowWindow(WindowType winType, System.Action OnActionEnd = null, System.Action OnWindowEnd = null)
         {
+            if (waitingForSomething)
+            {
+                AddToQueue(winType, OnActionEnd, OnWindowEnd, false);
+                return null;
+            }
+
             if (CheckForWaitFunction != null && waitingForSomething == false)
             {
                 if (CheckForWaitFunction())
@@ -412,6 +422,10 @@ namespace TELRELOR
             WindowObject = CreateWindow(winType);
 
             Assert.IsAssigned(WindowObject);
+            if (winType == WindowType.dialog)
+            {
+                dialogContents.Dequeue()();
+            }
 
             WindowObject.gameObject.SetActive(true);
             WindowObject.transform.parent = transform;

@@ -122,18 +122,26 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
-		public void ABundleThatCannotBeSavedShowsTheDownloadsDialogAndTheMachineStaysToDownload()
+		public void BundlesThatCannotBeSavedShowADialogEachNamingItsMachineAndTheMachinesStayToDownload()
 		{
 			string folder = Game.Prefs("userId", "b_dana", "playerName", "Dana", "secondTutorialCasinoPass", "1", "firstTutorialCasinoPass", "1",
 				"firstCasinosAnimationShown", "1", "newLevelBonus", "16");
 			Directory.CreateDirectory(Path.Combine(folder, "machine4_1.unity3d"));
+			Directory.CreateDirectory(Path.Combine(folder, "machine5_1.unity3d"));
 			using (var game = Dana(1, folder))
 			{
 				Assert.True(game.Click("machine 1/downloadInfo/downloadButton"));
-				Assert.True(RealTime(game, () => game.Text("dialog/message") != null));
-				Assert.Equal("Unable to download Pharaoh's Tomb.", game.Text("dialog/message"));
-				Assert.True(game.Click("dialog/okButton"));
-				game.Run(1f);
+				Assert.True(game.Click("machine 2/downloadInfo/downloadButton"));
+				// The dialogs come in the order the downloads fail.
+				var messages = new System.Collections.Generic.List<string>();
+				for (int i = 0; i < 2; i++)
+				{
+					Assert.True(RealTime(game, () => game.Text("dialog/message") != null));
+					messages.Add(game.Text("dialog/message"));
+					Assert.True(game.Click("dialog/okButton"));
+					game.Run(1f);
+				}
+				Assert.Equal(new[] { "Unable to download Pharaoh's Tomb.", "Unable to download Vampire Night." }, messages.OrderBy(m => m));
 				Assert.False(game.Click("machine 1/goButton"));
 				Assert.True(game.Click("machine 1/downloadInfo/downloadButton"));
 			}

@@ -56,5 +56,30 @@ namespace TELRELOR.Tests
 				Assert.Null(game.Text("LostConnectionDialog/messageText"));
 			}
 		}
+
+		[Fact]
+		public void WindowsAskedForWhileTheConnectionIsLostWaitAndThenShowInTheOrderAsked()
+		{
+			using (var game = LobbyTests.LoggedIn())
+			{
+				var windows = game.Find<Windows>();
+				game.Server.Stop();
+				Assert.True(ConnectionTests.Wait(game, () => LostConnectionDialog.isVisible));
+				Assert.True(game.Click("dollarsButton"));
+				game.Run(1f);
+				Assert.True(game.Click("dollarsItem1/infoButton"));
+				Assert.True(game.Click("buttonsToggle1/uiItem"));
+				game.Run(1f);
+				Assert.True(game.Click("boostItems0/infoButton"));
+				game.Run(1f);
+				Assert.Null(windows.OpenedWindowName());
+
+				game.Server.Start(game.Server.Port, game.Server.HttpPort);
+				Assert.True(ConnectionTests.Wait(game, () => windows.OpenedWindowName() != null));
+				Assert.Equal("shopInfo", windows.OpenedWindowName());
+				Assert.True(game.RunUntil(() => game.Click("shopInfoDollarPage/closeButton"), 5));
+				Assert.True(game.RunUntil(() => windows.OpenedWindowName() == "cardInfo", 5));
+			}
+		}
 	}
 }
