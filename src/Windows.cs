@@ -61,17 +61,13 @@ namespace TELRELOR
         {
             public System.Action OnAction;
             public System.Action OnWindowEnd;
+            public System.Action OnInit;
         }
 
         private Queue<KeyValuePair<WindowType, WindowActions>> waitingQueue =
             new Queue<KeyValuePair<WindowType, WindowActions>>();
 
         private List<int> disableCamerasLayerMasks = new List<int>();
-
-        /// <summary>
-        /// Each ShowDialog's content, applied in order as the dialogs are shown.
-        /// </summary>
-        private Queue<System.Action> dialogContents = new Queue<System.Action>();
 
 
         private System.Func<bool> CheckForWaitFunction;
@@ -329,16 +325,15 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// The content waits in dialogContents until this dialog's turn comes, so a queued dialog
-        /// shows its own title, message and buttons.
+        /// The content goes with the request and is set when the dialog is shown, so a queued
+        /// dialog shows its own title, message and buttons.
         /// </summary>
         public void ShowDialog(string title, string message, DialogVindow.DialogVindowMode showMode = DialogVindow.DialogVindowMode.ok,
             System.Action onOKAction = null, System.Action onCancelAction = null, bool hideOnOKButton = true)
         {
             Window window = GetWindowReferenceObject(WindowType.dialog);
             DialogVindow vindow = window.GetComponent<DialogVindow>();
-            dialogContents.Enqueue(() => vindow.InitDialog(title, message, showMode, onOKAction, onCancelAction, hideOnOKButton));
-            ShowWindow(WindowType.dialog, null);
+            ShowWindow(WindowType.dialog, null, null, () => vindow.InitDialog(title, message, showMode, onOKAction, onCancelAction, hideOnOKButton));
             window = null;
         }
 
@@ -363,11 +358,12 @@ namespace TELRELOR
         }
 
         private void AddToQueue(WindowType winType, System.Action OnActionEnd, System.Action OnWindowEnd,
-            bool startWaitingCoroutine)
+            bool startWaitingCoroutine, System.Action OnInit)
         {
             WindowActions action = new WindowActions();
             action.OnAction = OnActionEnd;
             action.OnWindowEnd = OnWindowEnd;
+            action.OnInit = OnInit;
 
             waitingQueue.Enqueue(new KeyValuePair<WindowType, WindowActions>(winType, action));
 
@@ -379,28 +375,29 @@ namespace TELRELOR
 
         /// <summary>
         /// Returns null when the request is queued. A request made while WaitForSomething runs
-        /// joins the queue without starting another waiting coroutine.
+        /// joins the queue without starting another waiting coroutine. OnInit sets the window's
+        /// content just before it is shown.
         /// </summary>
-        public Window ShowWindow(WindowType winType, System.Action OnActionEnd = null, System.Action OnWindowEnd = null)
+        public Window ShowWindow(WindowType winType, System.Action OnActionEnd = null, System.Action OnWindowEnd = null, System.Action OnInit = null)
         {
             if (waitingForSomething)
             {
-                AddToQueue(winType, OnActionEnd, OnWindowEnd, false);
+                AddToQueue(winType, OnActionEnd, OnWindowEnd, false, OnInit);
                 return null;
             }
 
-            if (CheckForWaitFunction != null && waitingForSomething == false)
+            if (CheckForWaitFunction != null)
             {
                 if (CheckForWaitFunction())
                 {
-                    AddToQueue(winType, OnActionEnd, OnWindowEnd, true);
+                    AddToQueue(winType, OnActionEnd, OnWindowEnd, true, OnInit);
                     return null;
                 }
             }
 
-            if (LostConnectionDialog.isVisible && waitingForSomething == false)
+            if (LostConnectionDialog.isVisible)
             {
-                AddToQueue(winType, OnActionEnd, OnWindowEnd, true);
+                AddToQueue(winType, OnActionEnd, OnWindowEnd, true, OnInit);
                 return null;
             }
 
@@ -409,7 +406,7 @@ namespace TELRELOR
             {
                 // Queued without a coroutine; OnWindowHidden drains the queue when this window
                 // closes.
-                AddToQueue(winType, OnActionEnd, OnWindowEnd, false);
+                AddToQueue(winType, OnActionEnd, OnWindowEnd, false, OnInit);
                 return null;
             }
 
@@ -422,9 +419,9 @@ namespace TELRELOR
             WindowObject = CreateWindow(winType);
 
             Assert.IsAssigned(WindowObject);
-            if (winType == WindowType.dialog)
+            if (OnInit != null)
             {
-                dialogContents.Dequeue()();
+                OnInit();
             }
 
             WindowObject.gameObject.SetActive(true);
@@ -551,7 +548,7 @@ namespace TELRELOR
 
             KeyValuePair<WindowType, WindowActions> w = waitingQueue.Dequeue();
 
-            Window window = ShowWindow(w.Key, w.Value.OnAction, null);
+            Window window = ShowWindow(w.Key, w.Value.OnAction, null, w.Value.OnInit);
 
             if (window)
             {
