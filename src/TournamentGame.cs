@@ -706,7 +706,7 @@ namespace TELRELOR {
         public void ShowFreezeFxFromMe(string toId) {
             TournamentPlayer toPlayer = GetPlayer(toId);
 
-            if (GameManagerStatics.tutorialGame) {
+            if (GameManagerStatics.tutorialGame && toPlayer != null) {
                 tutorialFreezeEmoteShowed = false;
                 tutorialFreeze = true;
                 tutorialFreezeId = toId;
@@ -717,7 +717,7 @@ namespace TELRELOR {
             }
 
             if (toPlayer == null) {
-                snowBurst2.transform.localPosition = new Vector3(toPlayer.transform.position.x, toPlayer.transform.position.y, snowBurst2.transform.localPosition.z);
+                snowBurst2.transform.localPosition = new Vector3(mePlayer.transform.position.x, mePlayer.transform.position.y, snowBurst2.transform.localPosition.z);
                 snowBurst2.SetActive(true);
             } else {
                 var fromPosition = mePlayer.transform.position;

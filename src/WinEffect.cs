@@ -163,6 +163,11 @@ namespace TELRELOR
 				});
 				audioSource.Play();
 			}
+			else if (OnEnd != null)
+			{
+				OnEnd();
+				OnEnd = null;
+			}
 		}
 
 		void TweenText(GameObject text, Vector3 destination)

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Libs;
@@ -32,7 +33,7 @@ namespace TELRELOR
         private float GetFloatValue(string sVal)
         {
             float v = 0;
-            if (float.TryParse(sVal, out v))
+            if (float.TryParse(sVal, NumberStyles.Float, CultureInfo.InvariantCulture, out v))
             {
                 return v;
             }

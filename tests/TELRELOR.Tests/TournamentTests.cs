@@ -178,6 +178,10 @@ namespace TELRELOR.Tests
 			{
 				var t = Tournament(game);
 				var me = t.Entries.First(e => e.Uid == "b_clara");
+				// My freeze at a player with no row still shows its snow burst.
+				var tnt = game.Find<TournamentGame>();
+				tnt.ShowFreezeFxFromMe("b_nobody");
+				Assert.True(tnt.snowBurst2.activeSelf);
 				// A new game starts with the boosts cooling down.
 				Assert.False(game.Click("boostMenu/buttons1"));
 				Assert.True(game.RunUntil(() => game.Find<BoostMenu>().buttons[1].enabled, 60));
@@ -291,6 +295,25 @@ namespace TELRELOR.Tests
 				Assert.True(game.RunUntil(() => game.Find<LevelSelectController>() != null, 30));
 				Assert.Equal(won + ConfigGame.tutorialMyChips, (int)GameManager.Instance.tutorialGameValues.DollarsWon);
 				Assert.True(game.Server.tournaments.All(t => t.Entries.Count == t.Seeded.Count));
+			}
+		}
+
+		[Fact]
+		public void ATournamentEndedWithNoPrizeGoesHomeToALobbyShowingThePlayersValues()
+		{
+			using (var game = Enter())
+			{
+				// Fourth of four, past the paid places.
+				var t = Tournament(game);
+				lock (game.Server)
+				{
+					t.Entries.First(e => e.Uid == "b_boris").Points = 3000;
+					t.Entries.Add(new GameServer.Entry { Uid = "b_dana", Points = 5000 });
+					t.Finish = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + 3;
+				}
+				Assert.True(Wait(game, () => game.Find<LevelSelectController>() != null, 30, true));
+				Assert.Equal("0", (string)game.Server.FindPlayer("b_clara").History.Last().Element("dollars"));
+				Assert.True(Wait(game, () => game.Text("LevelSelectController/levelText") == "Level 1", 5));
 			}
 		}
 	}

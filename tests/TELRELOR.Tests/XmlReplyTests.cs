@@ -202,6 +202,19 @@ namespace TELRELOR.Tests
             Assert.Equal("freeze", (string)action.ActionType);
             Assert.Equal("u-6", (string)action.FromUid);
             Assert.Equal(15, (int)action.Value);
+
+            // A device whose decimals take a comma reads the server's dot as the decimal point.
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var boost = new XMLResultTournamentApplyBoost(X("<res><r>applyBoost</r><tournamentId>T9</tournamentId><fromId>u-6</fromId><value>20.4,86467</value></res>"));
+                Assert.Equal(20.4f, (float)boost.Value);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
