@@ -43,7 +43,7 @@ namespace TELRELOR
             
             if (OnEnd != null)
             {
-                LeanTween.delayedCall(GetComponent<AudioSource>().clip.length, OnEnd);
+                LeanTween.delayedCall(GetClipLength(), OnEnd);
             }
         }
 

@@ -410,7 +410,7 @@ namespace TELRELOR
                         // Stores the total as it was before this win's min is added.
                         gm.lastSpinWin = (int)totalValue;
                         totalValue += min;
-                        cups[UnityEngine.Random.Range(0, 4)].shine.gameObject.SetActive(true); //Sprite highlight method
+                        cup.shine.gameObject.SetActive(true); //Sprite highlight method
                     }
                     if (cup.Type == itemType.lose)
                     {

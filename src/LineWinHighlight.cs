@@ -55,7 +55,7 @@ namespace TELRELOR {
 		}
 
 		public void Animate(int payWin, int startWin, System.Action OnEnd) {
-			string txt = Utils.GetNumberWithSign(payWin);
+			string txt = Utils.GetNumberWithSign(startWin + payWin);
 			
 			
 			Bounds b = textMesh.GetEstimatedMeshBoundsForString(txt);

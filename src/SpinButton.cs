@@ -87,7 +87,7 @@ namespace TELRELOR
 
         void OnButtonDown()
         {
-            // A disabled button ignores both press and release.
+            // A disabled button ignores a press, and its release only ends the hold.
             if (!UIItem.enabled)
             {
                 return;
@@ -100,6 +100,8 @@ namespace TELRELOR
         {
             if (!UIItem.enabled)
             {
+                downTime = 0;
+                isDown = false;
                 return;
             }
             if (!autoSpinShowed)

@@ -295,7 +295,7 @@ namespace TELRELOR
 				bgi.Enable(false);
 			}
 			
-			LeanTween.delayedCall(2f, OnRevealed);
+			LeanTween.delayedCall(gameObject, 2f, o => OnRevealed());
 		}
 		
 		public void EnableChooseItems(bool en)
