@@ -30,8 +30,9 @@ namespace TELRELOR
 			if (value) {
 				progressBarHighlight.gameObject.SetActive (true);
 				progressBarHighlightAlpha.SetAlpha (0f);
-				// Pulses highlight alpha between 0 and 0.6 over 1.5 seconds, looping until
-				// EnableHighlight(false) cancels tweens on that object.
+				LeanTween.cancel (progressBarHighlight.gameObject);
+				// Pulses highlight alpha between 0 and 0.6 over 1.5 seconds, looping until the
+				// next EnableHighlight call cancels tweens on that object.
 				LeanTween.value (progressBarHighlight.gameObject, progressBarHighlightAlpha.SetAlpha, 0f, .6f, 1.5f)
 					.setLoopPingPong ();
 			} else {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -98,6 +99,24 @@ namespace TELRELOR.Tests
 				Assert.False(game.Click("buyButton"));
 				game.Run(1);
 				Assert.Equal(400, game.Server.FindPlayer("b_anna").Dollars);
+			}
+		}
+
+		[Fact]
+		public void ACardReadyToUpgradeShownAgainPulsesItsHighlightOnce()
+		{
+			using (Game game = MyCards("1;1:1:12,6:1:3"))
+			{
+				Assert.True(game.Click("boostItems0/infoButton"));
+				game.Run(1);
+				Assert.True(game.Click("closeButton"));
+				game.Run(1);
+				Assert.True(game.Click("boostItems0/infoButton"));
+				game.Run(1);
+				// Shown again, the ready card's bar pulses with one tween, not one more each time.
+				GameObject highlight = UnityEngine.Object.FindObjectsOfType<ProgressBarCards>().First(b => b.transform.parent.name == "cardInfo").progressBarHighlight.gameObject;
+				var tweens = (System.Collections.IList)typeof(LeanTween).GetField("tweens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+				Assert.Equal(1, tweens.Cast<LTDescr>().Count(t => ReferenceEquals(typeof(LTDescr).GetField("target", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t), highlight)));
 			}
 		}
 
