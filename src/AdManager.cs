@@ -478,6 +478,12 @@ namespace TELRELOR {
 			OnRewardVideoRewarded = null;
 			OnRewardVideoClosed = null;
 
+			if (rewardBasedVideo != null) {
+				rewardBasedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
+				rewardBasedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
+				rewardBasedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+				rewardBasedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
+			}
 			rewardBasedVideo = null;
 		}
 		#endregion

@@ -781,6 +781,9 @@ namespace TELRELOR
         displayEffectAlpha.SetAlpha(0);
         displayRefreshAlpha.SetAlpha(0);
 
+        LeanTween.cancel(displayEffectAlpha.gameObject);
+        LeanTween.cancel(displayRefreshAlpha.gameObject);
+
         LeanTween.value(displayEffectAlpha.gameObject.gameObject, displayEffectAlpha.SetAlpha, 0, 0.6f, 1.5f)
           .setLoopPingPong();
 

@@ -313,8 +313,8 @@ namespace TELRELOR
                     "sBonus", gm.ActualSuitcaseSpins.ToString());
             }
 
-            // Truncates to whole cents, so 1.50 gives 150.
-            int cents = (int)(item.price * 100);
+            // Rounds to whole cents, so 4.99 gives 499.
+            int cents = Mathf.RoundToInt(item.price * 100);
 
             Windows win = Utils.GetComponentByObjectTag<Windows>("windows");
             string loc = win.GetSceneMode();

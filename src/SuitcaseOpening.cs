@@ -161,7 +161,7 @@ namespace TELRELOR
 			yield return new WaitForSeconds(0.1f);
 			LeanTween.move(suitcase.gameObject, suitcasePosition, 0.5f).setEase(LeanTweenType.easeOutCubic);
 			LeanTween.value(shade.gameObject, shade.SetAlpha, 0f, 0.8f, 0.3f);
-			yield return new WaitForSeconds(0.3f);
+			yield return new WaitForSeconds(0.5f);
 			showItemCoroutine = ShowItem();
 			StartCoroutine(showItemCoroutine);
 		}
