@@ -130,8 +130,8 @@ namespace TELRELOR
                 return Vector3.zero;
             }
             
-            // Only the first touch is followed.
-            return GetPosition(Input.touches[0].position);
+            // Only the first touch is followed; with no touch, the mouse.
+            return GetPosition(Input.touchCount > 0 ? (Vector3)Input.touches[0].position : Input.mousePosition);
         }
 
         private Vector3 GetPosition(Vector3 pos)

@@ -869,12 +869,12 @@ namespace TELRELOR
 		{
 			tcp.OnUpdateUser -= OnUpdateUser;
 
+			userUpdated = true;
+
 			if (upd == null)
 			{
 				return;
 			}
-
-			userUpdated = true;
 
 			if (string.IsNullOrEmpty(upd.UID))
 			{

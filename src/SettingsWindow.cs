@@ -129,8 +129,8 @@ namespace TELRELOR
             settingsLeftButton.OnClick += SettingsLeftClick;
             settingsRightButton.OnClick += SettingsRightClick;
 
-            helpButton.OnClick += OpenStoneHangeUrl;
-            bravilinLogoButton.OnClick += OpenHelpUrl;
+            helpButton.OnClick += OpenHelpUrl;
+            bravilinLogoButton.OnClick += OpenStoneHangeUrl;
             privacyPolicyButton.OnClick += OpenPrivacyPolicyUrl;
             rateUsButton.OnClick += OpenRateUsUrl;
         }
@@ -140,8 +140,8 @@ namespace TELRELOR
             settingsLeftButton.OnClick -= SettingsLeftClick;
             settingsRightButton.OnClick -= SettingsRightClick;
 
-            helpButton.OnClick -= OpenStoneHangeUrl;
-            bravilinLogoButton.OnClick -= OpenHelpUrl;
+            helpButton.OnClick -= OpenHelpUrl;
+            bravilinLogoButton.OnClick -= OpenStoneHangeUrl;
             privacyPolicyButton.OnClick -= OpenPrivacyPolicyUrl;
             rateUsButton.OnClick -= OpenRateUsUrl;
         }

@@ -65,8 +65,8 @@ namespace TELRELOR
                     }
 
                 }
-                // Checked every frame, even while a window is open.
-                if (wannaEnd || Time.time >= endTime)
+                // Checked every frame; the time runs out only while no window holds the count.
+                if (wannaEnd || (!windowDetected && Time.time >= endTime))
                 {
                     wannaEnd = false;
                     timeIsRunning = false;

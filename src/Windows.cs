@@ -476,8 +476,8 @@ namespace TELRELOR
         {
             if (WindowObject)
             {
-                // OnWindowHidden also calls CheckQueue; ShowEnqueued rechecks the count, so a
-                // second delayed call finds nothing to show.
+                // OnWindowHidden also calls CheckQueue; ShowEnqueued rechecks the count and the
+                // slot, so a second delayed call shows nothing more.
                 WindowObject.DisappearImmediately(() => CheckQueue());
                 OnWindowHidden(WindowObject.WinType);
             }
@@ -544,11 +544,12 @@ namespace TELRELOR
 
         private void ShowEnqueued()
         {
-            if (waitingQueue.Count == 0) return;
+            // A window shown meanwhile keeps the queue as it is; its hiding checks the queue again.
+            if (waitingQueue.Count == 0 || windowType != WindowType.none) return;
 
             KeyValuePair<WindowType, WindowActions> w = waitingQueue.Dequeue();
 
-            Window window = ShowWindow(w.Key, w.Value.OnAction, null, w.Value.OnInit);
+            Window window = ShowWindow(w.Key, w.Value.OnAction, w.Value.OnWindowEnd, w.Value.OnInit);
 
             if (window)
             {

@@ -189,6 +189,13 @@ namespace TELRELOR.Tests
 			Assert.InRange(y, 150f, 190f);
 			EngineHost.Run(0.5f);
 			Assert.Equal(y, go.transform.localPosition.y);
+
+			// A mouse drags it too, with no touch.
+			Input.mousePosition = new Vector3(640, 360, 0);
+			Assert.True(go.GetComponent<tk2dUIItem>().SimulateDown());
+			Input.mousePosition = new Vector3(640, 340, 0);
+			EngineHost.Frame();
+			Assert.Equal(y - 20f, go.transform.localPosition.y, 3);
 		}
 
 		[Fact]

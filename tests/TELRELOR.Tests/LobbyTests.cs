@@ -275,7 +275,7 @@ namespace TELRELOR.Tests
 				{
 					Console.SetOut(console);
 				}
-				Assert.Contains("OpenURL: " + game.Server.BundleBaseUrl + "bravilin", output.ToString());
+				Assert.Contains("OpenURL: " + game.Server.BundleBaseUrl + "help", output.ToString());
 
 				Assert.True(game.Click("languages/cs"));
 				Assert.Equal("cs", SolvoTix.CSingleton<SolvoTix.CTranslation>.Instance.CurrentLanguage);

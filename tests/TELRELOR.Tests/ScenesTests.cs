@@ -157,6 +157,26 @@ namespace TELRELOR.Tests
 		}
 
 		[Fact]
+		public void TheMegaWinsStopWatchWaitsWhileAWindowIsOpen()
+		{
+			using (var game = Anna())
+			{
+				Assert.True(game.Click("casinos0/uiItem"));
+				game.Run(4);
+				Assert.True(game.Click("machine 1/goButton"));
+				Assert.True(game.RunUntil(() => game.Find<Machine>() != null && !LoadingController.LoadingVisible, 20));
+				int ended = 0;
+				game.Find<Machine>().stopWatch.Start(() => ended++);
+				var windows = game.Find<Windows>();
+				Assert.NotNull(windows.ShowWindow(WindowType.winTable));
+				game.Run(35);
+				Assert.Equal(0, ended);
+				windows.CloseWindow(null);
+				Assert.True(game.RunUntil(() => ended == 1, 35));
+			}
+		}
+
+		[Fact]
 		public void TheSpiderMovesInCasinoZerosInterior()
 		{
 			using (var game = Anna())

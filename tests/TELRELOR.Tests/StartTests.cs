@@ -116,5 +116,29 @@ namespace TELRELOR.Tests
 				Assert.False(windows.shade.gameObject.activeSelf);
 			}
 		}
+
+		[Fact]
+		public void AQueuedWindowKeepsItsPlaceAndEndActionWhenAnotherIsShownBeforeItsTurn()
+		{
+			using (var game = new Game())
+			{
+				game.Run(2);
+				var windows = game.Find<Windows>();
+				int ended = 0;
+				windows.ShowDialog("Title", "First");
+				Assert.Null(windows.ShowWindow(WindowType.rateUs, null, () => ended++));
+				windows.ShowDialog("Title", "Last");
+				game.Run(1);
+				Assert.True(game.Click("dialog/okButton"));
+				Assert.True(game.RunUntil(() => !windows.WindowOpened(), 2));
+				windows.ShowDialog("Title", "Direct");
+				game.Run(1);
+				Assert.True(game.Click("dialog/okButton"));
+				Assert.True(game.RunUntil(() => windows.WindowOpened(WindowType.rateUs), 2));
+				windows.CloseWindow(null);
+				Assert.True(game.RunUntil(() => game.Text("dialog/message") == "Last", 2));
+				Assert.Equal(1, ended);
+			}
+		}
 	}
 }
