@@ -64,6 +64,7 @@ namespace TELRELOR
                 installButton.gameObject.SetActive(false);
                 return;
             }
+            installButton.gameObject.SetActive(true);
 
             title.text = CTranslation.Instance.GetText("CrossSellPromo.InstallNewGame") + " " + appInfo.Name;
             title.ScaleToSize(650);
@@ -73,6 +74,10 @@ namespace TELRELOR
             {
                 image.texture = tex;
                 image.gameObject.SetActive(true);
+            }
+            else
+            {
+                image.gameObject.SetActive(false);
             }
 
             offer.text = CTranslation.Instance.GetText("CrossSellPromo.GetCoins", new object[] { Utils.GetNumberWithSign(gm.PromoAppReward) });

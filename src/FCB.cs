@@ -52,7 +52,11 @@ namespace TELRELOR
 							// texture to the decoded image.
 							Texture2D loaded = new Texture2D(60, 60, TextureFormat.RGB24, false);
 							data = File.ReadAllBytes(profileImageFile);
-							loaded.LoadImage(data);
+							if (!loaded.LoadImage(data))
+							{
+								File.Delete(profileImageFile);
+								return null;
+							}
 							picture = loaded;
 							return picture;
 						}

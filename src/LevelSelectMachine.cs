@@ -461,6 +461,7 @@ namespace TELRELOR {
 			downloadInfo.SetState(MachineDownloadInfo.DownloadState.downloaded);
 			if(succ){
 				gm.bundle.SetMachineToDownloaded(machineInfo);
+				downloaded = true;
 				downloadInfo.SetState(MachineDownloadInfo.DownloadState.downloaded);
 				goButton.UIItem.enabled = true;
 				goButton.gameObject.Activate();

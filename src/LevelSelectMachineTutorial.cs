@@ -120,6 +120,7 @@ namespace TELRELOR {
 			remainingSeconds = ConfigGame.tutorialTournamentLength;
 
 			BasicRemainingTime();
+			StartCoroutine(RefreshTime());
 		}
 
 		void BasicRemainingTime () {

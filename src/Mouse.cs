@@ -26,7 +26,7 @@ namespace TELRELOR
         void OnEnable()
         {
             gameObject.SetLocalPositionX(positionXLeft);
-            LeanTween.delayedCall(UnityEngine.Random.Range(delayMin, delayMax), OnLeftPosition);
+            LeanTween.delayedCall(gameObject, UnityEngine.Random.Range(delayMin, delayMax), o => OnLeftPosition());
         }
 
         void OnDisable()
