@@ -549,13 +549,7 @@ namespace TELRELOR
 
             KeyValuePair<WindowType, WindowActions> w = waitingQueue.Dequeue();
 
-            Window window = ShowWindow(w.Key, w.Value.OnAction, w.Value.OnWindowEnd, w.Value.OnInit);
-
-            if (window)
-            {
-                // OnWindowEnd is attached only when the window was actually shown.
-                window.OnWindowEnd = w.Value.OnWindowEnd;
-            }
+            ShowWindow(w.Key, w.Value.OnAction, w.Value.OnWindowEnd, w.Value.OnInit);
         }
 
 
