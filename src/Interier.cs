@@ -323,7 +323,7 @@ namespace TELRELOR {
 			tcp.OnTournamentsList -= OnGetTournamentsList;
             tcp.OnReconnected -= OnReconnected;
 
-            tcp.SetSendHeartbeats(true);
+            tcp.SetSendHeartbeats(false);
         }
 
         public tk2d.tk2dSpriteCollectionData GetSpriteCollectionData(GameObject go)

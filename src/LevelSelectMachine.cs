@@ -248,8 +248,8 @@ namespace TELRELOR {
 			}
 
 			// Counts of 1000 or more skip the animation and show an abbreviated number. The player
-			// cache is not updated in that case, so a later drop below 1000 animates from the last
-			// small value.
+			// cache keeps that count too, so a later drop below 1000 is drawn again and animates
+			// down from it.
 			if((int)ti.UsersCount < 1000){
 				if(cachePlayers != (int)ti.UsersCount){
 					// A cache of -1 (invalidated) animates from zero. Cancelling the tween first
@@ -262,6 +262,7 @@ namespace TELRELOR {
 					});
 				}
 			}else{
+				cachePlayers = ti.UsersCount;
 				playersText.text = Utils.GetBigNumberText((int)ti.UsersCount);
 			}
 
