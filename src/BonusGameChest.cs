@@ -47,12 +47,12 @@ namespace TELRELOR
         /// <summary>
         /// Якоря расчитывания камер.
         /// </summary>
-		private tk2dCameraAnchor anch;
+		private tk2dCameraAnchor anchor;
 
         /// <summary>
         /// Сбрасывание менеджера и вызов выигрыша после закрытия окна.
         /// </summary>
-		private Action OnWindowWactionEnd;
+		private Action OnWindowActionEnd;
 
         /// <summary>
         /// Количество сундуков.
@@ -124,9 +124,9 @@ namespace TELRELOR
 			// Создаём выигрыши.
 			InitWinValues ();
 			// Расчёт якоря камер.
-			anch = Exts.SetAnchorCamera (gameObject, Camera.main);
-			Assert.IsAssigned (anch);
-			anch.AnchorPoint = tk2dBaseSprite.Anchor.MiddleCenter;
+			anchor = Exts.SetAnchorCamera (gameObject, Camera.main);
+			Assert.IsAssigned (anchor);
+			anchor.AnchorPoint = tk2dBaseSprite.Anchor.MiddleCenter;
 		}
 
         /// <summary>
@@ -169,9 +169,9 @@ namespace TELRELOR
             // Получаем выиграши.
             CheckAddCredits (gameWin);
 			// Проверяем сброс Action.
-			if (OnWindowWactionEnd != null) {
-				OnWindowWactionEnd.Invoke ();
-				OnWindowWactionEnd = null;
+			if (OnWindowActionEnd != null) {
+				OnWindowActionEnd.Invoke ();
+				OnWindowActionEnd = null;
 			}
 			Destroy (gameObject);
 		}
@@ -196,8 +196,8 @@ namespace TELRELOR
             base.OnDestroy ();
 			// Чистим память.
 			chestPrefab = null;
-			OnWindowWactionEnd = null;
-			anch = null;
+			OnWindowActionEnd = null;
+			anchor = null;
 		}
 
 		/// <summary>

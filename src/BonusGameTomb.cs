@@ -310,7 +310,7 @@ namespace TELRELOR
     //============================================================================
     void ContinueEvalWin( System.Object sdir )
     {
-      ChooseMode dir = (ChooseMode)(int)sdir;
+      ChooseMode dir = (ChooseMode)sdir;
 
       // Stops the shrink-and-move tweens still running on the chosen button before hiding it.
       LeanTween.cancel( chosenButton );
@@ -358,14 +358,14 @@ namespace TELRELOR
 
       EnableButtons( false );
 
-      chosenButton = selDir == 0 ? leftButton.gameObject : rightButton.gameObject;
+      chosenButton = selDir == ChooseMode.left ? leftButton.gameObject : rightButton.gameObject;
       actualText = selDir == ChooseMode.left ? leftText : rightText;
       actualTextShade = selDir == ChooseMode.left ? leftTextShade : rightTextShade;
 
 
       Exts.CancelHightlight( chosenButton );
       // ContinueEvalWin runs only after the 0.4 s shrink, receiving the side as a boxed enum.
-      LeanTween.scale( chosenButton, new Vector3( 0.01f, 0.01f, 1 ), time ).setEase( LeanTweenType.easeInOutQuad ).setOnCompleteParam( (object)selDir ).setOnComplete( ContinueEvalWin );
+      LeanTween.scale( chosenButton, new Vector3( 0.01f, 0.01f, 1 ), time ).setEase( LeanTweenType.easeInOutQuad ).setOnCompleteParam( selDir ).setOnComplete( ContinueEvalWin );
       LeanTween.scale( actualText.gameObject, new Vector3( 0.5f, 0.5f, 1 ), time ).setEase( LeanTweenType.easeInOutQuad );
       LeanTween.scale( actualTextShade.gameObject, new Vector3( 0.5f, 0.5f, 1 ), time ).setEase( LeanTweenType.easeInOutQuad );
 
@@ -408,9 +408,8 @@ namespace TELRELOR
 
 		if( true == isWin )
       {
-		  int numberOfCoinsBonus = (int)gameWin;
 		  // Passes the current gameWin to ScaleAction before the win animation starts.
-		  ScaleAction.numberIsWin = numberOfCoinsBonus;
+		  ScaleAction.numberIsWin = (int)gameWin;
         playerController.anim.SetBool( "win", true );
       }
       else
@@ -470,18 +469,18 @@ namespace TELRELOR
     //============================================================================
     public void ShowWinEffect( Vector3 pos, Action OnEnd )
     {
-      GameObject pref = (GameObject)Instantiate( CFX_EffectPrefab );
-      pref.transform.parent = gameObject.transform;
-      pref.transform.position = pos;
+      GameObject effect = Instantiate( CFX_EffectPrefab );
+      effect.transform.parent = gameObject.transform;
+      effect.transform.position = pos;
 
-      pref.transform.rotation = Quaternion.identity;
+      effect.transform.rotation = Quaternion.identity;
       // Rotated 180 degrees about y after the rotation is reset.
-      pref.transform.Rotate( 0, 180, 0 );
+      effect.transform.Rotate( 0, 180, 0 );
 
       if( OnEnd != null )
       {
         // The callback fires after one particle lifetime, not when the system stops.
-        LeanTween.delayedCall( pref.GetComponent<ParticleSystem>().startLifetime, OnEnd );
+        LeanTween.delayedCall( effect.GetComponent<ParticleSystem>().startLifetime, OnEnd );
       }
     }
     //============================================================================

@@ -203,7 +203,7 @@ namespace TELRELOR
     {
       clsButton.enabled = false;
 
-      ObscuredInt val = (ObscuredInt)gameWin;
+      ObscuredInt val = gameWin;
       // When WannaGoHome returns true, the window is not hidden here.
       if( WannaGoHome( (int)val ) == true )
       {

@@ -119,16 +119,14 @@ namespace TELRELOR
 
 			// 360 / 12 divides exactly, giving 30 degrees per slot.
 			float angle = 360 / itemCount;
-			List<int> fake = new List<int>();
-			fake.Add(0);
-			fake.Add(6);
+			List<int> maxSlots = new List<int>();
+			maxSlots.Add(0);
+			maxSlots.Add(6);
 			wantedItemsCoins.Clear();
 
 			// set max rewards always oposite
-			for(int j=0; j<fake.Count; j++) {
-				int k = fake[j];
-				int l = arr[0];
-				SetWheelItem(k, angle, l, true);
+			for(int j=0; j<maxSlots.Count; j++) {
+				SetWheelItem(maxSlots[j], angle, arr[0], true);
 				arr.RemoveAt(0);
 			}
 
@@ -136,17 +134,16 @@ namespace TELRELOR
 			for (int j = 0; j < itemCount; j++)
 			{
 				// skip special positions
-				if (fake.Contains(j)) continue;
+				if (maxSlots.Contains(j)) continue;
 
 				// set random winning item position
 				int x = UnityEngine.Random.Range(0, arr.Count);
-				int y = arr[x];
-				SetWheelItem(j, angle, y, false);
+				SetWheelItem(j, angle, arr[x], false);
 				arr.RemoveAt(x);
 			}
 
-			fake.Clear();
-			fake = null;
+			maxSlots.Clear();
+			maxSlots = null;
 
 			// first sort items in list by winning amount
 			wantedItemsCoins.Sort((WheelItem f, WheelItem n) => n.winAmount.CompareTo(f.winAmount));
@@ -166,20 +163,20 @@ namespace TELRELOR
 		/// Slot 0 sits at the top (sin 0, cos 1) and the index advances by angle degrees at radius
 		/// 250. The item is turned to face along its radius.
 		/// </summary>
-		void SetWheelItem(int ind, float angle, int am, bool isMax)
+		void SetWheelItem(int ind, float angle, int amount, bool isMax)
 		{
 			float r = 250;
 			float x = r*Utils.Sin(ind*angle), y = r*Utils.Cos(ind*angle);
 
-			WheelItem w = (WheelItem)GameObject.Instantiate(wheelItemPrefab);
+			WheelItem w = GameObject.Instantiate(wheelItemPrefab);
 			w.name = "wheelItem_" + ind;
 			w.transform.parent = wheel.transform;
 			w.transform.localPosition = new Vector3(x,y,-0.2f);
 			w.transform.Rotate(0,0,90-ind*angle);
 			// The zero slot is never added, so it can never be chosen as a target.
-			if (am != 0)
+			if (amount != 0)
 				wantedItemsCoins.Add(w);
-			w.SetItem(am, isMax);
+			w.SetItem(amount, isMax);
 		}
 
 		void WannaShowSlots()
@@ -253,9 +250,9 @@ namespace TELRELOR
 			// Buttons stay disabled until the tween ends, so a second spin cannot start
 			// mid-rotation.
 			startButton.enabled = false;
-			var _image_normal = startButton.transform.Find("normal");
-			if (_image_normal)
-				_image_normal.gameObject.SetSprite("btnStart02");
+			var normalImage = startButton.transform.Find("normal");
+			if (normalImage)
+				normalImage.gameObject.SetSprite("btnStart02");
 			clsButton.enabled = false;
 
 			int addRound = 1; 
@@ -327,9 +324,9 @@ namespace TELRELOR
 				spinsLeftText.text = spinsWordText;
 				LeanTween.value(gameObject, SetWinValue, (int)actualWin, (int)actualWin + wannaFindObject.winAmount, 0.6f);
 				startButton.enabled = true;
-				var _image_normal = startButton.transform.Find("normal");
-				if (_image_normal)
-					_image_normal.gameObject.SetSprite("btnStart");
+				var normalImage = startButton.transform.Find("normal");
+				if (normalImage)
+					normalImage.gameObject.SetSprite("btnStart");
 				clsButton.enabled = true;
 
 				// The next target is picked now, before the following spin reads its rotation.

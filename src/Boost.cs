@@ -122,14 +122,13 @@ namespace TELRELOR
 		/// </summary>
 		public BoostInfoValues GetBoostInfo (int level)
 		{
-			BoostInfoValues ret = new BoostInfoValues { 
+			return new BoostInfoValues { 
 				cardPrice = cardPrices[level], 
 				floatValue = values[level], 
 				intValue = (int)(float)values [level], 
 				levelSize = levelSizes [level], 
 				refreshTime = refreshTimes [level] 
 			};
-			return ret;
 		}
 
 		#endregion

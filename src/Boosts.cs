@@ -272,15 +272,15 @@ namespace TELRELOR
                 if (boostValues.Length != 2) {
                     continue;
                 }
-                int i1 = 0;
-                if (!int.TryParse(boostValues[0], out i1)) {
+                int typeId = 0;
+                if (!int.TryParse(boostValues[0], out typeId)) {
                     continue;
                 }
-                int i2 = 0;
-                if (!int.TryParse(boostValues[1], out i2)) {
+                int value = 0;
+                if (!int.TryParse(boostValues[1], out value)) {
                     continue;
                 }
-                result.Add((BoostType)i1, i2);
+                result.Add((BoostType)typeId, value);
             }
             return result;
 		}
@@ -382,7 +382,7 @@ namespace TELRELOR
             if (values.ContainsKey(bt)) {
                 // The coefficient is stored as a percentage, so 120 is returned as 1.2. Types with
                 // no entry fall back to the current casino's ItemsCoefficient.
-                return ((float) values[bt].coeff / 100f);
+                return (values[bt].coeff / 100f);
             }
             return ((float) GameManager.Instance.myCasino.ItemsCoefficient);
         }
@@ -483,16 +483,16 @@ namespace TELRELOR
 
         public int GetCasinoByLevel (int lvl)
         {
-            int cs = Storage.GetInt("casino_saved_levels", -1);
-            if (cs == -1) {
+            int savedCount = Storage.GetInt("casino_saved_levels", -1);
+            if (savedCount == -1) {
                 return -1;
             }
             int result = -1;
             // Scans the stored keys for ids 0 to count-1 and returns the first id whose level
             // matches lvl, or -1.
-            for (int i = 0; i < cs; i++) {
-                int tmp = Storage.GetInt("casino_" + i + "_level", -1);
-                if (tmp == lvl) {
+            for (int i = 0; i < savedCount; i++) {
+                int level = Storage.GetInt("casino_" + i + "_level", -1);
+                if (level == lvl) {
                     result = i;
                     break;
                 }

@@ -122,12 +122,12 @@ namespace TELRELOR
                 {
                     // The copy is parented to the coin sprite at z -3 and turned 180 degrees about
                     // Y.
-                    GameObject temp = Instantiate(CFX_EffectPrefab) as GameObject;
-                    temp.transform.parent = item.gameObject.transform;
-                    temp.transform.localPosition = new Vector3(0, 0, -3);
-                    temp.transform.rotation = Quaternion.identity;
-                    temp.transform.Rotate(0, 180, 0);
-                    temp = null;
+                    GameObject effect = Instantiate(CFX_EffectPrefab);
+                    effect.transform.parent = item.gameObject.transform;
+                    effect.transform.localPosition = new Vector3(0, 0, -3);
+                    effect.transform.rotation = Quaternion.identity;
+                    effect.transform.Rotate(0, 180, 0);
+                    effect = null;
                 }
             }
         }

@@ -68,8 +68,8 @@ namespace TELRELOR
             
             // Maps 0-255 channels to Unity's 0-1 range with alpha 1, e.g. 255, 128, 0 gives about
             // 1, 0.502, 0.
-            float tmp = 1f / 255f;
-            textMesh.color = new Color(r * tmp, g * tmp, b * tmp);
+            float channelScale = 1f / 255f;
+            textMesh.color = new Color(r * channelScale, g * channelScale, b * channelScale);
         }
         
         void OnDestroy ()

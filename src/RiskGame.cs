@@ -319,9 +319,7 @@ namespace TELRELOR
 
             // The outcome is fixed here at the moment of the stop. The slowing animation only
             // plays out toward it.
-            int natureSpin = gm.WinActionWanted(WinAction.global, 0.5f) ? (int)WantedResult.red : (int)WantedResult.black;
-
-            wantedResult = (WantedResult)natureSpin;
+            wantedResult = gm.WinActionWanted(WinAction.global, 0.5f) ? WantedResult.red : WantedResult.black;
 
             if (!gamePlayed)
             {

@@ -333,8 +333,8 @@ namespace TELRELOR {
                     boostsLists.Add(player.UserId, player.BoostsShown);
             }
 
-            List<XMLResultTournamentUserInfo> l = tutorialTournament.UpdatePlayers(remainingSeconds);
-            botsInfo = l;
+            List<XMLResultTournamentUserInfo> standings = tutorialTournament.UpdatePlayers(remainingSeconds);
+            botsInfo = standings;
 
             if (tutorialFreeze) {
                 // The emote is dropped once the remaining freeze time falls to 12 / 3 * 1.7, which
@@ -348,7 +348,7 @@ namespace TELRELOR {
                     tutorialTournament.idFrozenBot = string.Empty;
                 }
 
-                foreach (var item in l) {
+                foreach (var item in standings) {
                     if (item.UserId.Equals(tutorialFreezeId))
                         item.AppliedBoosts.SetBoost(BoostType.freeze, true);
                 }
@@ -361,17 +361,17 @@ namespace TELRELOR {
                 int smileyShown = 0; BoostsCombination boostsShown = null;
                 // Rows are compared by position with the bot list, so the bot list must have at
                 // least as many entries as there are player slots.
-                if (l[p].UserId != players[p].UserId) {
-                    smileyShown = !smilesIds.ContainsKey(l[p].UserId) ? 0 : smilesIds[l[p].UserId];
-                    if (boostsLists.ContainsKey(l[p].UserId))
-                        boostsShown = boostsLists[l[p].UserId];
+                if (standings[p].UserId != players[p].UserId) {
+                    smileyShown = !smilesIds.ContainsKey(standings[p].UserId) ? 0 : smilesIds[standings[p].UserId];
+                    if (boostsLists.ContainsKey(standings[p].UserId))
+                        boostsShown = boostsLists[standings[p].UserId];
 
                     players[p].HideBubble();
                 }
-                players[p].Refresh(l[p], p + 1, smileyShown, boostsShown);
+                players[p].Refresh(standings[p], p + 1, smileyShown, boostsShown);
 
                 for (int i = 0; i < botsCount; i++) {
-                    if (string.Equals(l[p].Name, bots[i].name)) {
+                    if (string.Equals(standings[p].Name, bots[i].name)) {
                         // A bot's listed smileys are shown only in a row that is not already
                         // showing one, so the second smiley shows only when the first was not
                         // shown.
@@ -459,7 +459,7 @@ namespace TELRELOR {
             // Refresh overwrites the per-slot values that are looked up below.
             Dictionary<string, int> smilesAtId = new Dictionary<string, int>();
             Dictionary<string, BoostsCombination> boostsAtId = new Dictionary<string, BoostsCombination>();
-            Dictionary<string, bool> accidentalSuckerVisibility = new Dictionary<string, bool>();
+            Dictionary<string, bool> suckerVisibleAtId = new Dictionary<string, bool>();
             Dictionary<string, bool> suckerRunning = new Dictionary<string, bool>();
 
             foreach (var player in players) {
@@ -470,15 +470,15 @@ namespace TELRELOR {
                     boostsAtId.Add(player.UserId, player.BoostsShown);
                 // A user id can appear in more than one slot; only the first slot's sucker state
                 // is kept, since Dictionary.Add would throw on a duplicate key.
-                if (!accidentalSuckerVisibility.ContainsKey(player.UserId)) {
-                    accidentalSuckerVisibility.Add(player.UserId, player.sucker.Visible);
+                if (!suckerVisibleAtId.ContainsKey(player.UserId)) {
+                    suckerVisibleAtId.Add(player.UserId, player.sucker.Visible);
                     suckerRunning.Add(player.UserId, player.sucker.Running);
                 }
             }
 
             gm.actualPosition = (int)posInfo.Position;
 
-            List<XMLResultTournamentUserInfo> u = new List<XMLResultTournamentUserInfo>();
+            List<XMLResultTournamentUserInfo> rows = new List<XMLResultTournamentUserInfo>();
 
             int itemsUp = posInfo.usersUp.Count;
             int itemsDown = posInfo.usersDown.Count;
@@ -492,57 +492,57 @@ namespace TELRELOR {
             // The window holds at most six rows: up to downItemsToTake players above me, me, then
             // players below filling the rest. Example: 3 below available gives 3 above, me, 2
             // below; 0 below gives up to 5 above.
-            int towhere = Mathf.Min(downItemsToTake, itemsUp);
-            for (int i = itemsUp - towhere; i < itemsUp; i++) {
-                u.Add(posInfo.usersUp[i]);
+            int aboveCount = Mathf.Min(downItemsToTake, itemsUp);
+            for (int i = itemsUp - aboveCount; i < itemsUp; i++) {
+                rows.Add(posInfo.usersUp[i]);
             }
 
             XMLResultTournamentUserInfo meInfo = new XMLResultTournamentUserInfo((string)gm.UserId, (string)gm.PlayerName, (int)(long)gm.ActualChips, null);
             meInfo.AppliedBoosts.Set(appliedBoosts);
-            u.Add(meInfo);
+            rows.Add(meInfo);
 
-            int itemsLeft = 6 - u.Count;
-            int toWhere = Mathf.Min(itemsLeft, itemsDown);
-            for (int i = 0; i < toWhere; i++) {
-                u.Add(posInfo.usersDown[i]);
+            int itemsLeft = 6 - rows.Count;
+            int belowCount = Mathf.Min(itemsLeft, itemsDown);
+            for (int i = 0; i < belowCount; i++) {
+                rows.Add(posInfo.usersDown[i]);
             }
 
             // Rank of the first row shown, counted back from my position by the number of players
             // taken above me. Example: position 10 with 3 above makes the rows 7, 8, 9, 10 and
             // onward.
-            int p = actual - towhere;
-            for (int i = 0; i < players.Count; i++, p++) {
+            int rank = actual - aboveCount;
+            for (int i = 0; i < players.Count; i++, rank++) {
                 // When fewer rows came back than there are player slots, the extra slots keep
                 // their previous contents.
-                if (i > u.Count - 1) continue;
+                if (i > rows.Count - 1) continue;
 
                 int smileyShown = 0; BoostsCombination boostsShown = null; bool suckerVisible = players[i].sucker.Visible;
 
                 // A slot whose user changed takes over that user's smiley and boost bubbles from
                 // whichever slot showed them before, so a reordering does not cut them short.
-                if (u[i].UserId != players[i].UserId) {
-                    smileyShown = !smilesAtId.ContainsKey(u[i].UserId) ? 0 : smilesAtId[u[i].UserId];
-                    if (boostsAtId.ContainsKey(u[i].UserId))
-                        boostsShown = boostsAtId[u[i].UserId];
+                if (rows[i].UserId != players[i].UserId) {
+                    smileyShown = !smilesAtId.ContainsKey(rows[i].UserId) ? 0 : smilesAtId[rows[i].UserId];
+                    if (boostsAtId.ContainsKey(rows[i].UserId))
+                        boostsShown = boostsAtId[rows[i].UserId];
 
                     // The sucker marker follows its user to the new slot only when neither this
                     // slot nor that user's old slot has a sucker animation running; otherwise it
                     // is hidden.
                     if (players[i].sucker.Running)
                         suckerVisible = false;
-                    else if (!accidentalSuckerVisibility.ContainsKey(u[i].UserId)) {
+                    else if (!suckerVisibleAtId.ContainsKey(rows[i].UserId)) {
                         suckerVisible = false;
-                    } else if (suckerRunning.ContainsKey(u[i].UserId) && suckerRunning[u[i].UserId]) {
+                    } else if (suckerRunning.ContainsKey(rows[i].UserId) && suckerRunning[rows[i].UserId]) {
                         suckerVisible = false;
                     } else {
-                        suckerVisible = accidentalSuckerVisibility[u[i].UserId];
+                        suckerVisible = suckerVisibleAtId[rows[i].UserId];
                     }
 
                     players[i].HideBubble();
                 }
-                players[i].Refresh(u[i], p, smileyShown, boostsShown, suckerVisible);
+                players[i].Refresh(rows[i], rank, smileyShown, boostsShown, suckerVisible);
             }
-            Exts.ClearItems(u);
+            Exts.ClearItems(rows);
 
             // The local countdown is taken from the server on each position answer, so polling
             // also corrects timer drift.
@@ -555,13 +555,13 @@ namespace TELRELOR {
         /// A tie with any other row counts as not winning.
         /// </summary>
         public bool AmIWinningBotTournament() {
-            bool p = true;
+            bool winning = true;
             for (int i = 0; i < players.Count; i++) {
                 if (!mePlayer.UserId.Equals(players[i].UserId))
                     if (mePlayer.GetScoreOfPlayer() <= players[i].GetScoreOfPlayer())
-                        p = false;
+                        winning = false;
             }
-            return p;
+            return winning;
         }
 
         void RefreshPlayersBackgrounds() {
@@ -591,7 +591,7 @@ namespace TELRELOR {
             // returns false and takes no chips.
             if (appliedAttackBoosts.Contains(guid)) return false;
             int howMany = (int)value;
-            gm.IncActualChips((int)-howMany);
+            gm.IncActualChips(-howMany);
             machine.RefreshCreditsInfo(0);
             appliedAttackBoosts.Add(guid);
             Debug.Log("#### ApplySucker: " + guid + ", chips: " + howMany);
@@ -603,7 +603,7 @@ namespace TELRELOR {
                 TournamentPlayer fromPlayer = GetPlayer(fromId);
                 // The amount is passed negated so the effect shows a loss, and UpdatePoints sends
                 // the score again when the effect finishes.
-                ShowSuckerEffect(fromPlayer, p, (int)-howMany, UpdatePoints);
+                ShowSuckerEffect(fromPlayer, p, -howMany, UpdatePoints);
             }
             return true;
         }
@@ -712,7 +712,7 @@ namespace TELRELOR {
                 tutorialFreezeId = toId;
                 tutorialFreezeActualLength = tutorialFreezeLength;
                 tutorialTournament.idFrozenBot = toId;
-                tutorialTournament.botBeforefreezeChips = (int)toPlayer.GetScoreOfPlayer();
+                tutorialTournament.botBeforefreezeChips = toPlayer.GetScoreOfPlayer();
                 toPlayer.SetAppliedBoost(new BoostsCombination(BoostType.freeze));
             }
 

@@ -52,7 +52,7 @@ namespace TELRELOR
             wildSprite.SetSprite(gm.MachineCollectionData, gm.machine.GetSpriteName('W'));
 
             // paytable order
-            int winValue = gm.machine.NumberOfSlots;
+            int fullLineLength = gm.machine.NumberOfSlots;
 
             sortedItems = gm.machine.NormalItems.ToList();
             // Comparing next against first sorts highest payout first, e.g. 50, 200, 10 becomes
@@ -60,7 +60,7 @@ namespace TELRELOR
             // index throws.
             sortedItems.Sort((KeyValuePair<char, SlotItemInfo> firstPair, KeyValuePair<char, SlotItemInfo> nextPair) =>
             {
-                return nextPair.Value.winValues[winValue].CompareTo(firstPair.Value.winValues[winValue]);
+                return nextPair.Value.winValues[fullLineLength].CompareTo(firstPair.Value.winValues[fullLineLength]);
             });
 
             // This runs after the sort so the 'M' entry stays first whatever its payout. The

@@ -115,7 +115,7 @@ namespace TELRELOR
 			// excludes list.Count.
 			for (int i = 0; i < list.Count; i++)
 			{
-				int j = (int)Random.Range(i, list.Count);
+				int j = Random.Range(i, list.Count);
 				int temp = list[i];
 				list[i] = list[j];
 				list[j] = temp;
@@ -187,7 +187,7 @@ namespace TELRELOR
 				return;
 			}
 			
-			float ratio = (float)winMult.Count / (float)(winMult.Count + winCoeffs.Count);
+			float ratio = (float)winMult.Count / (winMult.Count + winCoeffs.Count);
 			
 			if (gm.ActionWanted(ratio))
 			{
@@ -290,9 +290,9 @@ namespace TELRELOR
 		/// </summary>
 		public void RevealOthers()
 		{
-			foreach(BonusGameSelectItem bgi in chooseItems)
+			foreach(BonusGameSelectItem item in chooseItems)
 			{
-				bgi.Enable(false);
+				item.Enable(false);
 			}
 			
 			LeanTween.delayedCall(gameObject, 2f, o => OnRevealed());
@@ -300,17 +300,17 @@ namespace TELRELOR
 		
 		public void EnableChooseItems(bool en)
 		{
-			foreach (BonusGameSelectItem bgi in chooseItems)
+			foreach (BonusGameSelectItem item in chooseItems)
 			{
-				bgi.Enable(en);
+				item.Enable(en);
 			}
 		}
 		
 		public void SetChooseItemsAlpha(float a)
 		{
-			foreach (BonusGameSelectItem bgi in chooseItems)
+			foreach (BonusGameSelectItem item in chooseItems)
 			{
-				bgi.SetAlpha(a);
+				item.SetAlpha(a);
 			}
 		}
 		
@@ -330,10 +330,10 @@ namespace TELRELOR
 			// Set before the items reveal, so every draw from here on skips the index adjustment.
 			revealingOthers = true;
 			
-			foreach(BonusGameSelectItem bgi in chooseItems)
+			foreach(BonusGameSelectItem item in chooseItems)
 			{
-				bgi.forceReveal = true;
-				bgi.Reveal();
+				item.forceReveal = true;
+				item.Reveal();
 			}
 		}
 		

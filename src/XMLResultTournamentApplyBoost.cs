@@ -49,21 +49,21 @@ namespace TELRELOR
 
             FromId = xel.ChildStringValue("fromId");
 
-            var valform = xel.ChildStringValue("value");
+            var valueText = xel.ChildStringValue("value");
             Value = 0.0f;
-            if (!string.IsNullOrEmpty(valform))
+            if (!string.IsNullOrEmpty(valueText))
             {
                 // The value is either a plain number or "number,guid". Only the first two comma
                 // parts are used, and Guid stays unset when there is no comma.
-                if (valform.IndexOf(',') != -1)
+                if (valueText.IndexOf(',') != -1)
                 {
-                    var vals = valform.Split(',');
-                    Value = GetFloatValue(vals[0]);
-                    Guid = vals[1];
+                    var parts = valueText.Split(',');
+                    Value = GetFloatValue(parts[0]);
+                    Guid = parts[1];
                 }
                 else
                 {
-                    Value = GetFloatValue(valform);
+                    Value = GetFloatValue(valueText);
                 }
             }
 

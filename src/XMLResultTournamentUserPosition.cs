@@ -26,7 +26,7 @@ namespace TELRELOR
         /// Builds a result without XML. The given lists are kept by reference, not copied, and a
         /// null argument replaces the empty default list.
         /// </summary>
-        public XMLResultTournamentUserPosition(double start, double finish, int remaining, int positionMe, int pointsMe, int numberOfPlayers, List<XMLResultTournamentUserInfo> usersUpp, List<XMLResultTournamentUserInfo> usersDownn, List<XMLResultTournamentUserInfo> top3Userss, List<PrizeInfo> prizess)
+        public XMLResultTournamentUserPosition(double start, double finish, int remaining, int positionMe, int pointsMe, int numberOfPlayers, List<XMLResultTournamentUserInfo> usersAbove, List<XMLResultTournamentUserInfo> usersBelow, List<XMLResultTournamentUserInfo> topUsers, List<PrizeInfo> prizeList)
         {
             Start = start;
             Finish = finish;
@@ -34,10 +34,10 @@ namespace TELRELOR
             Position = positionMe;
             Points = pointsMe;
             UsersCount = numberOfPlayers;
-            usersUp = usersUpp;
-            usersDown = usersDownn;
-            top3Users = top3Userss;
-            prizes = prizess;
+            usersUp = usersAbove;
+            usersDown = usersBelow;
+            top3Users = topUsers;
+            prizes = prizeList;
         }
 
         public ObscuredDouble Start { get; private set; }
@@ -73,10 +73,10 @@ namespace TELRELOR
             // the XML.
             if (itemUsersUp != null)
             {
-                var xeCards = itemUsersUp.Elements("user");
-                foreach (XElement xel2 in xeCards)
+                var xeUsers = itemUsersUp.Elements("user");
+                foreach (XElement xeUser in xeUsers)
                 {
-                    var res = new XMLResultTournamentUserInfo(xel2);
+                    var res = new XMLResultTournamentUserInfo(xeUser);
                     usersUp.Add(res);
                 }
             }
@@ -85,10 +85,10 @@ namespace TELRELOR
             XElement itemUsersDown = xel.Element("usersDown");
             if (itemUsersDown != null)
             {
-                var xeCards = itemUsersDown.Elements("user");
-                foreach (XElement xel2 in xeCards)
+                var xeUsers = itemUsersDown.Elements("user");
+                foreach (XElement xeUser in xeUsers)
                 {
-                    var res = new XMLResultTournamentUserInfo(xel2);
+                    var res = new XMLResultTournamentUserInfo(xeUser);
                     usersDown.Add(res);
                 }
             }
@@ -97,10 +97,10 @@ namespace TELRELOR
             XElement itemTop3Users = xel.Element("top3Users");
             if (itemTop3Users != null)
             {
-                var xeCards = itemTop3Users.Elements("user");
-                foreach (XElement xel2 in xeCards)
+                var xeUsers = itemTop3Users.Elements("user");
+                foreach (XElement xeUser in xeUsers)
                 {
-                    var res = new XMLResultTournamentUserInfo(xel2);
+                    var res = new XMLResultTournamentUserInfo(xeUser);
                     top3Users.Add(res);
                 }
             }

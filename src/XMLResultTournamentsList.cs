@@ -27,10 +27,10 @@ namespace TELRELOR
                 return false;
             }
 
-            var xeCards = itemTournaments.Elements("tournament");
-            foreach (XElement xel2 in xeCards)
+            var xeTournaments = itemTournaments.Elements("tournament");
+            foreach (XElement xeTournament in xeTournaments)
             {
-                var res = new XMLResultTournamentInfo(xel2);
+                var res = new XMLResultTournamentInfo(xeTournament);
                 // Each tournament takes the casino id of the enclosing list, because its own parse
                 // leaves CasinoId unset.
                 res.CasinoId = CasinoId;
