@@ -140,23 +140,22 @@ namespace TELRELOR
             return Camera.main.ScreenToWorldPoint(new Vector3(pos.x, pos.y, transform.position.z - Camera.main.transform.position.z));
         }
 
-        private void UpdatePosition(float apc)
+        private void UpdatePosition(float fraction)
         {
-            float pc = apc;
             // Local Y = start + fraction * sizeY + offset, e.g. 0 + 0.5 * 200 + 0 = 100.
-            float posY = startY + pc * sizeY + yOffset;
+            float posY = startY + fraction * sizeY + yOffset;
 
             gameObject.SetLocalPositionY(posY);
 
             if (OnUpdatePosition != null)
             {
-                OnUpdatePosition(apc);
+                OnUpdatePosition(fraction);
             }
         }
 
-        public void SetSliderToPosition(float wpc)
+        public void SetSliderToPosition(float fraction)
         {
-            slider.InitToPosition(wpc);
+            slider.InitToPosition(fraction);
         }
 
         public float InitDrag(float correction, float yOff)

@@ -65,13 +65,13 @@ namespace TELRELOR {
 			float y = firstCasino.transform.position.y;
             int[] levels = new int[6] { 0, 5, 15, 35, 50, 80 };
 
-            bool tutorial = gm.SecondTutorialCasinoPass;
+            bool tutorialPassed = gm.SecondTutorialCasinoPass;
 
             foreach (CasinoHouse item in casinos)
             {
 				item.SetLockPos(y);
 
-                if (!tutorial)
+                if (!tutorialPassed)
                 {
                     int lockLevel = levels[item.casinoId];
                     if (lockLevel != 0)

@@ -11,8 +11,7 @@ namespace TELRELOR
 
         void Awake ()
         {
-            bool debugMode = CScriptableSingleton<ConfigDebug>.Instance.debugMode;
-            if (!debugMode)
+            if (!CScriptableSingleton<ConfigDebug>.Instance.debugMode)
             {
                 // Outside debug mode the readout is removed.
                 Destroy(gameObject);

@@ -27,7 +27,7 @@ namespace TELRELOR {
 		Color originalColor;
 		float flyRadius = 20.0f;
 		tk2d.tk2dTextMesh textMesh;
-		Vector3 vector;
+		Vector3 rotationAngles;
 
 		private LTDescr curLean;
 
@@ -78,8 +78,8 @@ namespace TELRELOR {
 				case HighlightMode.rotation:
 					// value is in degrees per second. With value 90 the object makes a quarter
 					// turn each second.
-					vector.z += Time.deltaTime * value;
-					transform.eulerAngles = vector;
+					rotationAngles.z += Time.deltaTime * value;
+					transform.eulerAngles = rotationAngles;
 					break;
 			}
 		}
@@ -120,9 +120,9 @@ namespace TELRELOR {
 		}
 		
 		System.Collections.IEnumerator ShakeRotate() {
-			bool act;
+			bool tweenRunning;
 			while (true) {
-				act = true;
+				tweenRunning = true;
 			
 				// effectActive is checked before and after each burst, so StopEffect ends this
 				// loop after the current burst at most.
@@ -133,9 +133,9 @@ namespace TELRELOR {
 				
 				// To the left, back to middle  
 				LeanTween.rotateZ(gameObject, 3, 0.05f).setEase(LeanTweenType.easeInOutQuad).setLoopPingPong().setRepeat(20).setOnComplete(()=> {
-						act = false;
+						tweenRunning = false;
 					});
-				while (act) {
+				while (tweenRunning) {
 					yield return new WaitForEndOfFrame();
 				}
 				
@@ -362,7 +362,7 @@ namespace TELRELOR {
 					break;
 
 				case HighlightMode.rotation:
-					vector = transform.eulerAngles;
+					rotationAngles = transform.eulerAngles;
 					break;
 
 				case HighlightMode.onOff:

@@ -107,8 +107,7 @@ namespace TELRELOR
             // need-coins notice.
             if (gm.ActualBet == 1)
             {
-                int appCredit = gm.ActualMaxBet;
-                gm.SetActualBet(appCredit);
+                gm.SetActualBet(gm.ActualMaxBet);
                 UpdateBetInfo();
                 return;
             }

@@ -264,7 +264,7 @@ namespace TELRELOR {
 
         private void InstantiateMachine(int index, Vector3 localPosition)
         {
-            LevelSelectMachine inst = Instantiate(machine) as LevelSelectMachine;
+            LevelSelectMachine inst = Instantiate(machine);
 
             inst.name = "machine "+index;
             inst.transform.parent = machinesHolder.transform;
@@ -418,13 +418,13 @@ namespace TELRELOR {
                 }
             }
 
-            bool mustBeLessThanTournaments = machines.Count < numberOfTournaments;
+            bool moreTournamentsThanMachines = machines.Count < numberOfTournaments;
 
             int j = 0;
 
             foreach (XMLResultTournamentInfo tournamentInfo in tournamentsList.tournaments)
             {
-                if (mustBeLessThanTournaments && j >= machines.Count)
+                if (moreTournamentsThanMachines && j >= machines.Count)
                 {
                     InstantiateMachine(j, new Vector3(distanceBetweenTwoMachines * j, -385, 0f));
                 }

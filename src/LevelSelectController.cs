@@ -226,14 +226,14 @@ namespace TELRELOR
 				levelText.text = "LEVEL 1";
 				SetActualDollarsText((int)gm.tutorialGameValues.DollarsWon);
 				SetActualBricksText((int)gm.tutorialGameValues.BricksWon);
-				var tempHave = (int)gm.tutorialGameValues.WinsWon;
-				var tempNeed = (int)gm.tutorialGameValues.WinsNeed;
-				levelProgressText.text = tempHave + "/" + tempNeed;
+				var winsWon = (int)gm.tutorialGameValues.WinsWon;
+				var winsNeed = (int)gm.tutorialGameValues.WinsNeed;
+				levelProgressText.text = winsWon + "/" + winsNeed;
 
 				StartCoroutine(WaitForLoading(() =>
 				{
 					actualDollarsText.AnimateWithScaleCheck(0.6f, 0, (int)gm.tutorialGameValues.DollarsWon, 160.0f, 0.7f);
-					SetLevelProgress(((1.0f / tempNeed) * tempHave));
+					SetLevelProgress(((1.0f / winsNeed) * winsWon));
 				}));
 			}
 
@@ -277,8 +277,7 @@ namespace TELRELOR
 			Assert.IsAssigned(tutorialCasinoAudio);
 
 			//Check for sound
-			var prefsSounds = Utils.GetBoolPref("settings_sounds", true);
-			AudioListener.volume = prefsSounds ? 1 : 0;
+			AudioListener.volume = Utils.GetBoolPref("settings_sounds", true) ? 1 : 0;
 
 			//Hack for delayed metting points update on passing tutorial first casino
 			PassTutorialFirstTournament();
@@ -671,17 +670,17 @@ namespace TELRELOR
 			vignette.darkness = x;
 		}
 
-		void OnTutorialStartShow(string tit)
+		void OnTutorialStartShow(string tutorialId)
 		{
 
 		}
 
-		void OnTutorialShown(string tit)
+		void OnTutorialShown(string tutorialId)
 		{
 
 		}
 
-		void OnTutorialHidden(string tit, bool hasNext)
+		void OnTutorialHidden(string tutorialId, bool hasNext)
 		{
 
 		}
@@ -919,8 +918,7 @@ namespace TELRELOR
 
 					if (gm.casinos != null && gm.casinos.Loaded && newLevelBonus > 0)
 					{
-						bool wanted = !dontShowNewLevel;
-						if (wanted && newLevelBonus < gm.ActualLevel)
+						if (!dontShowNewLevel && newLevelBonus < gm.ActualLevel)
 						{
 							for (int i = (newLevelBonus + 1); i < gm.ActualLevel; i++)
 							{
@@ -1494,8 +1492,8 @@ namespace TELRELOR
 
             casinoCamera.AssignRaycastLayerMask((LayerMask)0);
 
-            var disabledLayer = LayerMask.NameToLayer("tutorial");
-            windows.uiCamera.AssignRaycastLayerMask(1 << disabledLayer);
+            var tutorialLayer = LayerMask.NameToLayer("tutorial");
+            windows.uiCamera.AssignRaycastLayerMask(1 << tutorialLayer);
 
             if (exterierSound.isPlaying)
             {
@@ -1514,8 +1512,8 @@ namespace TELRELOR
 
         void DoShowMachinesTutorial()
         {
-            var disabledLayer = LayerMask.NameToLayer("tutorial");
-            windows.uiCamera.AssignRaycastLayerMask(1 << disabledLayer);
+            var tutorialLayer = LayerMask.NameToLayer("tutorial");
+            windows.uiCamera.AssignRaycastLayerMask(1 << tutorialLayer);
 
             exterier.enabled = true;
 
@@ -1532,8 +1530,8 @@ namespace TELRELOR
 
         void OnCasinoShownTutorial()
         {
-            var disabledLayer = LayerMask.NameToLayer("tutorial");
-            windows.uiCamera.AssignRaycastLayerMask(1 << disabledLayer);
+            var tutorialLayer = LayerMask.NameToLayer("tutorial");
+            windows.uiCamera.AssignRaycastLayerMask(1 << tutorialLayer);
 
             tutorialCasinoAudio.FadeIn("interierSound", 0.6f);
             tutorialCasinoAudio.Play();
@@ -1597,14 +1595,12 @@ namespace TELRELOR
 
         public void InitSoundSettings()
         {
-            var prefsSounds = Utils.GetBoolPref("settings_sounds", true);
-            AudioListener.volume = prefsSounds ? 1 : 0;
+            AudioListener.volume = Utils.GetBoolPref("settings_sounds", true) ? 1 : 0;
         }
 
         public void InitNotifications()
         {
-            var prefNotif = Utils.GetBoolPref("settings_notifications", true);
-            if (!prefNotif)
+            if (!Utils.GetBoolPref("settings_notifications", true))
             {
                 Notifications.CancalAllNotifications();
             }

@@ -152,7 +152,7 @@ namespace TELRELOR {
 		}
 
 		public tk2dSprite Get2DSprite () {
-			return GetComponent<tk2dSprite> () as tk2dSprite;
+			return GetComponent<tk2dSprite> ();
 		}
 
 

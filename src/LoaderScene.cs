@@ -40,8 +40,7 @@ namespace TELRELOR
 			while (true)
 			{
 				yield return new WaitForFixedUpdate();
-				GameObject gmo = GameObject.FindGameObjectWithTag("sceneController");
-				if (gmo != null)
+				if (GameObject.FindGameObjectWithTag("sceneController") != null)
 				{
 					break;
 				}

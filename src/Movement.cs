@@ -27,9 +27,7 @@ namespace TELRELOR {
             // 500–700 units/s. The speed is doubled in quick spin.
             float maxWaitTime = (!useFastSpeedForFastSpins || !SolvoTix.CSingleton<GameManager>.Instance.QuickSpin) ?  2f : 1f;
 
-			float wtime = Random.Range(0f, maxWaitTime);
-
-			StartCoroutine(SetRandomSpeed(wtime));
+			StartCoroutine(SetRandomSpeed(Random.Range(0f, maxWaitTime)));
 		}
 
 		void OnDisable() {

@@ -56,7 +56,7 @@ namespace TELRELOR
         {
             base.OnWindowHidden();
 
-            LeanTween.dispatchEvent(2);
+            LeanTween.dispatchEvent(SolvoTix.CEvent.NetworkNewVersionAvailable);
         }
 
         public override void OnDestroy()

@@ -57,9 +57,7 @@ namespace TELRELOR
         {
             get
             {
-                DateTime date;
-                date = Utils.GetDateTimePref("lastBaseRankDate");
-                return date;
+                return Utils.GetDateTimePref("lastBaseRankDate");
             }
             set { Utils.SetDateTimePref("lastBaseRankDate", value); }
         }
@@ -180,10 +178,10 @@ namespace TELRELOR
         private void SetLevelInfo()
         {
             // Describes the rewards of the level after the current one.
-            int actLevel = gm.ActualLevel + 1;
+            int nextLevel = gm.ActualLevel + 1;
             int indOfItem = 0;
 
-            int casino = gm.casinos.GetCasinoByLevel(actLevel);
+            int casino = gm.casinos.GetCasinoByLevel(nextLevel);
             if (casino != -1)
             {
                 SetBonusInfo(indOfItem, "casino" + casino + "_mini", CSingleton<CTranslation>.Instance.GetText("LevelSelect.NewCasino"), true, 0.9f);
@@ -200,7 +198,7 @@ namespace TELRELOR
                 return;
             }
 
-            if (actLevel % ConfigGame.largeSuitcaseEveryXLevels == 0)
+            if (nextLevel % ConfigGame.largeSuitcaseEveryXLevels == 0)
             {
                 SetBonusInfo(indOfItem, "KufrS03", CSingleton<CTranslation>.Instance.GetText("LevelSelect.SuitcaseLarge"), false, 0.9f);
                 if (indOfItem == 0) { nextLvlBonus1 = "LevelSelect.SuitcaseLarge"; }

@@ -152,10 +152,10 @@ namespace TELRELOR
 
             // Flags are spaced 120 apart and centred on x = 0; both branches give -(length - 1) *
             // 60. With 4 languages x is -180, -60, 60, 180; with 5 it runs -240 to 240.
-            int numberOfRow = 0;
-            if (length % 2 == 0) { numberOfRow = -length * 60 + 60; }
-            else { numberOfRow = -(length - 1) * 60; }
-            int halfOfBottomRow = numberOfRow;
+            int flagX = 0;
+            if (length % 2 == 0) { flagX = -length * 60 + 60; }
+            else { flagX = -(length - 1) * 60; }
+            int rowStartX = flagX;
 
             bool goBottomRow = false;
 
@@ -166,20 +166,20 @@ namespace TELRELOR
                 go.transform.parent = languages.transform;
                 go.transform.localPosition = Vector3.forward * -0.5f;
 
-                go.transform.localPosition += Vector3.right * numberOfRow;
+                go.transform.localPosition += Vector3.right * flagX;
 
                 if (goBottomRow)
                 {
                     go.transform.localPosition += Vector3.down * 80;
                 }
 
-                numberOfRow += 120;
+                flagX += 120;
 
                 // Once x passes the end of a row of length flags, later flags restart at the left
                 // edge, 80 units lower.
-                if (!goBottomRow && numberOfRow >= halfOfBottomRow + length * 120)
+                if (!goBottomRow && flagX >= rowStartX + length * 120)
                 {
-                    numberOfRow = halfOfBottomRow;
+                    flagX = rowStartX;
                     goBottomRow = true;
                 }
 

@@ -26,7 +26,7 @@ namespace TELRELOR
         public float increaseSlidePower = 1;
 
         private float lastY;
-        private float apc;
+        private float fraction;
 
         private bool forceUpdate;
 
@@ -60,27 +60,27 @@ namespace TELRELOR
                 lastY = pos.y;
                 forceUpdate = false;
                 // With minY -100, maxY 100 and y 50: 1 - 150/200 = 0.25.
-                apc = 1f - Mathf.Clamp01((pos.y - minY) / Height);
-                apc *= increaseSlidePower;
+                fraction = 1f - Mathf.Clamp01((pos.y - minY) / Height);
+                fraction *= increaseSlidePower;
                 if (slideMoveHandler != null)
                 {
-                    slideMoveHandler(apc);
+                    slideMoveHandler(fraction);
                 }
             }
         }
 
-        public void WannaMove(float dpc)
+        public void WannaMove(float deltaFraction)
         {
-            // dpc is a fraction of Height; a positive value moves down and raises the reported
+            // deltaFraction is a fraction of Height; a positive value moves down and raises the reported
             // value.
-            float movement = -dpc * Height;
+            float movement = -deltaFraction * Height;
             gameObject.transform.Translate(0f, movement, 0f);
         }
 
-        public void InitToPosition(float wpc)
+        public void InitToPosition(float fraction)
         {
-            // wpc 0 puts it at minY (reports 1); wpc 1 puts it at maxY.
-            gameObject.SetLocalPositionY(minY + wpc * Height);
+            // fraction 0 puts it at minY (reports 1); fraction 1 puts it at maxY.
+            gameObject.SetLocalPositionY(minY + fraction * Height);
             forceUpdate = true;
         }
 

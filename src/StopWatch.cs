@@ -53,8 +53,8 @@ namespace TELRELOR
                             startTime = Time.time;
                             // If 12 was showing when the window opened, the countdown resumes from
                             // 12 after it closes.
-                            endTime = startTime + (int)timeLeft;
-                            wantedTime = (int)timeLeft;
+                            endTime = startTime + timeLeft;
+                            wantedTime = timeLeft;
                         }
                         RefreshTime();
                     }

@@ -213,7 +213,7 @@ namespace TELRELOR
             }
             else
             {
-                this.uiCamera.AssignRaycastLayerMask((int) (((int) 1) << this.windowLayer));
+                this.uiCamera.AssignRaycastLayerMask(1 << this.windowLayer);
                 this.LayerDisableExterier(true);
             }
             if (this.OnTutorialHiddenEvent != null)
@@ -371,21 +371,21 @@ namespace TELRELOR
             // later steps.
             if (ti.QReverse && !this.reversed)
             {
-                Vector3 old = this.queen.transform.localScale;
-                old.x = -1f;
-                this.queen.transform.localScale = old;
-                Vector3 tls = this.tutText.transform.localScale;
-                tls.x *= -1f;
-                this.tutText.transform.localScale = tls;
+                Vector3 queenScale = this.queen.transform.localScale;
+                queenScale.x = -1f;
+                this.queen.transform.localScale = queenScale;
+                Vector3 textScale = this.tutText.transform.localScale;
+                textScale.x *= -1f;
+                this.tutText.transform.localScale = textScale;
                 this.reversed = true;
             }
-            // tv is the arrow position, offset by xDiff/yDiff with z fixed at -6. targetPos keeps
+            // arrowPos is the arrow position, offset by xDiff/yDiff with z fixed at -6. targetPos keeps
             // the target's own position for the finger and spotlight.
-            Vector3 tv = tgo.transform.position;
-            Vector3 targetPos = tv;
-            tv.x += ti.XDiff;
-            tv.y += ti.YDiff;
-            tv.z = -6f;
+            Vector3 arrowPos = tgo.transform.position;
+            Vector3 targetPos = arrowPos;
+            arrowPos.x += ti.XDiff;
+            arrowPos.y += ti.YDiff;
+            arrowPos.z = -6f;
             this.tutorialState = Tutorial.State.showing;
             if (ti.ShowShade)
             {
@@ -407,7 +407,7 @@ namespace TELRELOR
                 if (ti.Arrow)
                 {
                     this.arrow.showOnAwake = true;
-                    LeanTween.move(this.arrow.gameObject, tv, speed).setEase(LeanTweenType.easeInOutQuad).setOnComplete(delegate {
+                    LeanTween.move(this.arrow.gameObject, arrowPos, speed).setEase(LeanTweenType.easeInOutQuad).setOnComplete(delegate {
                         this.InitArrow(ti.Dir);
                         this.arrow.gameObject.Activate();
                         this.arrow.Show(null, 0.5f);
@@ -494,7 +494,7 @@ namespace TELRELOR
                 if (ti.Arrow)
                 {
                     this.InitArrow(ti.Dir);
-                    this.arrow.transform.position = tv;
+                    this.arrow.transform.position = arrowPos;
                     this.arrow.Show(new Action(this.StartArrowHighlight), 0.6f);
                     if (this.spotlight)
                     {
@@ -566,9 +566,7 @@ namespace TELRELOR
             this.finger.SetLocalPositionZ(0f);
             Vector2 newPosition = Vector2.zero;
 
-            var fingerPositionTypeValue = fingerPositionType;
-
-            switch (fingerPositionTypeValue)
+            switch (fingerPositionType)
             {
                 case FingerPositionType.freeze:
                     newPosition = CSingleton<GameManager>.Instance.targetForFreezePosition;
@@ -615,7 +613,7 @@ namespace TELRELOR
             }
             // From here on, input reaches only colliders on the tutorial layer. That is the target
             // itself when SetLayer is on; otherwise it is whatever sits on that layer.
-            this.uiCamera.AssignRaycastLayerMask((int) (((int) 1) << this.tutLayer));
+            this.uiCamera.AssignRaycastLayerMask(1 << this.tutLayer);
             this.LayerDisableExterier(false);
             GameManagerStatics.tutorialActiveId = this.activeID;
             if (this.OnTutorialShownEvent != null)

@@ -156,8 +156,8 @@ public class TutorialGameValues
 
       int parsingResult = 0;
       // A first field that does not parse counts as version 1.
-      int version = 1;
-      if (Int32.TryParse(values[0], out parsingResult)) version = parsingResult;
+      int storedVersion = 1;
+      if (Int32.TryParse(values[0], out parsingResult)) storedVersion = parsingResult;
     
       if (Int32.TryParse(values[1], out parsingResult)) winsWon = parsingResult;
       if (Int32.TryParse(values[2], out parsingResult)) dollarsWon = parsingResult;
@@ -165,7 +165,7 @@ public class TutorialGameValues
       if (Int32.TryParse(values[4], out parsingResult)) sentToServer = (parsingResult == 1);
 
 			// Version 1 records have no card field, so the default cards are kept.
-			if (version >= 2)
+			if (storedVersion >= 2)
 			{
 				initialTutorialCards = values[5];
 			}

@@ -34,10 +34,7 @@ namespace TELRELOR
 		public string GetFullVersion()
 		{
 			// For example "1.2 (345)".
-			string retrunVersion = GetVersion();
-			
-			retrunVersion = retrunVersion + " (" + this.LastBuildId + ")";
-			return retrunVersion;
+			return GetVersion() + " (" + this.LastBuildId + ")";
 		}
 		
 		/// <summary>
@@ -48,14 +45,14 @@ namespace TELRELOR
 		/// </returns>
 		public string GetVersion()
 		{
-			string BundleVersion = Instance.BundleVersion;
-			if( !string.IsNullOrEmpty( BundleVersion ) )
+			string version = Instance.BundleVersion;
+			if( !string.IsNullOrEmpty( version ) )
 			{
 				// Trailing dots are dropped, so "1.2." becomes "1.2".
-				BundleVersion = BundleVersion.TrimEnd(new char[]{'.'});
+				version = version.TrimEnd(new char[]{'.'});
 			}
 			
-			return BundleVersion;
+			return version;
 		}
 		
 		/// <summary>

@@ -243,8 +243,7 @@ namespace TELRELOR
                 // The buttons stay disabled until the login check answers. FCBSetToLogin or
                 // FCBSetToLogout then re-enables them.
                 FCBEnableButtons(false);
-                System.Action<bool> checkLogin = FCBLoginCheck;
-                fcb.IsLoggedIn(checkLogin);
+                fcb.IsLoggedIn(FCBLoginCheck);
             }
         }
 
@@ -291,13 +290,13 @@ namespace TELRELOR
             }
         }
 
-        public virtual void SetFCBPicture(Texture2D text)
+        public virtual void SetFCBPicture(Texture2D texture)
         {
             if (fcbPicture)
             {
                 // A null or destroyed texture falls back to fcb.ProfilePicture. If that is null
                 // too, the guest picture is shown instead.
-                Texture2D picture = !text ? fcb.ProfilePicture : text;
+                Texture2D picture = !texture ? fcb.ProfilePicture : texture;
 
                 if (picture == null)
                 {

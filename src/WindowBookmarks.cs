@@ -27,10 +27,10 @@ public class WindowBookmarks : MonoBehaviourGM
 
 	/// <summary>
 	/// This counts the tab tweens still running. MoveBookmark adds one, and each completion
-	/// callback calls DisableButtons to take one off. The cover only goes away when the count is
+	/// callback calls OnBookmarkMoveEnd to take one off. The cover only goes away when the count is
 	/// back to zero.
 	/// </summary>
-	private int canClickPanel;
+	private int movingBookmarks;
 	/// <summary>
 	/// A shown tab slides from downY to midY, and a hidden one slides from midY to upY.
 	/// </summary>
@@ -64,7 +64,7 @@ public class WindowBookmarks : MonoBehaviourGM
 				Debug.LogError("missing reference for bookmark - this.bookmarks[i] at index "+ i + " == null");
 			}
 		}
-		this.canClickPanel = 0;
+		this.movingBookmarks = 0;
 		GameManagerStatics.actualBookmark = this.bookmarkType;
 	}
 
@@ -74,11 +74,11 @@ public class WindowBookmarks : MonoBehaviourGM
 		// entries too.
 		if(this.bookmarks.Length == this.expectedNumberOfBookmarks)
 		{
-			this.buttonsToggle[0].uiItem.OnDown += ShopToggle;
-			this.buttonsToggle[1].uiItem.OnDown += CardsToggle;
-			this.buttonsToggle[2].uiItem.OnDown += CasinosToggle;
-			this.buttonsToggle[3].uiItem.OnDown += MessagesToggle;
-			this.buttonsToggle[4].uiItem.OnDown += SettingsToggle;
+			this.buttonsToggle[(int)Bookmarks.shop].uiItem.OnDown += ShopToggle;
+			this.buttonsToggle[(int)Bookmarks.myCards].uiItem.OnDown += CardsToggle;
+			this.buttonsToggle[(int)Bookmarks.casinos].uiItem.OnDown += CasinosToggle;
+			this.buttonsToggle[(int)Bookmarks.messages].uiItem.OnDown += MessagesToggle;
+			this.buttonsToggle[(int)Bookmarks.settings].uiItem.OnDown += SettingsToggle;
 		}
 		else
 		{
@@ -90,11 +90,11 @@ public class WindowBookmarks : MonoBehaviourGM
 	{
 		if(this.bookmarks.Length == this.expectedNumberOfBookmarks)
 		{
-			this.buttonsToggle[0].uiItem.OnDown -= ShopToggle;
-			this.buttonsToggle[1].uiItem.OnDown -= CardsToggle;
-			this.buttonsToggle[2].uiItem.OnDown -= CasinosToggle;
-			this.buttonsToggle[3].uiItem.OnDown -= MessagesToggle;
-			this.buttonsToggle[4].uiItem.OnDown -= SettingsToggle;
+			this.buttonsToggle[(int)Bookmarks.shop].uiItem.OnDown -= ShopToggle;
+			this.buttonsToggle[(int)Bookmarks.myCards].uiItem.OnDown -= CardsToggle;
+			this.buttonsToggle[(int)Bookmarks.casinos].uiItem.OnDown -= CasinosToggle;
+			this.buttonsToggle[(int)Bookmarks.messages].uiItem.OnDown -= MessagesToggle;
+			this.buttonsToggle[(int)Bookmarks.settings].uiItem.OnDown -= SettingsToggle;
 		}
 		else
 		{
@@ -121,7 +121,7 @@ public class WindowBookmarks : MonoBehaviourGM
 	public bool ClosedBookmarks()
 	{
 		// When casinos is on and no tween is running, no other tab is open.
-		return(this.buttonsToggle[2].IsOn && !this.toolbarDownCover.activeSelf);
+		return(this.buttonsToggle[(int)Bookmarks.casinos].IsOn && !this.toolbarDownCover.activeSelf);
 	}
 
 	/// <summary>
@@ -141,7 +141,7 @@ public class WindowBookmarks : MonoBehaviourGM
 	{
 		if(!TweeningMoveInProgress())
 		{
-			if(!this.bookmarks[0].gameObject.activeSelf)
+			if(!this.bookmarks[(int)Bookmarks.shop].gameObject.activeSelf)
 			{
 				ButtonToggle(Bookmarks.shop);
 				this.shopWindow.StartOnDollars();
@@ -157,7 +157,7 @@ public class WindowBookmarks : MonoBehaviourGM
 	{
 		if(!TweeningMoveInProgress())
 		{
-			if(!this.bookmarks[0].gameObject.activeSelf)
+			if(!this.bookmarks[(int)Bookmarks.shop].gameObject.activeSelf)
 			{
 				ButtonToggle(Bookmarks.shop);
 				this.shopWindow.StartOnBricks();
@@ -174,7 +174,7 @@ public class WindowBookmarks : MonoBehaviourGM
 		this.bookmarkHolder =  this.bookmarks[(int)type].gameObject;
 		if (type == Bookmarks.casinos)
 		{
-			this.bookmarkHolder = this.bookmarks[2].gameObject;
+			this.bookmarkHolder = this.bookmarks[(int)Bookmarks.casinos].gameObject;
 		}
 		Assert.IsAssigned(this.bookmarkHolder);
 	}
@@ -197,7 +197,7 @@ public class WindowBookmarks : MonoBehaviourGM
 			this.windows.EnableDisabledCameras(true);
 			// Casinos slides up from below and the objects hidden for other tabs come back. Input
 			// goes to the casino layer instead of the bookmark layer.
-			MoveBookmark(this.bookmarks[2].gameObject, this.downY, this.midY, this.timeShow, DisableButtons, true);
+			MoveBookmark(this.bookmarks[(int)Bookmarks.casinos].gameObject, this.downY, this.midY, this.timeShow, OnBookmarkMoveEnd, true);
 			EnableHideObjects(false);
 
 			if (GameManagerStatics.tutorialActive && type == Bookmarks.casinos)
@@ -230,7 +230,7 @@ public class WindowBookmarks : MonoBehaviourGM
 			this.windows.EnableDisabledCameras(false);
 			// wantFrom snaps the tab to downY before it is activated, so it never appears at its
 			// old position.
-			MoveBookmark(this.bookmarkHolder, downY, midY, timeShow, ()=>{DisableButtons();}, true);
+			MoveBookmark(this.bookmarkHolder, downY, midY, timeShow, ()=>{OnBookmarkMoveEnd();}, true);
 			this.bookmarkHolder.gameObject.SetActive(true);
 			// The casino layer stays off while another tab covers it.
 			RemoveCameraLayer("casino");
@@ -252,20 +252,20 @@ public class WindowBookmarks : MonoBehaviourGM
 		{
 			// The casinos tab only moves away and stays active. Other tabs are deactivated once
 			// their tween ends.
-			MoveBookmark(this.bookmarks[2].gameObject, this.midY, this.upY, timeShow, ()=>{DisableButtons();}, true);
+			MoveBookmark(this.bookmarks[(int)Bookmarks.casinos].gameObject, this.midY, this.upY, timeShow, ()=>{OnBookmarkMoveEnd();}, true);
 		}
 		else
 		{
 			this.toolbarDownCover.SetActive(true);
-			MoveBookmark(this.bookmarks[(int)type].gameObject, this.midY, this.upY, timeShow, ()=>{this.bookmarks[(int)type].gameObject.SetActive(false); DisableButtons();}, true);
+			MoveBookmark(this.bookmarks[(int)type].gameObject, this.midY, this.upY, timeShow, ()=>{this.bookmarks[(int)type].gameObject.SetActive(false); OnBookmarkMoveEnd();}, true);
 		}
 	}
 	
-	private void DisableButtons()
+	private void OnBookmarkMoveEnd()
 	{
 		// During a tutorial the bookmark layer is left off when the last tween ends.
-		canClickPanel--;
-		if(canClickPanel == 0)
+		movingBookmarks--;
+		if(movingBookmarks == 0)
 		{
 			this.toolbarDownCover.SetActive(false);
 			if(GameManagerStatics.tutorialActive)
@@ -313,7 +313,7 @@ public class WindowBookmarks : MonoBehaviourGM
 
 		for(int i = 0; i < this.bookmarks.Length; i++)
 		{
-			if(i != (int)bookmark && i != 2)
+			if(i != (int)bookmark && i != (int)Bookmarks.casinos)
 			{
 				if(this.bookmarks[i].gameObject.activeSelf)
 				{
@@ -323,7 +323,7 @@ public class WindowBookmarks : MonoBehaviourGM
 		}
 		if(bookmark != Bookmarks.casinos)
 		{
-			if(this.bookmarks[2].gameObject.activeSelf)
+			if(this.bookmarks[(int)Bookmarks.casinos].gameObject.activeSelf)
 			{
 				this.HideBookmark(Bookmarks.casinos);
 			}
@@ -331,12 +331,12 @@ public class WindowBookmarks : MonoBehaviourGM
 	}
 
 	/// <summary>
-	/// Every caller's OnMoveEnd must call DisableButtons, or canClickPanel never returns to zero
+	/// Every caller's OnMoveEnd must call OnBookmarkMoveEnd, or movingBookmarks never returns to zero
 	/// and the cover stays on.
 	/// </summary>
 	public void MoveBookmark(GameObject fromO, float from, float to, float time, System.Action OnMoveEnd, bool wantFrom)
 	{
-		this.canClickPanel++;
+		this.movingBookmarks++;
 		if (wantFrom)
 		{
 			fromO.SetLocalPositionY(from);

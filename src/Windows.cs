@@ -158,10 +158,10 @@ namespace TELRELOR
                 resources = Resources.Load(windowName) as GameObject;
             }
 
-            GameObject object_ = (GameObject)Instantiate(resources);
-            Window w = object_.GetComponent<Window>();
+            GameObject instance = Instantiate(resources);
+            Window w = instance.GetComponent<Window>();
             resources = null;
-            object_ = null;
+            instance = null;
 
             return w;
         }
@@ -578,8 +578,7 @@ namespace TELRELOR
 
             // Instantiated objects carry a "(Clone)" suffix; it is removed so the prefab name is
             // returned.
-            string name = WindowObject.name.Replace("(Clone)", string.Empty);
-            return name;
+            return WindowObject.name.Replace("(Clone)", string.Empty);
         }
 
         public bool WindowOpenedExcept(WindowType winType)
