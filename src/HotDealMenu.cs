@@ -74,10 +74,10 @@ namespace TELRELOR
             EnableButtons(true);
         }
 
-        public void OnPuchaseDoneEvent(string sit, int status)
+        public void OnPuchaseDoneEvent(string itemId, int status)
         {
             // Purchases of other items and any non-zero status are ignored.
-            if ((ObscuredString) sit != store.hotItem.itemId || status != 0)
+            if ((ObscuredString) itemId != store.hotItem.itemId || (StoreItemValues)status != StoreItemValues.DONE)
             {
                 return;
             }

@@ -337,8 +337,8 @@ namespace TELRELOR
       reflectMaterial.SetFloat("_Distortion", value);
 
       reflectMaterialProperties.SetFloat("_Distortion", value);
-      var tmp = value - 0.15f < 0 ? 0 : value - 0.15f;
-      reflectMaterialProperties.SetFloat("_Value3", tmp);
+      var shiftedValue = value - 0.15f < 0 ? 0 : value - 0.15f;
+      reflectMaterialProperties.SetFloat("_Value3", shiftedValue);
     }
 
   
@@ -427,13 +427,13 @@ namespace TELRELOR
         LeanTween.dispatchEvent((int)CEvents.TutorialUpgradeBoost);
 
 
-        var tmp = boost.GetBoostInfo(boost.ActualLevel + 1);
+        var nextLevelInfo = boost.GetBoostInfo(boost.ActualLevel + 1);
 
 
 
-        levelSelectController.SetActualDollarsText((int)gm.tutorialGameValues.DollarsWon - tmp.cardPrice);
-        gm.tutorialGameValues.DollarsWon -= (ObscuredInt)tmp.cardPrice;
-        boost.ActualLevelProgress -= (ObscuredInt)tmp.levelSize;
+        levelSelectController.SetActualDollarsText((int)gm.tutorialGameValues.DollarsWon - nextLevelInfo.cardPrice);
+        gm.tutorialGameValues.DollarsWon -= (ObscuredInt)nextLevelInfo.cardPrice;
+        boost.ActualLevelProgress -= (ObscuredInt)nextLevelInfo.levelSize;
         boost.ActualLevel += 1;
 
         gm.tutorialGameValues.UpgradeWildWithoutSave();
@@ -456,13 +456,13 @@ namespace TELRELOR
           WannaDeactivate();
 
           boost.ActualLevelProgress -= (ObscuredInt)nextLevelInfo.levelSize;
-          int tmp1 = nextLevelInfo.cardPrice;
+          int cardPrice = nextLevelInfo.cardPrice;
           boost.ActualLevel += 1; // 1 pridame vysledky zmenia nam vsetko, checkuje sa spravne v upgradeCoroutineInProgress 
 
           upgradeClickCheck = true;
 
 
-          tcp.Hit("getBonus", false, new string[] { "uid", (string)gm.UserId, "dollars", (-tmp1).ToString(), "boosts2", gm.boosts.GetBoostsValues() });
+          tcp.Hit("getBonus", false, new string[] { "uid", (string)gm.UserId, "dollars", (-cardPrice).ToString(), "boosts2", gm.boosts.GetBoostsValues() });
         }
       }
     }
@@ -521,8 +521,8 @@ namespace TELRELOR
       levelHighlight.StartEffect(HighlightMode.pulse);
 
       // Blikanie Levelu
-      var tmpColor = levelText.color;
-      LeanTween.value(levelText.gameObject, SetlevelTextColor, tmpColor, Color.white, 0.5f).setLoopPingPong();
+      var originalLevelTextColor = levelText.color;
+      LeanTween.value(levelText.gameObject, SetlevelTextColor, originalLevelTextColor, Color.white, 0.5f).setLoopPingPong();
 
       // Audio 
       upgradingClip.PlayWithVolumeCheck("suitcaseItemBoost");
@@ -557,7 +557,7 @@ namespace TELRELOR
       levelHighlight.StopEffect();
       levelText.transform.localScale = Vector3.one;
       LeanTween.cancel(levelText.gameObject);
-      SetlevelTextColor(tmpColor); // farby som len zatail, nie do originalu dal,krivo bolo vidno
+      SetlevelTextColor(originalLevelTextColor); // farby som len zatail, nie do originalu dal,krivo bolo vidno
 
 
       WannaActivateCloseButton();
@@ -689,20 +689,20 @@ namespace TELRELOR
       displayEffect.SetActive(true);
       displayRefresh.SetActive(true);
 
-      string tmp = GetBonusEffectText(false);
-      if (tmp.Equals(" "))
+      string bonusEffectText = GetBonusEffectText(false);
+      if (bonusEffectText.Equals(" "))
       {
         displayEffect.SetActive(false);
       }
-      else if (tmp.Length > 2)
+      else if (bonusEffectText.Length > 2)
       {
         displayEffect.SetActive(true);
-        effect.text = tmp + effect.text;
+        effect.text = bonusEffectText + effect.text;
       }
       else
       {
         displayEffect.SetActive(true);
-        effect.text += tmp;
+        effect.text += bonusEffectText;
       }
     }
 
@@ -811,11 +811,11 @@ namespace TELRELOR
         var actualTime = (int)boost.RefreshTime;
         var nextLevelTime = (int)boost.GetBoostInfo(boost.ActualLevel + 1).refreshTime;
 
-        var tmp = nextLevelTime - actualTime;
+        var refreshBonus = nextLevelTime - actualTime;
 
-        bonusOfUpgradeRefresh.text = tmp + " s";
+        bonusOfUpgradeRefresh.text = refreshBonus + " s";
 
-        if (tmp == 0)
+        if (refreshBonus == 0)
         {
           displayRefreshBonus.SetActive(false);
         }
@@ -837,9 +837,9 @@ namespace TELRELOR
         var actualEffect = (int)boost.IntValue;
         var nextLevelEffect = (int)boost.GetBoostInfo(boost.ActualLevel + 1).intValue;
 
-        var tmp = nextLevelEffect - actualEffect;
-        bonusOfUpgradeEffect.text = "+" + tmp + GetBonusEffectText(true); // len short affixes
-        if (tmp == 0)
+        var effectBonus = nextLevelEffect - actualEffect;
+        bonusOfUpgradeEffect.text = "+" + effectBonus + GetBonusEffectText(true); // len short affixes
+        if (effectBonus == 0)
         {
           displayEffectBonus.SetActive(false);
         }

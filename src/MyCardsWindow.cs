@@ -385,7 +385,7 @@ namespace TELRELOR
             }
         }
 
-        private void OnLanguageChanged(SolvoTix.CTranslation obj)
+        private void OnLanguageChanged(SolvoTix.CTranslation translation)
         {
             RefreshPage();
         }

@@ -13,8 +13,7 @@ namespace TELRELOR
         /// </summary>
         public static void SetNotification(string title, string text, int minutes, int wid = 0)
         {
-            bool pushes = Utils.GetBoolPref("settings_notifications", true);
-            if (!pushes)
+            if (!Utils.GetBoolPref("settings_notifications", true))
                 return;
 
             int id = (wid == 0) ? NotificationIdHandler.GetNotificationId() : wid;

@@ -115,7 +115,7 @@ namespace TELRELOR
                         return;
                     }
                     // For have 3 and need 4, x is 0.75.
-                    float x = (float)have / (float)need;
+                    float x = (float)have / need;
                     if (x >= 1f)
 					{
 						SetProgress(1f, wantColoring);

@@ -272,11 +272,11 @@ namespace TELRELOR
         #endregion Save&Load
 
         #region Soomla
-        public void OnItemPurchased(string itId, Dictionary<string, string> extras)
+        public void OnItemPurchased(string itemId, Dictionary<string, string> extras)
         {
             GameManager gm = CSingleton<GameManager>.Instance;
             Store store = CSingleton<Store>.Instance;
-            StoreItemInfo item = store.GetItemByID(itId);
+            StoreItemInfo item = store.GetItemByID(itemId);
             string orderId = string.Empty, token = string.Empty;
 
             if (extras != null)
@@ -291,14 +291,13 @@ namespace TELRELOR
                 }
             }
 
-            float coinvalue = 1f;
             // The total bricks at coin value 1 are reported to analytics.
-            int bricksValue = item.Total(coinvalue);
+            int bricksValue = item.Total(1f);
 
             gm.globalStats.CREDITS_BUY_MONEY += item.price;
             gm.globalStats.CREDITS_BUY_MONEY_NORMAL += item.price;
 
-            DonePurchase(itId, bricksValue);
+            DonePurchase(itemId, bricksValue);
 
             if (item is StoreHotItemInfo)
             {
@@ -322,7 +321,7 @@ namespace TELRELOR
 
             gm.GameAnalyticsDNA(
                 "userTransaction",
-                "productID", itId,
+                "productID", itemId,
                 "boughtVirtualCurrency", bricksValue,
                 "realCurrencyAmount", cents,
                 "UILocation", loc
@@ -331,13 +330,13 @@ namespace TELRELOR
 
             ItemHitBuilder itemHit = new ItemHitBuilder()
                 .SetTransactionID(orderId)
-                .SetName(itId)
-                .SetSKU(itId)
+                .SetName(itemId)
+                .SetSKU(itemId)
                 .SetPrice(item.price)
                 .SetQuantity(1);
             GoogleAnalyticsV3.instance.LogItem(itemHit);
 
-            Utils.GoogleAnalyticsEvent("BuyItem", itId, string.Empty, Mathf.RoundToInt(item.price));
+            Utils.GoogleAnalyticsEvent("BuyItem", itemId, string.Empty, Mathf.RoundToInt(item.price));
 
             // Only purchases with a token are queued. A repeated token is ignored, so it is never
             // queued twice.
@@ -348,11 +347,11 @@ namespace TELRELOR
                     if (!purchases.ContainsKey(token))
                     {
                         // The pipe-separated form is split by CorCheckPurchases.
-                        string pur = string.Format("{0}|{1}|{2}", itId, item.priceText, orderId);
+                        string pur = string.Format("{0}|{1}|{2}", itemId, item.priceText, orderId);
 
                         purchases.Add(token, pur);
 
-                        savedPurchases.Add(token, itId);
+                        savedPurchases.Add(token, itemId);
                         SavePurchases();
                     }
                 }

@@ -49,7 +49,7 @@ namespace TELRELOR
         /// <summary>
         /// For optimization pursposes
         /// </summary>
-        static Dictionary<string, int> ags;
+        static Dictionary<string, int> currencyTypeIndexes;
 
         void Awake()
         {
@@ -113,7 +113,7 @@ namespace TELRELOR
             priceDollars.text = Utils.GetNumberWithSign((int)tci.Price);
 
             MyCasino.CasinoDollarItem cdi = (MyCasino.CasinoDollarItem)tci;
-            amountDollarsValue = Mathf.RoundToInt((int)cdi.Amount * (float)gm.GetLevelCoefficient(gm.ActualLevel));
+            amountDollarsValue = Mathf.RoundToInt((int)cdi.Amount * gm.GetLevelCoefficient(gm.ActualLevel));
 
             amountDollars.text = Utils.GetNumberWithSign(amountDollarsValue);
             amountDollarsShadow.text = Utils.GetNumberWithSign(amountDollarsValue);
@@ -143,7 +143,7 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// Since Casino items are not QuestsBain.Puzzle yet, we are using type + ags dictionary
+        /// Since Casino items are not QuestsBain.Puzzle yet, we are using type + currencyTypeIndexes dictionary
         /// </summary>
         void RefreshBuyButton()
         {
@@ -152,14 +152,14 @@ namespace TELRELOR
                 WannaDeactivate();
                 return;
             }
-            int agsCache;
+            int currencyTypeIndex;
             switch ((string)casinoItem.Type)
             {
                 case "bricks":
-                    if (ags == null)
-                        ags = new Dictionary<string, int>(1) { { "bricks", 0 }, };
-                    if (ags.TryGetValue((string)casinoItem.Type, out agsCache))
-                        switch (agsCache)
+                    if (currencyTypeIndexes == null)
+                        currencyTypeIndexes = new Dictionary<string, int>(1) { { "bricks", 0 }, };
+                    if (currencyTypeIndexes.TryGetValue((string)casinoItem.Type, out currencyTypeIndex))
+                        switch (currencyTypeIndex)
                         {
                             case 0:
                                 enoughCurrency = gm.ActualBricks >= (int)casinoItem.Price;

@@ -61,7 +61,7 @@ namespace TELRELOR
         /// <summary>
         /// For optimization pursposes
         /// </summary>
-        static Dictionary<string, int> agt;
+        static Dictionary<string, int> currencyTypeIndexes;
 
         void Awake()
         {
@@ -137,19 +137,19 @@ namespace TELRELOR
             if (suitcaseType != Suitcase.Type.none)
             {
                 this.suitcaseType = suitcaseType;
-                Suitcase.Info i = gm.suitcaseInfos.GetInfo(suitcaseType);
+                Suitcase.Info info = gm.suitcaseInfos.GetInfo(suitcaseType);
 
                 spriteSuitcase.SetSprite(csi.Sprite);
                 spriteSuitcaseCover.SetSprite(csi.Sprite + "_Cover");
-                spriteSuitcaseCover.transform.localPosition = i.CoverPosition();
-                dollarsSuitcase.text = Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(i.DollarsMin)) + " - " + Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(i.DollarsMax));
-                dollarsSuitcaseShadow.text = Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(i.DollarsMin)) + " - " + Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(i.DollarsMax));
+                spriteSuitcaseCover.transform.localPosition = info.CoverPosition();
+                dollarsSuitcase.text = Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(info.DollarsMin)) + " - " + Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(info.DollarsMax));
+                dollarsSuitcaseShadow.text = Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(info.DollarsMin)) + " - " + Utils.GetNumberWithSign(gm.GetValueByLevelCoeffient(info.DollarsMax));
                 dollarsSuitcase.ScaleToSize(350);
                 dollarsSuitcaseShadow.ScaleToSize(350);
-                bricksSuitcase.text = i.BricksMin + " - " + i.BricksMax;
-                normalsInSuitcase.text = i.NormalBoostsMin + " - " + i.NormalBoostsMax;
-                raresInSuitcase.text = i.RareBoostsMin + " - " + i.RareBoostsMax;
-                legendariesInSuitcase.text = i.LegendaryBoostsMin + " - " + i.LegendaryBoostsMax;
+                bricksSuitcase.text = info.BricksMin + " - " + info.BricksMax;
+                normalsInSuitcase.text = info.NormalBoostsMin + " - " + info.NormalBoostsMax;
+                raresInSuitcase.text = info.RareBoostsMin + " - " + info.RareBoostsMax;
+                legendariesInSuitcase.text = info.LegendaryBoostsMin + " - " + info.LegendaryBoostsMax;
             }
             buySuitcase.OnClick += Buy;
 
@@ -184,7 +184,7 @@ namespace TELRELOR
         }
 
         /// <summary>
-        /// Since Casino items are not QuestsBain.Puzzle yet, we are using type + ags dictionary
+        /// Since Casino items are not QuestsBain.Puzzle yet, we are using type + currencyTypeIndexes dictionary
         /// </summary>
         void RefreshBuyButton()
         {
@@ -193,14 +193,14 @@ namespace TELRELOR
                 WannaDeactivate();
                 return;
             }
-            int agsCache;
+            int currencyTypeIndex;
             switch ((string)casinoItem.Type)
             {
                 case "bricks":
-                    if (agt == null)
-                        agt = new Dictionary<string, int>(1) { { "bricks", 0 }, };
-                    if (agt.TryGetValue((string)casinoItem.Type, out agsCache))
-                        switch (agsCache)
+                    if (currencyTypeIndexes == null)
+                        currencyTypeIndexes = new Dictionary<string, int>(1) { { "bricks", 0 }, };
+                    if (currencyTypeIndexes.TryGetValue((string)casinoItem.Type, out currencyTypeIndex))
+                        switch (currencyTypeIndex)
                         {
                             case 0:
                                 enoughCurrency = gm.ActualBricks >= (int)casinoItem.Price;

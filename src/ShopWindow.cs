@@ -298,7 +298,7 @@ namespace TELRELOR
         {
             // With disappearSpeed 1, an offset of 185 gives 1 - 185/370 = 0.5; at 370 or more it
             // clamps to 0.
-            float val = 1 - (float)Mathf.Abs(itemsGroup.transform.localPosition.x) / 370 / disappearSpeed;
+            float val = 1 - Mathf.Abs(itemsGroup.transform.localPosition.x) / 370 / disappearSpeed;
             if (val < 0)
             {
                 val = 0;

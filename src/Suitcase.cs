@@ -158,14 +158,14 @@ namespace TELRELOR {
 
                 // If there is no dollars element, min, max and chance stay 0. ItemCount(0, 0) then
                 // returns 0, so no dollars item is produced even when the chance roll succeeds.
-                XElement bricksElementDollars = xElement.Element("dollars");
-                if (bricksElementDollars != null)
+                XElement dollarsElement = xElement.Element("dollars");
+                if (dollarsElement != null)
                 {
-                    dollarsMin = bricksElementDollars.IntAttribute("min", 0);
-                    dollarsMax = bricksElementDollars.IntAttribute("max", 0);
+                    dollarsMin = dollarsElement.IntAttribute("min", 0);
+                    dollarsMax = dollarsElement.IntAttribute("max", 0);
                     // A missing chance attribute defaults to 100, which means the item is always
                     // rolled.
-                    dollarsChance = bricksElementDollars.IntAttribute("chance", 100);
+                    dollarsChance = dollarsElement.IntAttribute("chance", 100);
                 }
 
                 XElement bricksElement = xElement.Element("bricks");

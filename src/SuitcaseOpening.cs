@@ -151,7 +151,7 @@ namespace TELRELOR
 			for (int i = 0; i < blinkStars.Length; i++)
 			{
 				blinkStars[i].gameObject.SetActive(true);
-				LeanTween.delayedCall(blinkStars[i].gameObject, (float)i * 0.08f, new Action<object>((x) =>
+				LeanTween.delayedCall(blinkStars[i].gameObject, i * 0.08f, new Action<object>((x) =>
 				{
 					Vector2 position = UnityEngine.Random.insideUnitCircle * 90f;
 					position.y = Mathf.Abs(position.y);

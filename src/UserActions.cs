@@ -71,7 +71,7 @@ namespace TELRELOR
     	long ts = (long)Utils.DateTimeToTimestamp(System.DateTime.UtcNow);
       // The record is "kind;timestamp;type;howMany;what", where kind 0 is a brick buy and 1 a
       // dollar buy. The timestamp is taken from UTC now.
-      string values = string.Format("{0};{1};{2};{3};{4}", 0, ts, (int)type, howMany, what);
+      string values = string.Format("{0};{1};{2};{3};{4}", (int)UserAction.brickBuy, ts, (int)type, howMany, what);
       tcp.Hit("ua", false, new string[] { "uid", 	GameManager.Instance.UserId, 
       																		"val", 	values });
     }    
@@ -82,7 +82,7 @@ namespace TELRELOR
     public void LogDollarBuyAction(DollarBuy type, int howMany, int what)
     {
     	long ts = (long)Utils.DateTimeToTimestamp(System.DateTime.UtcNow);
-      string values = string.Format("{0};{1};{2};{3};{4}", 1, ts, (int)type, howMany, what);
+      string values = string.Format("{0};{1};{2};{3};{4}", (int)UserAction.dollarBuy, ts, (int)type, howMany, what);
       tcp.Hit("ua", false, new string[] { "uid", 	GameManager.Instance.UserId, 
       																		"val", 	values });
     }    
