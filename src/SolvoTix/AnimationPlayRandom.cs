@@ -32,10 +32,10 @@ namespace SolvoTix {
             if(animationsCount <= 1) {
                 return Random.Range(0, animationsCount);
             }
-            int val = Random.Range(0, animationsCount);
+            int id = Random.Range(0, animationsCount);
             // When withRepeating is true, the id just played is re-rolled, so two plays in a row
             // never match.
-            return val == lastAnimId ? GetNonRepeating() : val;
+            return id == lastAnimId ? GetNonRepeating() : id;
         }
     }
 }

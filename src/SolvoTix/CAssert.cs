@@ -26,10 +26,9 @@ namespace SolvoTix
 			//check
 			if (_obj == null)
 			{
-				string message = StackTrace();
 				// Passing the transform lets a click on the log entry select that object in the
 				// inspector; a null transform just logs without context.
-				Debug.LogError (message, _transform);
+				Debug.LogError (StackTrace(), _transform);
 			}
 
 		}
@@ -43,8 +42,7 @@ namespace SolvoTix
 			//check
 			if (_obj == null)
 			{
-				string message = StackTrace();
-				Debug.LogError (message);
+				Debug.LogError (StackTrace());
 			}
 		}
 
@@ -79,8 +77,7 @@ namespace SolvoTix
         static string StackTrace()
         {
 
-            string message = "Null reference in " + StackTraceUtility.ExtractStackTrace();
-            return message;
+            return "Null reference in " + StackTraceUtility.ExtractStackTrace();
         }
     }
 

@@ -568,7 +568,7 @@ namespace UnityEngine
 			{
 				clone.SetActive(true);
 			}
-			return go != null ? (Object)clone : (Object)map[comp];
+			return go != null ? clone : (Object)map[comp];
 		}
 
 		static GameObject CloneTree(GameObject source, Dictionary<object, object> map)
