@@ -277,7 +277,7 @@ namespace TELRELOR
 			Assert.IsAssigned(tutorialCasinoAudio);
 
 			//Check for sound
-			AudioListener.volume = Utils.GetBoolPref("settings_sounds", true) ? 1 : 0;
+			InitSoundSettings();
 
 			//Hack for delayed metting points update on passing tutorial first casino
 			PassTutorialFirstTournament();
